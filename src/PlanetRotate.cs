@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class PlanetRotate : MonoBehaviour
+{
+    public int speed = 1;
+    
+    void Update()
+    {
+        // Turns speed degrees per second of scaled time, so it stops while paused.
+        transform.Rotate(transform.up * Time.deltaTime * speed);
+    }
+}

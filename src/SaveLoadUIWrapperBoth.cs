@@ -1,0 +1,52 @@
+using System;
+using tk2dRuntime.TileMap;
+using UnityEngine;
+
+public class SaveLoadUIWrapperBoth : MonoBehaviour
+{
+  public tk2dUIItem loadBtn;
+  public tk2dUIItem saveBtn;
+  private bool loadRegistered;
+
+  public void OnEnable()
+  {
+    if ((UnityEngine.Object) this.loadBtn != (UnityEngine.Object) null)
+    {
+      if (SaveLoad.HasSaveGame(0))
+      {
+        Debug.Log("Found Savegame");
+        this.loadBtn.OnClick += new Action(this.HandleLoad);
+        this.loadBtn.gameObject.SetActive(true);
+        // Lets the unsubscribe step remove HandleLoad only when it was actually added.
+        this.loadRegistered = true;
+      }
+      else
+        this.loadBtn.gameObject.SetActive(false);
+    }
+    if (!((UnityEngine.Object) this.saveBtn != (UnityEngine.Object) null))
+      return;
+    this.saveBtn.OnClick += new Action(this.HandleSave);
+    this.saveBtn.gameObject.SetActive(true);
+  }
+
+  public void onDisable()
+  {
+    if ((UnityEngine.Object) this.loadBtn != (UnityEngine.Object) null && this.loadRegistered)
+    {
+      this.loadBtn.OnClick -= new Action(this.HandleLoad);
+      this.loadRegistered = false;
+    }
+    if (!((UnityEngine.Object) this.saveBtn != (UnityEngine.Object) null))
+      return;
+    this.saveBtn.OnClick -= new Action(this.HandleSave);
+  }
+
+  private void HandleLoad() => SaveLoad.Load(2);
+
+  private void HandleSave()
+  {
+    SaveLoad.Save(2);
+    // Shows the load button right after saving, since a save now exists.
+    this.loadBtn.gameObject.SetActive(true);
+  }
+}
