@@ -157,7 +157,9 @@ namespace Evdarel.Integrations {
 		}
 
 		private string ParseAPIPath() {
-			return string.Format (MCEnpoint, MCDataCenter);
+			// MAILCHIMP_ENDPOINT, when given, points the requests at a service on this machine.
+			string endpoint = System.Environment.GetEnvironmentVariable ("MAILCHIMP_ENDPOINT");
+			return string.Format (string.IsNullOrEmpty (endpoint) ? MCEnpoint : endpoint, MCDataCenter);
 		}
 
 		/// <summary>
