@@ -123,11 +123,11 @@ public class ArsenalThrower : GameStatusListenerMonoBehaviour, IWeapon, ISuperWe
 
 			var t = RocketPositions[i];
 			var go = Instantiate(
-				GraphicsManager.Instance.Missile(WeaponType.ARSENALMISSILE),
+				GraphicsManager.Instance.Missile(Weapon.WeaponType.ARSENALMISSILE),
 				t.position,
 				t.rotation);
 			var missile = go.GetComponent<Missile>();
-			missile.weaponType = WeaponType.ARSENALMISSILE; 
+			missile.weaponType = Weapon.WeaponType.ARSENALMISSILE; 
 			go.transform.SetParent(t);
 			go.transform.localScale = Vector3.one;
 			go.transform.localPosition = Vector3.zero;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Runtime.Serialization;
 using Models;
 using AI;
-using UI;
 
 public class Cobalt : NRocket, ISuperWeapon, IWeapon, ISaveLoad {
 	public GameObject cobaltGroundSound;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using InControl;
-using ProtoTurtle.BitmapDrawing;
 using Localization;
 
 using Models;

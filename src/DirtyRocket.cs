@@ -3,8 +3,6 @@ using Models;
 using AI;
 using System.Runtime.Serialization;
 using Vectrosity;
-using UI;
-using SimpleJSON;
 
 public class DirtyRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad {
 

@@ -7,6 +7,7 @@ using Models;
 public class GameView : MonoBehaviour, IGameView, IObserver
 {
     const string DM_RECALC_METHOD_NAME = "CallDecisionMapRecalculation";
+    const string AUTOSAVE_METHOD_NAME = "SaveForContinue";
     public GameModel model;
 
 	/// <summary>
@@ -71,17 +72,26 @@ public class GameView : MonoBehaviour, IGameView, IObserver
         // then every 5 s.
         if(!IsInvoking(DM_RECALC_METHOD_NAME))
             InvokeRepeating(DM_RECALC_METHOD_NAME, 5f, 5f);
+        // The continue slot is saved every minute of a running match.
+        if(!IsInvoking(AUTOSAVE_METHOD_NAME))
+            InvokeRepeating(AUTOSAVE_METHOD_NAME, 60f, 60f);
     }
 
     public void StopInvokeRepeating()
     {
         if(IsInvoking(DM_RECALC_METHOD_NAME))
             CancelInvoke(DM_RECALC_METHOD_NAME);
+        CancelInvoke(AUTOSAVE_METHOD_NAME);
     }
 
     void CallDecisionMapRecalculation()
     {
         model.CallDecisionMapRecalculation();
+    }
+
+    void SaveForContinue()
+    {
+        SaveLoad.SaveForContinue(((Menuswitcher)GetMenuSwitcher()).lastzoomdistance);
     }
     
     public static List<NationView> GetAllNationViews()

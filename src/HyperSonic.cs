@@ -1,9 +1,7 @@
 using System.Runtime.Serialization;
 using Models;
 using UnityEngine;
-using UI;
 
-using SimpleJSON;
 using AI;
 /// <summary>
 /// Handles the hypersonics missile.

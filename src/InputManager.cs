@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using InControl;
-using ProtoTurtle.BitmapDrawing;
 
 using Models;
 

@@ -1,5 +1,5 @@
-using FirstStrike.Models;
-using UsedAlliances = FirstStrike.Models.UsedAlliances;
+using Models;
+using UsedAlliances = Models.UsedAlliances;
 using UnityEngine;
 
 /// <summary>

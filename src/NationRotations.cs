@@ -4,7 +4,6 @@ using Utils;
 #pragma warning disable 0649
 using Models;
 #pragma warning restore 0649
-using Services.Interface;
 using UnityEngine;
 using DigitalRubyShared;
 

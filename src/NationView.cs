@@ -3,11 +3,8 @@ using System.Collections;
 using AI;
 using Models;
 using System;
-using AssemblyCSharp.Multiplayer.NetworkOperations;
 using System.Collections.Generic;
 using System.Linq;
-using Grapher;
-using Models.NationAttributes;
 
 public class NationView : GameStatusListenerMonoBehaviour, INationView, IObserver
 {
@@ -57,7 +54,7 @@ public class NationView : GameStatusListenerMonoBehaviour, INationView, IObserve
 
     private float waiting = 0;
     private NationModel expansionTarget;
-    private Weapon.WeaponType weaponTypeToBuildOrDisarm = Weapon.WeaponType.NOTSET;
+    private Weapon.WeaponType weaponTypeToBuildOrDisarm = Weapon.WeaponType.NONE;
     public float burnWaiting = 0;
     public float currentBurningTimer = 0;
     public List<NationModel> nextBurnNations;

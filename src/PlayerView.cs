@@ -968,7 +968,7 @@ public class PlayerView : GameStatusListenerMonoBehaviour, IPlayerView, IObserve
         if (nationSelection.TotalRockets > 0)
         {
             radialscript.AttackMenu();
-            nationSelection.DisplayRings();
+            nationSelection.DisplayRings(true);
             selectedcommand = Command.readyattack;
             // Set by every command that arms globe targeting, so that the release that ends this
             // button click is not read as a target tap.

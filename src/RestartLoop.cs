@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;

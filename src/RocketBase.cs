@@ -1,14 +1,8 @@
 using UnityEngine;
-using LowPolyWater;
 using AI;
 using Models;
 using NAP;
-using CityManager;
 using FirstStrike.Player;
-using ArtTech;
-using BlastRadius;
-using Utility;
-using SuperWeaponManager;
 
 /// <summary>
 /// Launch site that aims itself at a target and spawns attack, interceptor or decoy rockets under a

@@ -4,7 +4,7 @@ using Models;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Models.UsedAlliances;
+using static Models.UsedAlliances;
 
 public class Satellite : Aircraft, ISuperWeapon
 {

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using AI;
-using ArtTech;
-using BlastRadius;
 using FirstStrike.Player;
 using Models;
 using NAP;
-using SuperWeaponManager;
 using UnityEngine;
-using Utility;
 
 /// <summary>
 /// Serializable holder for the game state gathered for saving.

@@ -86,6 +86,7 @@ public class SaveLoad : MonoBehaviour {
 		ss.AddSurrogate(typeof(Quaternion), new StreamingContext(StreamingContextStates.All), new QuaternionSerializationSurrogate());
 		ss.AddSurrogate(typeof(Texture2D), new StreamingContext(StreamingContextStates.All), new Texture2DSerializationSurrogate());
 		ss.AddSurrogate(typeof(Color), new StreamingContext(StreamingContextStates.All), new ColorSerializationSurrogate());
+		ss.AddSurrogate(typeof(System.Random), new StreamingContext(StreamingContextStates.All), new RandomSerializationSurrogate());
 		//generates surrogates for the views,ai minister,ai,player,gameObject classes
 		ss.AddSurrogate(typeof(TBOrbitMod), new StreamingContext(StreamingContextStates.All), new SaveLoadSerializationSurrogate<TBOrbitMod>());
 		ss.AddSurrogate(typeof(AllianceModel), new StreamingContext(StreamingContextStates.All), new SaveLoadSerializationSurrogate<AllianceModel>());
@@ -323,7 +324,7 @@ public class SaveLoad : MonoBehaviour {
 		var gamemodel = Shell.Instance.Game;
 
 		var gamestate = gamemodel.GetGameState ();
-		if (gamestate == GameModel.State.Initializing || gamestate == GameModel.State.Stopped || gamestate == GameModel.State.Reset) {
+		if (gamestate == GameModel.State.Init || gamestate == GameModel.State.Stopped || gamestate == GameModel.State.Reset) {
 			UnityEngine.Debug.Log ("Game is not in a savable state:" + gamestate);
 			return;
 		}

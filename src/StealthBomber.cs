@@ -1,4 +1,4 @@
-using Common.Managers;
+using Models;
 
 using UnityEngine;
 using System;

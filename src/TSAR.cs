@@ -1,4 +1,3 @@
-using Common.Managers;
 
 using UnityEngine;
 using System.Collections.Generic;

@@ -12,7 +12,7 @@ public partial class city : ISaveLoad
 	public object Load(SerializationInfo info)
 	{
 		string cityname = (string) info.GetValue("name", typeof(System.String));
-		city mycity = new System.Collections.Generic.List<city>(Shell.Instance.Game.View.GetMenuSwitcher().citymanag.allcities).FirstOrDefault(mcity => cityname == mcity.name);
+		city mycity = new System.Collections.Generic.List<city>(((Menuswitcher)Shell.Instance.Game.View.GetMenuSwitcher()).citymanag.allcities).FirstOrDefault(mcity => cityname == mcity.name);
 		mycity.population = (int) info.GetValue("population", typeof(System.Int32));
 		mycity.destroyed =(bool) info.GetValue("destroyed", typeof(bool));
 		if (mycity.destroyed)

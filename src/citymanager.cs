@@ -1,6 +1,5 @@
 using UnityEngine;
 using FirstStrike.Alerts;
-using Menu.PlayOut;
 using Localization;
 
 

@@ -2,26 +2,10 @@ using UnityEngine;
 using Models;
 
 /// <summary>
-/// Reordering these values changes which prefab LaunchSuperRocket picks, because it indexes
-/// superWeaponPrefabs by (int)swType. For example TSAR=1, COBALT=4, HYPERSONIC=7, EMP=8,
-/// SILOROCKET=9 and DIRTYROCKET=11.
+/// LaunchSuperRocket indexes superWeaponPrefabs by (int)swType, so reordering SuperWeaponTypes
+/// (SuperWeaponTypes.cs) changes the prefab it picks. For example TSAR=0, COBALT=2, HYPERSONIC=6,
+/// EMP=7, DIRTYROCKET=9 and SILOROCKET=10.
 /// </summary>
-public enum SuperWeaponTypes { ARSENALTHROWER
-        , TSAR
-        , STEALTHBOMBER
-        , INFILTRATORS
-        , COBALT
-        , IRONDOME
-        , SATELLITE
-        , HYPERSONIC
-        , EMP
-        , SILOROCKET
-        , TRIDENT
-        , DIRTYROCKET
-        , NONEXPLODE
-        , MASSDESTRUCTION
-        , NONE };
-
 public class SuperWeaponBaseBuilder : MonoBehaviour
 {
     //Dit is om en GameObject toe te voegen aan je nieuwe superRocket

@@ -73,7 +73,7 @@ namespace AI
                     foreach (NationView neighbor in n.AllNeighbors)
                     {
                         neighborModel = neighbor.GetModel();
-                        if (neighborModel.CurrentState == NationState.States.neutral || neighborModel.CurrentState == NationState.States.destroyed)
+                        if (neighborModel.CurrentState == NationState.States.idle || neighborModel.CurrentState == NationState.States.destroyed)
                         {
                             expandNation = n;
                             break;
@@ -95,7 +95,7 @@ namespace AI
                 if (neighbors.Count > 0)
                 {
                     NationView firstNeutralNeighbor = neighbors.FirstOrDefault(n => n.GetModel().Alliance == null 
-                                                                                && (n.GetModel().CurrentState == NationState.States.neutral 
+                                                                                && (n.GetModel().CurrentState == NationState.States.idle 
                                                                                 || n.GetModel().CurrentState == NationState.States.destroyed));
                     if (firstNeutralNeighbor != null)
                     {

@@ -5,7 +5,6 @@ using Models;
 using System;
 using FirstStrike.Player;
 using System.Runtime.Serialization;
-using FirstStrike.SaveLoad;
 
 
 namespace AI{
@@ -366,7 +365,7 @@ namespace AI{
 		/// </summary>
 		private void SetChosenSuperWeapons() {
 			System.Random rand = new System.Random();
-			if (_superWeapons.Count != 0 && SaveLoad.state != FirstStrike.SaveLoad.SaveLoad.States.loading) {
+			if (_superWeapons.Count != 0 && SaveLoad.state != SaveLoad.States.loading) {
 				throw new Exception("Tying to assing superweapons although already assigned (count is "+_superWeapons.Count+")");
 			}
 

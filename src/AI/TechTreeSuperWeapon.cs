@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Models;
-using FirstStrike.SaveLoad;
 using System.Runtime.Serialization;
 
 namespace AI{

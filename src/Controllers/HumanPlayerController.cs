@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using FirstStrike.Search;
 using AI;
 
 namespace Controllers {

@@ -1,6 +1,5 @@
 using System;
 using CydaNix;
-using DarkArtsStudios.SaveLoad;
 using FirstStrike.Alerts;
 using UnityEngine;
 

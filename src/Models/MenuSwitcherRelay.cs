@@ -1,5 +1,4 @@
 using System;
-using DarkArtsStudios.SaveLoad;
 using UnityEngine;
 using FirstStrike;
 
@@ -36,7 +35,7 @@ namespace Models
         {
             // All requests are dropped while a save or load is in progress, so end screens or
             // alerts raised then are lost, not queued.
-            if (SaveLoad.state != SaveLoad.States.none)
+            if (SaveLoad.state != SaveLoad.States.idle)
             {
                 return;
             }

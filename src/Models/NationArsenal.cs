@@ -194,7 +194,7 @@ namespace Models
         {
             if (this.nationModel.Alliance != null)
             {
-                if (SaveLoad.state == SaveLoad.States.none || SaveLoad.state == SaveLoad.States.afterLoad)
+                if (SaveLoad.state == SaveLoad.States.idle || SaveLoad.state == SaveLoad.States.afterLoad)
                 {
                     TechTree techTree = this.nationModel.Alliance.GetTechTree();
                     if (this.nationModel.Health == techTree.MaxHealth)

@@ -1,7 +1,7 @@
 using System;
 using FirstStrike;
 using UnityEngine;
-using DarkArtsStudios.SaveLoad;
+using AI;
 
 namespace Models
 {
@@ -30,7 +30,7 @@ namespace Models
         /// </summary>
         private void HandleAllianceAssignedEvent(object sender, EventArgs e)
         {
-            if (SaveLoad.state != SaveLoad.States.none)
+            if (SaveLoad.state != SaveLoad.States.idle)
             {
                 return;
             }

@@ -468,7 +468,7 @@ namespace Models
             view.DisplayRings(regularattack);
         }
 
-        public void DisplayTridentRings(int circleIndex)
+        public void DisplayTridentRings(int circleIndex = 0)
         {
             view.DisplayTridentRings(circleIndex);
         }

@@ -1,10 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Models;
-using Models.Enums;
-using Services.Helper;
-using Views;
-using Views.UI;
 using Localization;
 
 namespace NAP {

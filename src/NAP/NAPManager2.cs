@@ -3,12 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Models;
-using Models.Events;
-using Models.Enums;
-using Services.Helper;
 using FirstStrike.Alerts;
-using Views;
-using Views.UI;
 using Localization;
 
 namespace NAP {

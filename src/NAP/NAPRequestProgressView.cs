@@ -3,9 +3,6 @@ using System.Collections;
 using System.Runtime.Serialization;
 using UnityEngine;
 using Models;
-using Models.Events;
-using Models.Enums;
-using Services.Helper;
 
 namespace NAP {
     /// <summary>

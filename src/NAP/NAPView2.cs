@@ -97,7 +97,7 @@ namespace NAP {
 			if (!NAPUpdateRunning) {
 				NAPUpdateRunning = true;
 				// An empty list means the game-start handler has not run yet, so the ring is built
-				// here; it stays empty and nothing is drawn unless the save state is STARTED.
+				// here; it stays empty and nothing is drawn while a save or load is running (state not idle).
 				if (alliances.Count == 0) {
 					Debug.LogError("THIS SHOLD NEVER BE CALLED AND IS NOT SAFE. CHECK IT. IT MAY HAVE SEVERE CONSEQUENCES");
 					HandleGameStateStarted();
@@ -371,7 +371,7 @@ namespace NAP {
 		/// </summary>
 
 		public override void HandleGameStateStarted() {
-				if (SaveLoad.state == SaveLoad.State.STARTED) {
+				if (SaveLoad.state == SaveLoad.States.idle) {
 					initViewOnGameStart();
 				}
 		}

@@ -1,4 +1,4 @@
-using FirstStrike.Models;
+using Models;
 using System.Runtime.Serialization;
 using UnityEngine;
 
@@ -63,7 +63,7 @@ namespace FirstStrike.Player
             AIPlayer res = new AIPlayer();
             res._isWeaponDisplayUnlocked = (bool)info.GetValue("_isWeaponDisplayUnlocked", typeof(bool));
             // Replaces the Subcommandante that the constructor created with the saved one.
-            res.ai = (FirstStrike.AI.Subcommandante)info.GetValue("ai", typeof(FirstStrike.AI.Subcommandante));
+            res.ai = (AI.Subcommandante)info.GetValue("ai", typeof(AI.Subcommandante));
             return res;
         }
 

@@ -1,4 +1,4 @@
-using FirstStrike.Models;
+using Models;
 using System;
 using Controllers;
 using UnityEngine;
@@ -132,7 +132,7 @@ namespace FirstStrike.Player
         {
             HumanPlayer res = new HumanPlayer();
             res._isWeaponDisplayUnlocked = (bool)info.GetValue("_isWeaponDisplayUnlocked", typeof(bool));
-            res.ai = (FirstStrike.AI.Subcommandante)info.GetValue("ai", typeof(FirstStrike.AI.Subcommandante));
+            res.ai = (AI.Subcommandante)info.GetValue("ai", typeof(AI.Subcommandante));
             return res;
         }
 

@@ -1,7 +1,7 @@
 using System;
-using FirstStrike.Models;
+using Models;
 using UnityEngine;
-using FirstStrike.AI;
+using AI;
 
 namespace FirstStrike.Player
 {

@@ -94,12 +94,7 @@ namespace UnityEngine
             s_timed.Clear();
             Resources.s_registered.Clear();
             Time.Reset();
-            foreach (KeyCode k in Enum.GetValues(typeof(KeyCode)))
-                if (Input.GetKey(k)) Input.SetKey(k, false);
-            Input.EndFrame();
-            Input.EndFrame();
-            Input.SetTouches();
-            Input.SetMousePosition(Vector3.zero);
+            Input.Reset();
         }
 
         // Keeps go out of the scene as a prefab: its scripts get no messages and lookups don't find it,

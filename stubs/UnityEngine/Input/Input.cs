@@ -62,6 +62,17 @@ namespace UnityEngine
             currentTouches = left.ToArray();
         }
 
+        // Between tests (EngineLoop.Clear): no key held, no edges, nothing waiting, no touches.
+        internal static void Reset()
+        {
+            held.Clear();
+            down.Clear();
+            up.Clear();
+            pending.Clear();
+            currentTouches = new Touch[0];
+            mousePosition = Vector3.zero;
+        }
+
         static void Apply(KeyCode key, bool isDown)
         {
             if (isDown == held.Contains(key)) return;

@@ -5,8 +5,7 @@ namespace UnityEngine
     {
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
 
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; }
-        public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
+        public Vector3 center { get; }
+        public Vector3 size { get; }
     }
 }

@@ -1,6 +1,4 @@
 // Stand-in for Unity's engine (UnityEngine): Vector2, a 2D vector.
-using System.Globalization;
-
 namespace UnityEngine
 {
     public struct Vector2
@@ -12,7 +10,5 @@ namespace UnityEngine
 
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
-
-        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y); }
     }
 }

@@ -1,0 +1,5 @@
+/// <summary>
+/// Marks the human player's view on the globe.
+/// </summary>
+public interface IPlayerView {
+}
