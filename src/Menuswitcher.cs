@@ -224,8 +224,7 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
         irl.DestroyMyRockets();
         LogoController.Instance.HideLogo();
         nationrotations.enabled = false;
-        Time.timeScale = 1f;
-        Time.fixedDeltaTime = Time.timeScale * 0.02F;
+        SetTimeScale(1f);
         Shell.Instance.Game.StartGame(isRestarting);
         HUD.Instance.InitAndStart();
         StartCoroutine(WriteFogAlpha.Instance.StartFog());
@@ -236,8 +235,7 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
 
     public void Do_StartGameForLoad() {
         nationrotations.enabled = false;
-        Time.timeScale = 1f;
-        Time.fixedDeltaTime = Time.timeScale * 0.02F;
+        SetTimeScale(1f);
         ChangeToMenu(MainMenus.Game_2a);
         camorbit.EnableAndZoomTo(gamezoomdistance);
         playerscript.SetPause(false);
@@ -260,8 +258,7 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
     public void Do_Resume() {
         ChangeToMenu(MainMenus.Game_2a);
         camorbit.EnableAndZoomTo(lastzoomdistance);
-        Time.timeScale = 1f;
-        Time.fixedDeltaTime = Time.timeScale * 0.02F;
+        SetTimeScale(1f);
         Shell.Instance.Game.ResumeGame();
         playerscript.SetPause(false);
     }
@@ -270,8 +267,7 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
     /// Leaves the match for the title screen; a paused match is stopped by the reset.
     /// </summary>
     public void Do_Quit() {
-        Time.timeScale = 1f;
-        Time.fixedDeltaTime = Time.timeScale * 0.02F;
+        SetTimeScale(1f);
         playerscript.SetPause(true);
         Shell.Instance.Game.ResetGame();
         camorbit.enabled = false;
@@ -291,17 +287,23 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
             DisableFastPlay();
         } else {
             fastplay = true;
-            Time.timeScale = AISettings.FAST_PLAY_TIMESCALE;
-            Time.fixedDeltaTime = Time.timeScale * 0.02F;
+            SetTimeScale(AISettings.FAST_PLAY_TIMESCALE);
         }
     }
 
     public void DisableFastPlay() {
         if (fastplay) {
             fastplay = false;
-            Time.timeScale = 1f;
-            Time.fixedDeltaTime = Time.timeScale * 0.02F;
+            SetTimeScale(1f);
         }
+    }
+
+    /// <summary>
+    /// fixedDeltaTime follows the time scale, as in PlayerView.
+    /// </summary>
+    static void SetTimeScale(float scale) {
+        Time.timeScale = scale;
+        Time.fixedDeltaTime = scale * 0.02F;
     }
 
     public void Do_Diplomacy() {
