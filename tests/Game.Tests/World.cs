@@ -5,7 +5,7 @@ namespace Game.Tests
     /// <summary>
     /// One run of the program: the Host's scene built in an AppDomain of its own (the game keeps
     /// static state, as in Unity one process plays one scene), driven by the Host's commands.
-    /// Eval runs a non-capturing lambda inside that run to read the game's state.
+    /// Eval runs a non-capturing lambda (an argument is passed beside it) inside that run to read the game's state.
     /// </summary>
     public sealed class World : IDisposable
     {
@@ -33,6 +33,11 @@ namespace Game.Tests
             return inside.Eval(read);
         }
 
+        public T Eval<TArg, T>(Func<TArg, T> read, TArg arg)
+        {
+            return inside.Eval(read, arg);
+        }
+
         public void Dispose()
         {
             AppDomain.Unload(domain);
@@ -43,6 +48,7 @@ namespace Game.Tests
             public void Build() { Host.Scene.Build(Host.Scene.DefaultWorld); }
             public string Run(string line) { return Host.Player.Run(line); }
             public T Eval<T>(Func<T> read) { return read(); }
+            public T Eval<TArg, T>(Func<TArg, T> read, TArg arg) { return read(arg); }
             public override object InitializeLifetimeService() { return null; }
         }
     }
