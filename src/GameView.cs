@@ -91,7 +91,7 @@ public class GameView : MonoBehaviour, IGameView, IObserver
 
     void SaveForContinue()
     {
-        SaveLoad.SaveForContinue(((Menuswitcher)GetMenuSwitcher()).lastzoomdistance);
+        SaveLoad.SaveForContinue(Shell.Instance.Menuswitcher.camorbit.IdealDistance);
     }
     
     public static List<NationView> GetAllNationViews()
