@@ -93,6 +93,7 @@ public class SaveLoad : MonoBehaviour {
 		ss.AddSurrogate(typeof(NationModel), new StreamingContext(StreamingContextStates.All), new SaveLoadSerializationSurrogate<NationModel>());
 
 		//generates gameobject surrogates
+		ss.AddSurrogate(typeof(Weapon), new StreamingContext(StreamingContextStates.All), new SaveLoadSerializationSurrogate<Weapon>());
 		ss.AddSurrogate(typeof(Rocket), new StreamingContext(StreamingContextStates.All), new SaveLoadSerializationSurrogate<Rocket>());
 		ss.AddSurrogate(typeof(Rocket_Intercept), new StreamingContext(StreamingContextStates.All), new SaveLoadSerializationSurrogate<Rocket_Intercept>());
 		ss.AddSurrogate(typeof(Missile), new StreamingContext(StreamingContextStates.All), new SaveLoadSerializationSurrogate<Missile>());
