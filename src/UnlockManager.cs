@@ -333,7 +333,7 @@ public sealed class UnlockManager
 				}
 
 				CheckStats.m_unlocked_sw = num;
-				CheckStats.m_win_total = wonAustralia+wonBrazil+wonChina+wonWE+wonIP+wonIP+wonIran+wonIsrael+wonKasachstan+wonRussia+wonSA;
+				CheckStats.m_win_total = wonAustralia+wonBrazil+wonChina+wonWE+wonIP+wonNK+wonUSA+wonIran+wonIsrael+wonKasachstan+wonRussia+wonSA;
 				// Stats are stored before the achievement checks that follow, so values sent from
 				// this call go out even if an achievement call fails.
 				CheckStats.StoreStats();
