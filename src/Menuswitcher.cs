@@ -60,7 +60,7 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
             { "OnSuperWeapon1", (s, e) => ClickSuperWeapon(1) },
             { "OnFirstStrike", (s, e) => FirstStrikeController.Instance.Click() },
             { "OnScan", (s, e) => HighlightController.Instance.Click() },
-            { "OnDiplomacy", (s, e) => Do_Diplomacy() },
+            { "OnDiplomacy", (s, e) => { if (currentMenu == MainMenus.Game_2a) Do_Diplomacy(); else if (currentMenu == MainMenus.Diplomacy_2d) Do_BackToGame(); } },
             { "OnBuildCruise", (s, e) => playerscript.BuildRequest(1) },
             { "OnBuildIRBM", (s, e) => playerscript.BuildRequest(2) },
             { "OnBuildICBM", (s, e) => playerscript.BuildRequest(3) },
@@ -129,6 +129,8 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
 
     public void Do_Continue() {
         if (SaveLoad.canContinue()) {
+            SaveLoadUtil.ReadContinueSelection();
+            StartMatch(true);
             SaveLoad.Continue();
         }
     }
@@ -308,9 +310,11 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
 
     public void Do_Diplomacy() {
         ChangeToMenu(MainMenus.Diplomacy_2d);
+        NAP.NAPView2.Instance.Enter();
     }
 
     public void Do_BackToGame() {
+        NAP.NAPView2.Instance.Exit();
         ChangeToMenu(MainMenus.Game_2a);
     }
 

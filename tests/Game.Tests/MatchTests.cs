@@ -8,6 +8,9 @@ namespace Game.Tests
         internal static readonly string[] NewMatch = { "click Do_Start_", "click Do_NewGame_",
             "click Do_ChooseWeapon_TRIDENT", "click Do_ChooseWeapon_STEALTHBOMBER", "click Do_StartGame_", "wait 3" };
 
+        // The match just started, before the computer alliances' first moves.
+        static readonly string[] MatchStart = NewMatch.Take(NewMatch.Length - 1).ToArray();
+
         [Fact]
         public void ANewGameStartsWithTheChosenAllianceAndItsEnemies()
         {
@@ -18,6 +21,99 @@ namespace Game.Tests
                 Assert.Contains("menu: Game_2a", world.Run("screen"));
                 Assert.Equal("USA", world.Eval(() => Shell.Instance.Game.GetPlayerAlliance().Name.ToString()));
                 Assert.Equal(world.Eval(() => FirstStrike.Player.PlayerSelection.Instance.NumCPUEnemies + 1), world.Eval(() => Shell.Instance.Game.GetAlliancesList().Count));
+            }
+        }
+
+        [Fact]
+        public void PauseHoldsTheMatchUntilResumedAndQuitLeavesForTheTitle()
+        {
+            using (var world = new World())
+            {
+                world.Run(NewMatch);
+                Assert.Contains("menu: Pause_2b", world.Run("key P", "screen"));
+                float pausedAt = world.Eval(() => UnityEngine.Time.time);
+                world.Run("wait 2");
+                Assert.Equal(pausedAt, world.Eval(() => UnityEngine.Time.time));
+                Assert.Contains("menu: Game_2a", world.Run("key Escape", "screen"));
+                Assert.Equal("Resumed", world.Eval(() => Shell.Instance.Game.GetGameState().ToString()));
+                Assert.Contains("menu: Title_1a", world.Run("click Do_Pause_", "click Do_Quit_", "screen"));
+                Assert.Equal(0, world.Eval(() => Shell.Instance.Game.GetAlliancesList().Count));
+            }
+        }
+
+        // What GameOverModel counts: games played, won and lost, and the wins as USA.
+        static int[] GameOverCounts(World world)
+        {
+            return world.Eval(() => new[] { UnityEngine.PlayerPrefs.GetInt("gamesPlayed"), UnityEngine.PlayerPrefs.GetInt("gamesWon"),
+                UnityEngine.PlayerPrefs.GetInt("gamesLost"), UnlockManager.Instance.wonUSA });
+        }
+
+        [Fact]
+        public void AMatchIsWonWhenEveryEnemyAllianceIsDestroyed()
+        {
+            using (var world = new World())
+            {
+                world.Run(NewMatch);
+                world.Eval(() => { foreach (var a in Shell.Instance.Game.GetAlliancesList().Where(a => !a.IsHuman).ToArray()) foreach (var n in a.Nations.ToArray()) n.ReceiveDamage(100); return 0; });
+                string screen = world.Run("wait 3", "screen");
+                Assert.Contains("menu: Results_3a", screen);
+                Assert.Contains("ResultText: you won", screen);
+                Assert.Equal(new[] { 1, 1, 0, 1 }, GameOverCounts(world));
+            }
+        }
+
+        [Fact]
+        public void AMatchIsLostWhenThePlayersAllianceIsDestroyed()
+        {
+            using (var world = new World())
+            {
+                world.Run(NewMatch);
+                world.Eval(() => { foreach (var n in Shell.Instance.Game.GetPlayerAlliance().Nations.ToArray()) n.ReceiveDamage(100); return 0; });
+                Assert.Contains("ResultText: you lost", world.Run("wait 3", "screen"));
+                Assert.Equal(new[] { 1, 0, 1, 0 }, GameOverCounts(world));
+            }
+        }
+
+        [Fact]
+        public void DisarmingEveryRocketAtTheStartLeadsToTheTrueEnding()
+        {
+            using (var world = new World())
+            {
+                world.Run(NewMatch);
+                foreach (string nation in new[] { "USA_Texas", "USA_California", "USA_British_Columbia" })
+                    world.Run("tap " + nation, "click SelectDestroy_", "click DestroyRequest1", "wait 5");
+                Assert.Contains("ResultText: no rockets are left in the world", world.Run("wait 60", "screen"));
+            }
+        }
+
+        [Fact]
+        public void TheGamesAlertsAppearOneAfterAnother()
+        {
+            using (var world = new World())
+            {
+                world.Run(MatchStart);
+                string[] fallen = world.Eval(() => {
+                    var enemies = Shell.Instance.Game.GetAlliancesList().Where(a => !a.IsHuman).Take(2).ToArray();
+                    foreach (var a in enemies) foreach (var n in a.Nations.ToArray()) n.ReceiveDamage(100);
+                    return enemies.Select(a => a.LocName).ToArray(); });
+                Assert.Contains("AlertText: " + fallen[0] + " was destroyed", world.Run("screen"));
+                Assert.Contains("AlertText: " + fallen[1] + " was destroyed", world.Run("wait 3.1", "screen"));
+            }
+        }
+
+        [Fact]
+        public void ThePlayerFormsAPactThroughTheDiplomacyScreen()
+        {
+            using (var world = new World())
+            {
+                world.Run(MatchStart);
+                world.Run("click Do_Diplomacy_", "click NAPListEntry(Clone)/Select");
+                string other = world.Eval(() => UnityEngine.GameObject.Find("NAPListEntry(Clone)").GetComponent<NAP.NAPListEntry>().Model.Name.ToString());
+                Assert.Contains("no button Do_BackToGame_", world.Run("click CreatePact", "click Do_BackToGame_"));
+                Assert.Contains("pact formed", world.Run("wait 11", "screen"));
+                Assert.True(world.Eval(name => NAP.NAPManager2.Instance.AreInNAP(Shell.Instance.Game.GetPlayerAlliance(),
+                    Shell.Instance.Game.GetAlliancesList().First(a => a.Name.ToString() == name)), other));
+                Assert.Contains("menu: Game_2a", world.Run("click Do_BackToGame_", "screen"));
             }
         }
     }
