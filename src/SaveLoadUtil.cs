@@ -1,8 +1,11 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using AI;
+using FirstStrike.Player;
 using Models;
+using UnityEngine;
 
 /// <summary>
 /// Saved objects refer to alliances and nations by name only; loading resolves each name to the
@@ -10,6 +13,28 @@ using Models;
 /// </summary>
 public static class SaveLoadUtil
 {
+	static bool selectionOnly;
+
+	/// <summary>
+	/// A save is loaded into a running match of its alliances, so the continue slot's PlayerSelection
+	/// is read first (every other Load is skipped) to start that match.
+	/// </summary>
+	public static void ReadContinueSelection()
+	{
+		selectionOnly = true;
+		try {
+			using (FileStream file = File.OpenRead(Path.Combine(Application.persistentDataPath, "savegame0.bin")))
+				SaveLoad.getBinaryFormatter().Deserialize(file);
+		} finally {
+			selectionOnly = false;
+		}
+	}
+
+	public static bool SkipsLoad(object obj)
+	{
+		return selectionOnly && !(obj is PlayerSelection);
+	}
+
 	public static void WriteAllianceName(AllianceModel alliance, SerializationInfo info, string key)
 	{
 		info.AddValue(key, alliance != null ? alliance.Name : UsedAlliances.AllianceName.NOTSET);

@@ -3,8 +3,9 @@ using System.Runtime.Serialization;
 namespace Assets.scripts.SaveLoad.Surrogates
 {
 	/// <summary>
-	/// Hands each object of type T to its own ISaveLoad Save and Load. Load may return the live
-	/// object it filled in; a null result keeps the instance the formatter created.
+	/// Hands each object of type T to its own ISaveLoad Save and to the Load that T declares (a
+	/// StealthBomber's or Satellite's own Load hides Aircraft's, which the interface would reach).
+	/// Load may return the live object it filled in; a null result keeps the instance the formatter created.
 	/// </summary>
 	public class SaveLoadSerializationSurrogate<T> : ISerializationSurrogate where T : ISaveLoad
 	{
@@ -15,7 +16,7 @@ namespace Assets.scripts.SaveLoad.Surrogates
 
 		public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
 		{
-			return ((T)obj).Load(info);
+			return SaveLoadUtil.SkipsLoad(obj) ? null : typeof(T).GetMethod("Load", new[] { typeof(SerializationInfo) }).Invoke(obj, new object[] { info });
 		}
 	}
 }
