@@ -7,9 +7,9 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// The player's commands, one a line: wait S, key K, click PATH, tap NATION, swipe left|right,
-    /// screen, quit. Each runs the frames it takes (wait S: S seconds of frames at the fixed step, the
-    /// game's clock running at Time.timeScale) and returns what it has to say.
+    /// The player's commands, one a line: wait S, key K, hold K, release K, click PATH, tap NATION,
+    /// swipe left|right, screen, quit. Each runs the frames it takes (wait S: S seconds of frames at the
+    /// fixed step, the game's clock running at Time.timeScale) and returns what it has to say.
     /// </summary>
     public static class Player
     {
@@ -35,6 +35,12 @@ namespace Host
                     Input.SetKey(key, false);
                     EngineLoop.RunFrame();
                     return "";
+                case "hold":
+                case "release":
+                    if (arg.Length == 0 || !char.IsLetter(arg[0]) || !Enum.TryParse(arg, true, out key)) return "no key " + arg;
+                    Input.SetKey(key, parts[0] == "hold");
+                    EngineLoop.RunFrame();
+                    return "";
                 case "click": return Click(arg);
                 case "tap": return Tap(arg);
                 case "swipe":
@@ -46,7 +52,7 @@ namespace Host
                     EngineLoop.Quit();
                     Quit = true;
                     return "";
-                default: return "commands: wait S, key K, click PATH, tap NATION, swipe left|right, screen, quit";
+                default: return "commands: wait S, key K, hold K, release K, click PATH, tap NATION, swipe left|right, screen, quit";
             }
         }
 

@@ -116,14 +116,11 @@ public class ControlsMapping : GameStatusListenerMonoBehaviour
 		{
 			allKeys = new GameObject[IM.KeyboardController.Actions.Count];
 		}
+		LoadInputSet();
 		PopulateActionSetKeyboard( );
 		//attach event triggers on button up...
 		IM.KeyboardController.ListenOptions.OnBindingAdded += onRebind;
 		IM.KeyboardController.ListenOptions.OnBindingRejected += onBindReject;
-		
-		// Saved bindings are loaded after the rows are built, so the rows show the defaults until
-		// UpdateBindingDisplays runs.
-		LoadInputSet();
 	
 		LocalizationManager.OnUpdateLanguage += UpdateTextMeshes;
 	}

@@ -845,10 +845,10 @@ namespace Models
                 }
 
                 CurrentState = NationState.States.aquiring;
-                // The target is marked getaquired right away, so a second expansion attempt sees
-                // it as taken and is rejected.
-                targetNation.CurrentState = NationState.States.getaquired;
                 view.ExpandTo(agent, targetNation, startWith);
+                // The target is marked getaquired right away, so a second expansion attempt sees
+                // it as taken and is rejected; the view has read its state to time the expansion.
+                targetNation.CurrentState = NationState.States.getaquired;
             }
         }
 
