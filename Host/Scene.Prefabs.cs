@@ -126,12 +126,14 @@ namespace Host
             return ball;
         }
 
-        // An aircraft flies its "thebomber" part, which the defenders find by the tag "air".
+        // An aircraft flies its "thebomber" part, which the defenders find by the tag "air": turning the
+        // aircraft at the globe's centre carries it along the globe at its flight height.
         static GameObject Aircraft<T>(string name, params object[] counts) where T : Aircraft
         {
             GameObject go = Prefab(name);
             T a = go.AddComponent<T>();
             a.thebomber = Child(go, "thebomber", tag: "air").transform;
+            a.thebomber.localPosition = new Vector3(0f, 0f, GlobeRadius + 5f);
             a.bombermodel = Child(a.thebomber.gameObject, "bombermodel");
             a.InterceptTargetGO = TargetBall(a.thebomber.gameObject);
             Wire(a, counts);
@@ -191,7 +193,7 @@ namespace Host
                 WeaponRocket<Cobalt>("Cobalt"),
                 IronDomePrefab(),
                 Aircraft<Paratrooper>("Infiltrators", "bomberanims", 3),
-                Aircraft<Satellite>("Satellite"),
+                SatellitePrefab(),
                 WeaponRocket<HyperSonic>("HyperSonic"),
                 EmpPrefab(),
                 WeaponRocket<TridentRocket>("Trident", "MissilesGO", 6, "Trajectories", 3),
@@ -256,15 +258,40 @@ namespace Host
             return Template(go);
         }
 
+        // The satellite orbits on a chain of hinges at the globe's centre (myHinge, MyABHinge, then the
+        // satellite, which carries the "air" part); its trail hangs on a chain of its own.
+        static GameObject SatellitePrefab()
+        {
+            Satellite s = Aircraft<Satellite>("Satellite").GetComponent<Satellite>();
+            s.MyABHinge.SetParent(s.myHinge, false);
+            s.theSatelite.transform.SetParent(s.MyABHinge, false);
+            s.thePod.transform.SetParent(s.theSatelite.transform, false);
+            s.thebomber.SetParent(s.theSatelite.transform, false);
+            s.thebomber.localPosition = Vector3.zero;
+            s.TrailABHinge.SetParent(s.TrailHinge, false);
+            s.TrailRendering.transform.SetParent(s.TrailABHinge, false);
+            GameObject detach = Prefab("SatelliteDetach");
+            Rend<MeshRenderer>(detach);
+            Rocket_fadeintoNothingness fader = detach.AddComponent<Rocket_fadeintoNothingness>();
+            fader.fadetime = 1f;
+            Wire(fader);
+            s.theDetach = Template(detach);
+            return s.gameObject;
+        }
+
         // The dome's script sits below its root (superweaponbasebuilder takes GetComponentInChildren).
         static GameObject IronDomePrefab()
         {
             GameObject go = Prefab("IronDome");
             IronDome dome = Child(go, "Dome").AddComponent<IronDome>();
+            dome.transform.localScale = Vector3.one * (dome.domeRadius * 2f);
             GameObject crazy = Prefab("CrazyInterceptRocket");
-            Wire(crazy.AddComponent<Rocket_Intercept_Crazy>());
+            // Fast enough to meet a rocket in the last second before it lands inside the dome.
+            Rocket_Intercept_Crazy cr = crazy.AddComponent<Rocket_Intercept_Crazy>();
+            cr.speed = 8f;
+            Wire(cr);
             dome.crazyRocket = Template(crazy);
-            Wire(dome, "domesTrans", 3, "domesAnim", 3, "animationClips", 2);
+            Wire(dome, "domesTrans", 3, "domesAnim", 3, "animationClips", 2, "wantedRotation", 3, "originalRotation", 3);
             return Template(go);
         }
 

@@ -155,10 +155,13 @@ namespace Host
                 menus.techlevels[i] = Text(s, "Level" + branch);
             }
             s = MenuScreen(ms, Menuswitcher.MainMenus.Diplomacy_2d, "Do_BackToGame_", "back");
-            NAPView2 nap = Child(s, "NAPView").AddComponent<NAPView2>();
-            nap.btnBack = Child(nap.gameObject, "Back");
-            nap.btnCreatePact = Button(nap.gameObject, "CreatePact", "request pact");
-            nap.btnReleasePact = Button(nap.gameObject, "ReleasePact", "leave pact");
+            // NAPView2 lives outside the screens: it takes each match's alliances at its start and clears the pacts at its end.
+            NAPView2 nap = Child(ms, "NAPView").AddComponent<NAPView2>();
+            nap.btnBack = s.transform.Find("Do_BackToGame_").gameObject;
+            nap.btnCreatePact = Button(s, "CreatePact", "request pact");
+            nap.btnReleasePact = Button(s, "ReleasePact", "leave pact");
+            nap.btnCreatePact.gameObject.SetActive(false);
+            nap.btnReleasePact.gameObject.SetActive(false);
             GameObject progress = Child(nap.gameObject, "ProgressView");
             nap.progressView = ProgressView(progress);
             progress.SetActive(false);
@@ -166,6 +169,29 @@ namespace Host
             s = MenuScreen(ms, Menuswitcher.MainMenus.Results_3a, "Do_Restart_", "play again", "Do_Quit_", "title");
             menus.resulttext = Text(s, "ResultText");
             return cam;
+        }
+
+        // The key remapping on the pause screen (ControlsMapping): the info text, the row template (the
+        // KeyRebind button with the key's text, the action's text and its highlight copy) and the reset
+        // button's template; one row for each of the first 17 actions, the game's commands.
+        static void Controls(GameObject screen, InputManager input)
+        {
+            GameObject go = Child(screen, "Controls");
+            ControlsMapping cm = go.AddComponent<ControlsMapping>();
+            cm.IM = input;
+            cm.mapInfo = Text(go, "MapInfo");
+            GameObject row = Child(go, "Row");
+            Button(row, "KeyRebind", "");
+            Text(row, "Action").gameObject.AddComponent<LocalizeThis>();
+            GameObject highlight = Text(row, "Listening").gameObject;
+            highlight.AddComponent<LocalizeThis>();
+            highlight.SetActive(false);
+            Button(Child(go, "Reset"), "ResetControls", "reset to defaults");
+            cm.MaxKeysToDisplay = 17;
+            cm.SpawnResetButton = true;
+            cm.LocalizationStrings = new[] { "pause", "fast forward", "super weapon 1", "super weapon 2", "first strike", "scan", "diplomacy",
+                "build cruise", "build irbm", "build icbm", "disarm", "research", "expand", "attack", "quick defend", "turn left", "turn right" }
+                .Select(a => "02_TM_Key_" + a.Replace(' ', '_')).ToArray();
         }
 
         // A menu screen: a child of the Menuswitcher named after its MainMenus value, shown by ChangeToMenu,

@@ -54,7 +54,7 @@ namespace Host
             steam.AddComponent<SteamManager>();
             steam.AddComponent<SteamStatsAndAchievements>();
             Root("ToolKit2DInitalizer").AddComponent<ToolKit2DInitalizer>();
-            Root("InputManager").AddComponent<InputManager>();
+            InputManager input = Root("InputManager").AddComponent<InputManager>();
             SoundMachine sm = Root("SoundMachine").AddComponent<SoundMachine>();
             sm.sounds = new AudioSource[8];
             for (int i = 0; i < sm.sounds.Length; i++) sm.sounds[i] = Child(sm.gameObject, "Sound" + i).AddComponent<AudioSource>();
@@ -87,6 +87,7 @@ namespace Host
             WriteTextureColor damage = selector.AddComponent<WriteTextureColor>();
             damage.therenderer = Child(globe, "damage").AddComponent<MeshRenderer>();
             damage.therenderer.sharedMaterial = Mat("damage", Color.white, new Texture2D(512, 256));
+            damage.tex = (Texture2D)damage.therenderer.sharedMaterial.mainTexture;
             damage.originaltexture = new Texture2D(512, 256);
             GameObject fogObject = Child(globe, "fogofwar");
             WriteFogAlpha fog = fogObject.AddComponent<WriteFogAlpha>();
@@ -116,6 +117,7 @@ namespace Host
             HighlightController highlight;
             shell.UiCam = Ui(ui, out shell.Menuswitcher, out highlight);
             Menuswitcher menus = shell.Menuswitcher;
+            Controls(menus.transform.Find(Menuswitcher.MainMenus.Pause_2b.ToString()).gameObject, input);
             menus.irl = irl;
             menus.playerscript = view;
             menus.citymanag = cities;

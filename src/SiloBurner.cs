@@ -174,7 +174,8 @@ public class SiloBurner : NRocket, ISuperWeapon
             // Spreads each missile up to 1.5 units around the target in x and y.
             Vector3 ranWeight = new Vector3((6 * UnityEngine.Random.value - 3) / 2, (6 * UnityEngine.Random.value - 3) / 2, 0f);
             Vector3 newTarget = target + ranWeight;
-            NationModel nm = colorcaster.MakeColorCastFromWorld(newTarget);
+            // Cast from above the surface: a scattered point may lie up to 2.1 inside the globe, where the cast finds nothing.
+            NationModel nm = colorcaster.MakeColorCastFromWorld(newTarget + newTarget.normalized * 3f);
             balls[i].transform.SetParent(null);
             ((NRocket)balls[i].GetComponent<Missile>()).LaunchTo(newTarget, firingNation, nm, 1f);
             balls[i].GetComponent<Missile>().OnHitNation += OnFirstHit;

@@ -56,9 +56,10 @@ namespace UnityEngine
                 float b = oc.x * d.x + oc.y * d.y + oc.z * d.z;
                 float disc = b * b - (oc.x * oc.x + oc.y * oc.y + oc.z * oc.z - r * r);
                 if (disc < 0) continue;
-                // Only the entry point counts: a ray starting inside a collider does not hit it, as in Unity.
+                // Only the entry point counts: a ray starting inside a collider does not hit it, as in Unity;
+                // one starting on its surface (within float rounding) does.
                 float t = -b - (float)Math.Sqrt(disc);
-                if (t < 0 || t > maxDistance) continue;
+                if (t < -1e-4f * r || t > maxDistance) continue;
                 Vector3 p = o + d * t;
                 Vector3 l = col.transform.InverseTransformPoint(p).normalized;
                 hits.Add(new RaycastHit

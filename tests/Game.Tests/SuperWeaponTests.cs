@@ -1,0 +1,150 @@
+using System.Linq;
+using System.Reflection;
+using AI;
+using FirstStrike.Player;
+using Models;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Job 15: a super weapon is chosen, researched, built and used on a target through the Host.</summary>
+    public class SuperWeaponTests
+    {
+        static NationModel Nation(string name) { return NationView.GetNation(name).GetModel(); }
+
+        // The computer alliances' choices (and whether they shoot a weapon down) are drawn from the game's random
+        // numbers: seeded, a run plays the same way each time.
+        static bool Seed()
+        {
+            UnityEngine.Random.InitState(1);
+            typeof(GameModel).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(1));
+            return true;
+        }
+
+        // Both branches the slot needs at level 5, as finished research raises them, then the weapon's research
+        // started as the research minister starts it (the research menu of the super weapons is not in src).
+        static bool Research(int slot)
+        {
+            TechTree tree = Shell.Instance.Game.GetPlayerAlliance().GetTechTree();
+            if (slot == 0) SaveLoad.testRandom();
+            else for (int i = 0; i < 5; i++) { tree.UpdateResearch(TechTree.Branches.MISSILE); tree.UpdateResearch(TechTree.Branches.NATION); }
+            Shell.Instance.Game.GetPlayerAlliance().SuperWeaponManager.ResearchSuperWeapon(slot, PlayerSelection.Instance.ChosenWeapons[slot]);
+            return true;
+        }
+
+        static float ToInterceptors(NationModel n)
+        {
+            return n.Alliance.Nations.Where(o => o.NumWeaponsOfType(Weapon.WeaponType.Cruise) > 0).Select(o => (o.Position - n.Position).magnitude).DefaultIfEmpty(1000f).Min();
+        }
+
+        // The computer nation farthest from its alliance's cruise missiles, which shoot weapons down (or the given
+        // nation), turned into view as PlayerView turns the camera; returns its name and health.
+        static string Aim(string name)
+        {
+            NationModel n = name.Length > 0 ? Nation(name) : Shell.Instance.Game.GetAlliancesList().Where(a => a.IsAI).SelectMany(a => a.Nations)
+                .OrderByDescending(m => ToInterceptors(m)).First();
+            OrbitLocations.Instance.RotateTo(n.Position);
+            return n.NationName + ":" + n.Health;
+        }
+
+        // A computer nation fires an ICBM at the nation, as its rocket base fires.
+        static bool FireAt(string name)
+        {
+            NationModel from = Shell.Instance.Game.GetAlliancesList().First(a => a.IsAI).Nations[0];
+            return from.View.RequestRocketLaunch(Nation(name).Position, false, Weapon.WeaponType.ICBM, from, Nation(name));
+        }
+
+        static string Status(string screen, int slot)
+        {
+            return screen.Split('\n').First(l => l.Contains("Do_NewSuperWeapon" + slot + "_/Status")).Split(':')[1].Trim();
+        }
+
+        // Chooses the weapon (after another one, so that it takes slot 1), starts the match, researches and builds
+        // it through the HUD, picks it and taps the target: returns the target's name and health before.
+        static string BuildAndUse(World world, SuperWeaponTypes type)
+        {
+            world.Eval(() => Seed());
+            world.Eval(() => typeof(UnlockManager).GetFields().Where(f => f.Name.StartsWith("unlocked")).All(f => { f.SetValue(UnlockManager.Instance, true); return true; }));
+            world.Run("click Do_Start_", "click Do_NewGame_", "click Do_ChooseWeapon_" + (type == SuperWeaponTypes.TRIDENT ? "STEALTHBOMBER" : "TRIDENT"),
+                "click Do_ChooseWeapon_" + type, "click Do_StartGame_", "wait 3");
+            world.Eval(s => Research(s), 1);
+            world.Run("wait 61", "click Do_NewSuperWeapon1_", "wait " + (world.Eval(t => AISettings.TIME_TO_BUILD_SUPERWEAPON[t], type) + 1));
+            Assert.Equal("ready", Status(world.Run("screen"), 1));
+            string target = world.Eval(n => Aim(n), type == SuperWeaponTypes.IRONDOME ? "USA_Texas" : "");
+            world.Run("click Do_NewSuperWeapon1_", "wait 2");
+            for (int i = type == SuperWeaponTypes.TRIDENT ? 3 : 1; i > 0; i--) world.Run("tap " + target.Split(':')[0], "wait 1");
+            return target;
+        }
+
+        // The target after the strike: owner, state, whether it lost health, is burning, an EMP field stands, the
+        // satellite's shots and the state of the player's weapon.
+        static string Describe(string target)
+        {
+            NationModel n = Nation(target.Split(':')[0]);
+            Satellite sat = Satellite.SatelliteList == null ? null : Satellite.SatelliteList.Values.FirstOrDefault();
+            return string.Format("owner={0} state={1} damaged={2} burning={3} field={4} shots={5} weapon={6}",
+                n.Alliance == null ? "-" : n.Alliance.Name.ToString(), n.CurrentState, n.Health < int.Parse(target.Split(':')[1]), n.isBurning,
+                UnityEngine.Object.FindObjectOfType<EMPField>() != null, sat != null ? sat.timesShot : -1,
+                Shell.Instance.Game.GetPlayerAlliance().GetTechTree().SuperWeapons[PlayerSelection.Instance.ChosenWeapons[1]].WeaponState);
+        }
+
+        [Fact]
+        public void TheTridentIsResearchedBuiltThroughTheHudAndFiredAtThreeTapsOnAnEnemy()
+        {
+            using (var world = new World())
+            {
+                world.Eval(() => Seed());
+                world.Run(MatchTests.NewMatch);
+                Assert.Equal("locked", Status(world.Run("screen"), 0));
+                world.Eval(s => Research(s), 0);
+                Assert.Equal("researching", Status(world.Run("screen"), 0));
+                world.Run("wait 61");
+                Assert.Equal("ready to build", Status(world.Run("screen"), 0));
+                world.Run("click Do_NewSuperWeapon0_");
+                Assert.Equal("building", Status(world.Run("screen"), 0));
+                world.Run("wait 121");
+                Assert.Equal("ready", Status(world.Run("screen"), 0));
+
+                string target = world.Eval(n => Aim(n), "");
+                world.Run("click Do_NewSuperWeapon0_", "wait 2", "tap " + target.Split(':')[0], "wait 1", "tap " + target.Split(':')[0], "wait 1");
+                Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<TridentRocket>().Length));
+                world.Run("tap " + target.Split(':')[0], "wait 1");
+                Assert.Equal(1, world.Eval(() => UnityEngine.Object.FindObjectsOfType<TridentRocket>().Length));
+                Assert.Equal("ready to build", Status(world.Run("screen"), 0));
+                world.Run("wait 20");
+                Assert.Contains("damaged=True", world.Eval(t => Describe(t), target));
+            }
+        }
+
+        [Theory]
+        [InlineData(SuperWeaponTypes.TSAR, 20, "owner=- damaged=True")]
+        [InlineData(SuperWeaponTypes.STEALTHBOMBER, 45, "damaged=True weapon=CanUse")]
+        [InlineData(SuperWeaponTypes.COBALT, 20, "state=cobalt")]
+        [InlineData(SuperWeaponTypes.IRONDOME, 12, "owner=USA state=active damaged=False")]
+        [InlineData(SuperWeaponTypes.INFILTRATORS, 25, "owner=USA")]
+        [InlineData(SuperWeaponTypes.SATELLITE, 12, "shots=10")]
+        [InlineData(SuperWeaponTypes.HYPERSONIC, 20, "damaged=True")]
+        [InlineData(SuperWeaponTypes.EMP, 20, "field=True")]
+        [InlineData(SuperWeaponTypes.TRIDENT, 20, "damaged=True")]
+        [InlineData(SuperWeaponTypes.DIRTYROCKET, 20, "owner=- state=dirtybomb")]
+        [InlineData(SuperWeaponTypes.SILOROCKET, 12, "burning=True")]
+        [InlineData(SuperWeaponTypes.ARSENALTHROWER, 20, "owner=- damaged=True")]
+        public void EachSuperWeaponIsBuiltUsedAndDoesItsEffect(SuperWeaponTypes type, int seconds, string effect)
+        {
+            using (var world = new World())
+            {
+                string target = BuildAndUse(world, type);
+                if (type == SuperWeaponTypes.IRONDOME)
+                    world.Eval(t => FireAt(t), "USA_Texas");
+                if (type == SuperWeaponTypes.SILOROCKET)
+                    // The silo burns only while it holds rockets: two ICBMs, which it can't fire at the incoming missiles.
+                    world.Eval(t => { Nation(t).Arsenal.AddWeapon(Weapon.WeaponType.ICBM); Nation(t).Arsenal.AddWeapon(Weapon.WeaponType.ICBM); return true; }, target.Split(':')[0]);
+                if (type == SuperWeaponTypes.SATELLITE)
+                    world.Run("wait 3", "click Do_NewSuperWeapon1_");
+                world.Run("wait " + seconds);
+                string described = world.Eval(t => Describe(t), target);
+                Assert.All(effect.Split(' '), e => Assert.Contains(e, described));
+            }
+        }
+    }
+}
