@@ -112,6 +112,9 @@ namespace Host
 
             GameObject ms = Child(ui, "Menuswitcher");
             menus = ms.AddComponent<Menuswitcher>();
+            tk2dUIItem pacts = hud.transform.Find("Do_NewNAP_").GetComponent<tk2dUIItem>();
+            pacts.sendMessageTarget = ms;
+            pacts.SendMessageOnClickMethodName = "Do_Diplomacy";
             menus.alerttext = Text(ms, "AlertText");
             MenuScreen(ms, Menuswitcher.MainMenus.Title_1a, "Do_Start_", "start");
             MenuScreen(ms, Menuswitcher.MainMenus.Start_1b, "Do_NewGame_", "new game", "Do_Continue_", "continue", "Do_Credits_", "credits");
