@@ -145,8 +145,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject g in EngineLoop.s_objects)

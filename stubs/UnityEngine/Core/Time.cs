@@ -11,7 +11,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledTime { get { return (float)s_unscaled; } }
         public static float unscaledDeltaTime { get; internal set; } = EngineLoop.FrameTime;
-        public static float realtimeSinceStartup { get { return (float)s_unscaled; } }
         public static int frameCount { get; internal set; }
 
         internal static void Reset()

@@ -10,8 +10,6 @@ namespace UnityEngine
 
         public static float value { get { return rng.Next(Steps) / (float)Steps; } }
 
-        public static float Range(float min, float max) { return min + (max - min) * (rng.Next(Steps + 1) / (float)Steps); }
-
         public static int Range(int min, int max) { return min < max ? rng.Next(min, max) : max < min ? rng.Next(max + 1, min + 1) : min; }
     }
 }

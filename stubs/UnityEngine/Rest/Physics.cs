@@ -22,7 +22,6 @@ namespace UnityEngine
         public float distance { get; internal set; }
         public Vector2 textureCoord { get; internal set; }
         public Collider collider { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics

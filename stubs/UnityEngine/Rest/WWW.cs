@@ -14,8 +14,6 @@ namespace UnityEngine
         volatile bool done;
         byte[] body = new byte[0];
 
-        public WWW(string url) : this(url, null, null) { }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -23,10 +21,8 @@ namespace UnityEngine
             new Thread(() => Fetch(postData, headers)) { IsBackground = true }.Start();
         }
 
-        public bool isDone { get { return done; } }
         public string error { get; private set; }
         public Dictionary<string, string> responseHeaders { get; private set; }
-        public byte[] bytes { get { return body; } }
         public string text { get { return Encoding.UTF8.GetString(body); } }
         public override bool keepWaiting { get { return !done; } }
 
