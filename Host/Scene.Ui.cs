@@ -129,7 +129,7 @@ namespace Host
             credits.breakstep = 10f;
             menus.credits = credits;
 
-            s = MenuScreen(ms, Menuswitcher.MainMenus.Select_1d, "Do_SwipeL_", "<", "Do_SwipeR_", ">", "Do_EnemiesDown_", "-", "Do_EnemiesUp_", "+");
+            s = MenuScreen(ms, Menuswitcher.MainMenus.Select_1d, "Do_SwipeL_", "<", "Do_SwipeR_", ">", "Do_EnemiesDown_", "-", "Do_EnemiesUp_", "+", "Do_Hardcore_", "hardcore");
             menus.alliancetext = Text(s, "AllianceText");
             menus.enemiestext = Text(s, "EnemiesText");
             foreach (SuperWeaponTypes type in Enum.GetValues(typeof(SuperWeaponTypes)))

@@ -180,6 +180,11 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
         ShowSelection();
     }
 
+    public void Do_Hardcore() {
+        PlayerSelection.Instance.HardcoreMode = !PlayerSelection.Instance.HardcoreMode;
+        ShowSelection();
+    }
+
     /// <summary>
     /// Only a super weapon that UnlockManager reports unlocked can be chosen.
     /// </summary>
@@ -201,7 +206,7 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
         alliancetext.text = LocalizationManager.getLocalizedString(selectedalliance.ToString().ToLower(), selectedalliance.ToString())
             + (UnlockManager.Instance.IsAllianceUnlocked(selectedalliance) ? "" : " - " + LocalizationManager.getLocalizedString("14_locked", "locked"));
         alliancetext.Commit();
-        enemiestext.text = ps.NumCPUEnemies.ToString();
+        enemiestext.text = ps.NumCPUEnemies + (ps.HardcoreMode ? " - " + LocalizationManager.getLocalizedString("hardcore", "hardcore") : "");
         enemiestext.Commit();
     }
 

@@ -41,24 +41,25 @@ namespace Game.Tests
             }
         }
 
-        // What GameOverModel counts: games played, won and lost, and the wins as USA.
+        // What GameOverModel counts: games played, won and lost, the wins as USA and a hardcore win as USA.
         static int[] GameOverCounts(World world)
         {
             return world.Eval(() => new[] { UnityEngine.PlayerPrefs.GetInt("gamesPlayed"), UnityEngine.PlayerPrefs.GetInt("gamesWon"),
-                UnityEngine.PlayerPrefs.GetInt("gamesLost"), UnlockManager.Instance.wonUSA });
+                UnityEngine.PlayerPrefs.GetInt("gamesLost"), UnlockManager.Instance.wonUSA, UnlockManager.Instance.wonHCModeUSA ? 1 : 0 });
         }
 
         [Fact]
-        public void AMatchIsWonWhenEveryEnemyAllianceIsDestroyed()
+        public void AHardcoreMatchIsWonWhenEveryEnemyAllianceIsDestroyed()
         {
             using (var world = new World())
             {
-                world.Run(NewMatch);
+                world.Run("click Do_Start_", "click Do_NewGame_", "click Do_Hardcore_");
+                world.Run(NewMatch.Skip(2).ToArray());
                 world.Eval(() => { foreach (var a in Shell.Instance.Game.GetAlliancesList().Where(a => !a.IsHuman).ToArray()) foreach (var n in a.Nations.ToArray()) n.ReceiveDamage(100); return 0; });
                 string screen = world.Run("wait 3", "screen");
                 Assert.Contains("menu: Results_3a", screen);
                 Assert.Contains("ResultText: you won", screen);
-                Assert.Equal(new[] { 1, 1, 0, 1 }, GameOverCounts(world));
+                Assert.Equal(new[] { 1, 1, 0, 1, 1 }, GameOverCounts(world));
             }
         }
 
@@ -70,7 +71,7 @@ namespace Game.Tests
                 world.Run(NewMatch);
                 world.Eval(() => { foreach (var n in Shell.Instance.Game.GetPlayerAlliance().Nations.ToArray()) n.ReceiveDamage(100); return 0; });
                 Assert.Contains("ResultText: you lost", world.Run("wait 3", "screen"));
-                Assert.Equal(new[] { 1, 0, 1, 0 }, GameOverCounts(world));
+                Assert.Equal(new[] { 1, 0, 1, 0, 0 }, GameOverCounts(world));
             }
         }
 
