@@ -235,14 +235,16 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
         Shell.Instance.Game.StartGame(isRestarting);
         HUD.Instance.InitAndStart();
         StartCoroutine(WriteFogAlpha.Instance.StartFog());
-        ChangeToMenu(MainMenus.Game_2a);
-        camorbit.EnableAndZoomTo(gamezoomdistance);
-        playerscript.SetPause(false);
+        ShowGame();
     }
 
     public void Do_StartGameForLoad() {
         nationrotations.enabled = false;
         SetTimeScale(1f);
+        ShowGame();
+    }
+
+    void ShowGame() {
         ChangeToMenu(MainMenus.Game_2a);
         camorbit.EnableAndZoomTo(gamezoomdistance);
         playerscript.SetPause(false);
