@@ -266,20 +266,13 @@ namespace AI
         }
 
         /// <summary>
-        /// Clears the singleton first, so a loaded map never mixes with the one already there.
+        /// The singleton takes the loaded map's contents, so a loaded map never mixes with the one
+        /// already there.
         /// </summary>
         public static void LoadInstance(DecisionMap dm)
         {
-            _instance._entries.Clear();
-            _instance._titForTat.Clear();
-            foreach (KeyValuePair<AllianceModel, DecisionMapEntry> entry in dm._entries)
-            {
-                _instance._entries.Add(entry.Key, entry.Value);
-            }
-            foreach (KeyValuePair<AllianceModel, TitForTat> entry in dm._titForTat)
-            {
-                _instance._titForTat.Add(entry.Key, entry.Value);
-            }
+            _instance._entries = dm._entries;
+            _instance._titForTat = dm._titForTat;
         }
         #endregion
     }
