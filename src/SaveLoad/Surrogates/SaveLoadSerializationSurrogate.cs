@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Runtime.Serialization;
 
 namespace Assets.scripts.SaveLoad.Surrogates
@@ -9,6 +10,8 @@ namespace Assets.scripts.SaveLoad.Surrogates
 	/// </summary>
 	public class SaveLoadSerializationSurrogate<T> : ISerializationSurrogate where T : ISaveLoad
 	{
+		static readonly MethodInfo load = typeof(T).GetMethod("Load", new[] { typeof(SerializationInfo) });
+
 		public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
 		{
 			((T)obj).Save(info);
@@ -16,7 +19,7 @@ namespace Assets.scripts.SaveLoad.Surrogates
 
 		public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
 		{
-			return SaveLoadUtil.SkipsLoad(obj) ? null : typeof(T).GetMethod("Load", new[] { typeof(SerializationInfo) }).Invoke(obj, new object[] { info });
+			return SaveLoadUtil.SkipsLoad(obj) ? null : load.Invoke(obj, new object[] { info });
 		}
 	}
 }
