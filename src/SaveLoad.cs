@@ -46,7 +46,7 @@ public class SaveLoad : MonoBehaviour {
 		Debug.LogWarning ("handle load now");
 		DoLoad (slot);
 	}
-	private static string getSaveFilePath(int slot){
+	public static string getSaveFilePath(int slot){
 		return Path.Combine (Application.persistentDataPath, "savegame" + slot + ".bin");
 	}
 

@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using AI;
 using FirstStrike.Player;
 using Models;
-using UnityEngine;
 
 /// <summary>
 /// Saved objects refer to alliances and nations by name only; loading resolves each name to the
@@ -23,7 +22,7 @@ public static class SaveLoadUtil
 	{
 		selectionOnly = true;
 		try {
-			using (FileStream file = File.OpenRead(Path.Combine(Application.persistentDataPath, "savegame0.bin")))
+			using (FileStream file = File.OpenRead(SaveLoad.getSaveFilePath(0)))
 				SaveLoad.getBinaryFormatter().Deserialize(file);
 		} finally {
 			selectionOnly = false;
