@@ -28,15 +28,11 @@ namespace Host
                     EngineLoop.RunSeconds(seconds);
                     return "";
                 case "key":
-                    KeyCode key;
-                    if (arg.Length == 0 || !char.IsLetter(arg[0]) || !Enum.TryParse(arg, true, out key)) return "no key " + arg;
-                    Input.SetKey(key, true);
-                    EngineLoop.RunFrame();
-                    Input.SetKey(key, false);
-                    EngineLoop.RunFrame();
-                    return "";
+                    string held = Run("hold " + arg);
+                    return held.Length > 0 ? held : Run("release " + arg);
                 case "hold":
                 case "release":
+                    KeyCode key;
                     if (arg.Length == 0 || !char.IsLetter(arg[0]) || !Enum.TryParse(arg, true, out key)) return "no key " + arg;
                     Input.SetKey(key, parts[0] == "hold");
                     EngineLoop.RunFrame();
