@@ -53,6 +53,7 @@ namespace Host
             GameObject steam = Root("SteamManager");
             steam.AddComponent<SteamManager>();
             steam.AddComponent<SteamStatsAndAchievements>();
+            Root("Analytics").AddComponent<Analytics>();
             Root("ToolKit2DInitalizer").AddComponent<ToolKit2DInitalizer>();
             InputManager input = Root("InputManager").AddComponent<InputManager>();
             SoundMachine sm = Root("SoundMachine").AddComponent<SoundMachine>();

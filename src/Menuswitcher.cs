@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using AI;
+using CydaNix;
 using FirstStrike.Alerts;
 using FirstStrike.Player;
 using Localization;
@@ -19,6 +20,13 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
     public enum MainMenus { Title_1a, Start_1b, Credits_1c, Select_1d, Game_2a, Pause_2b, Research_2c, Diplomacy_2d, Results_3a }
 
     public MainMenus currentMenu;
+
+    /// <summary>
+    /// The analytics key of each MainMenus screen, in its order.
+    /// </summary>
+    static readonly string[][] screenkeys = { AnalyticsCommon.GUA_SCREEN_TITLE, AnalyticsCommon.GUA_SCREEN_START, AnalyticsCommon.GUA_SCREEN_CREDITS,
+        AnalyticsCommon.GUA_SCREEN_SELECT, AnalyticsCommon.GUA_SCREEN_GAME, AnalyticsCommon.GUA_SCREEN_PAUSE, AnalyticsCommon.GUA_SCREEN_RESEARCH,
+        AnalyticsCommon.GUA_SCREEN_DIPLOMACY, AnalyticsCommon.GUA_SCREEN_RESULTS };
 
     public IntroRocketLauncher irl;
     public PlayerView playerscript;
@@ -106,6 +114,7 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
         }
         currentMenu = menu;
         Debug.Log("Menu: " + menu);
+        AnalyticsCommon.GUAScreenHit(screenkeys[(int)menu]);
         if (menu == MainMenus.Research_2c) {
             updateTechTree();
         }
@@ -221,6 +230,9 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
             return;
         }
         ps.AllianceName = selectedalliance;
+        AnalyticsCommon.GUAEventHit(AnalyticsCommon.GUA_EV_GAME_START);
+        AnalyticsCommon.GUACustomDimPlayerAlliance(AnalyticsCommon.GUA_CUST_DIM_PLAYER_ALLIANCE, ps.AllianceName.ToString());
+        AnalyticsCommon.GUACustomMetCPUEnemies(AnalyticsCommon.GUA_CUST_MET_ENEMIES, ps.NumCPUEnemies);
         StartMatch(false);
     }
     #endregion
@@ -254,6 +266,7 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
     /// Pausing stops time, zooms the camera out and saves for continue with the zoom of the game.
     /// </summary>
     public void Do_Pause() {
+        AnalyticsCommon.GUAEventHit(AnalyticsCommon.GUA_EV_GAME_PAUSE);
         DisableFastPlay();
         lastzoomdistance = camorbit.IdealDistance;
         Time.timeScale = 0f;
@@ -265,6 +278,7 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
     }
 
     public void Do_Resume() {
+        AnalyticsCommon.GUAEventHit(AnalyticsCommon.GUA_EV_GAME_RESUME);
         ChangeToMenu(MainMenus.Game_2a);
         camorbit.EnableAndZoomTo(lastzoomdistance);
         SetTimeScale(1f);
@@ -276,6 +290,7 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
     /// Leaves the match for the title screen; a paused match is stopped by the reset.
     /// </summary>
     public void Do_Quit() {
+        AnalyticsCommon.GUAEventHit(AnalyticsCommon.GUA_EV_GAME_QUIT);
         SetTimeScale(1f);
         playerscript.SetPause(true);
         Shell.Instance.Game.ResetGame();
@@ -287,6 +302,7 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
     /// Plays the finished match again with the same alliances.
     /// </summary>
     public void Do_Restart() {
+        AnalyticsCommon.GUAEventHit(AnalyticsCommon.GUA_EV_GAME_RESTART);
         Shell.Instance.Game.ResetGame();
         StartMatch(true);
     }
@@ -368,14 +384,17 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
 
     #region End screens
     public void ShowGamoverWonAnimation() {
+        AnalyticsCommon.GUAEventHit(AnalyticsCommon.GUA_EV_GAME_OVER_WON);
         ShowResults(LocalizationManager.getLocalizedString("RESULT_Won", "you won"));
     }
 
     public void ShowGamoverLostAnimation() {
+        AnalyticsCommon.GUAEventHit(AnalyticsCommon.GUA_EV_GAME_OVER_LOST);
         ShowResults(LocalizationManager.getLocalizedString("RESULT_Lost", "you lost"));
     }
 
     public void ShowTrueEndingAnimation() {
+        AnalyticsCommon.GUAEventHit(AnalyticsCommon.GUA_EV_GAME_OVER_TRUE_ENDING);
         ShowResults(LocalizationManager.getLocalizedString("RESULT_TrueEnding", "no rockets are left in the world"));
     }
 

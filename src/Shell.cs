@@ -33,6 +33,7 @@ public class Shell : MonoBehaviour {
     /// </summary>
     void Start() {
         UnlockManager.Instance.LoadState();
+        CydaNix.AnalyticsCommon.startSession("");
         GameView gameView = FindObjectOfType<GameView>();
         gameView.model = Game;
         Game.SetView(gameView);

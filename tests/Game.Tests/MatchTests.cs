@@ -25,6 +25,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMatchStartSendsTheScreensShownTheStartEventTheAllianceAndTheNumberOfEnemies()
+        {
+            using (var world = new World())
+            {
+                world.Run("click Do_Start_", "click Do_NewGame_", "click Do_EnemiesDown_");
+                world.Run(MatchStart.Skip(2).ToArray());
+                Assert.Equal(new[] { "t=screenview&cd=Title_1a", "t=screenview&cd=Start_1b", "t=screenview&cd=Select_1d", "t=event&ec=Game&ea=Start",
+                    "t=screenview&cd1=USA&cd=fakeScreenCustDim", "t=screenview&cm1=2&cd=fakeScreenCustMet", "t=screenview&cd=Game_2a" },
+                    world.Eval(() => Analytics.gua.hits.ToArray()));
+            }
+        }
+
+        [Fact]
         public void PauseHoldsTheMatchUntilResumedAndQuitLeavesForTheTitle()
         {
             using (var world = new World())

@@ -1,6 +1,7 @@
-// Stand-in for the Google Universal Analytics asset's tracker: each hit is recorded in hits as its Measurement Protocol parameters instead of being sent.
+// Stand-in for the Google Universal Analytics asset's tracker: each hit is recorded in hits as its Measurement Protocol parameters instead of being sent, and written to the log.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public class GoogleUniversalAnalytics
 {
@@ -22,7 +23,11 @@ public class GoogleUniversalAnalytics
 
 	public void sendHit()
 	{
-		if (!analyticsDisabled) hits.Add(hit);
+		if (!analyticsDisabled)
+		{
+			hits.Add(hit);
+			Debug.Log("Analytics hit: " + hit);
+		}
 		hit = null;
 	}
 
