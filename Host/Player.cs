@@ -52,11 +52,20 @@ namespace Host
             }
         }
 
-        // Clicks the UI item at that object path if it is on screen and its collider takes clicks.
+        // Clicks the UI item at that object path if it is on screen and its collider takes clicks, or else the
+        // GUI button with that text that OnGUI drew.
         static string Click(string path)
         {
             GameObject go = GameObject.Find(path);
             tk2dUIItem item = go != null ? go.GetComponent<tk2dUIItem>() : null;
+            if (item == null && GUI.buttons.Contains(path))
+            {
+                // Its GUI.Button returns true in the next OnGUI; the release takes a frame more, as a tap's does.
+                GUI.pressed = path;
+                EngineLoop.RunFrame();
+                EngineLoop.RunFrame();
+                return "";
+            }
             if (item == null) return "no button " + path + " on screen";
             Collider c = go.GetComponent<Collider>();
             if (c != null && !c.enabled) return path + " is not clickable now";
@@ -95,7 +104,7 @@ namespace Host
             }
         }
 
-        /// <summary>The current menu, the texts of the active text meshes and the buttons that can be clicked.</summary>
+        /// <summary>The current menu, the texts of the active text meshes, the buttons that can be clicked and what OnGUI drew.</summary>
         public static string Screen()
         {
             StringBuilder sb = new StringBuilder();
@@ -110,6 +119,8 @@ namespace Host
             var buttons = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>()
                 .Where(b => b.GetComponent<Collider>() == null || b.GetComponent<Collider>().enabled).Select(b => b.name);
             sb.Append("buttons: " + string.Join(" ", buttons));
+            foreach (string label in GUI.labels) sb.Append("\nGUI label: " + label);
+            foreach (string button in GUI.buttons) sb.Append("\nGUI button: " + button);
             return sb.ToString();
         }
 

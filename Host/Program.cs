@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Host
 {
@@ -7,7 +8,8 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            Scene.Build(args.Length > 0 ? args[0] : Scene.DefaultWorld);
+            string world = args.FirstOrDefault(a => a != Scene.LoaderOption);
+            Scene.Start(world ?? Scene.DefaultWorld, args.Contains(Scene.LoaderOption));
             string line;
             while (!Player.Quit && (line = Console.ReadLine()) != null)
             {

@@ -36,6 +36,18 @@ namespace Host
             new Color(0.6f, 0.3f, 0.9f)
         };
 
+        /// <summary>The start option that starts on the loader scene (Loader.FetchOBB) before the game's scene.</summary>
+        public const string LoaderOption = "--loader";
+
+        /// <summary>Registers the game's scene as "scene_0", the loader's next scene, and starts on it or, with loader, on the loader scene.</summary>
+        public static void Start(string worldFile, bool loader)
+        {
+            EngineLoop.Scenes["scene_0"] = () => Build(worldFile);
+            if (!loader) { Build(worldFile); return; }
+            new GameObject("FetchOBB").AddComponent<Loader.FetchOBB>();
+            EngineLoop.RunFrame();
+        }
+
         /// <summary>Builds the scene from the world file, switches it on (Awake, OnEnable) and runs its first frame (Start).</summary>
         public static void Build(string worldFile)
         {

@@ -25,6 +25,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheLoaderSceneShowsTheDownloadNoticeAndItsButtonStartsTheGameOnTheTitle()
+        {
+            using (var world = new World(loader: true))
+            {
+                string screen = world.Run("screen");
+                Assert.Contains("approximately 60 MB of game content.", screen);
+                Assert.Contains("GUI label: It's recommended to use a WIFI connection.", screen);
+                Assert.Contains("GUI button: Start Download", screen);
+                Assert.Contains("menu: Title_1a", world.Run("click Start Download", "screen"));
+            }
+        }
+
+        [Fact]
         public void PauseHoldsTheMatchUntilResumedAndQuitLeavesForTheTitle()
         {
             using (var world = new World())

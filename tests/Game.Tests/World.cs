@@ -12,13 +12,13 @@ namespace Game.Tests
         readonly AppDomain domain;
         readonly Inside inside;
 
-        public World(string dataFolder = null)
+        public World(string dataFolder = null, bool loader = false)
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataFolder ?? Frames.NewDataFolder());
             domain = AppDomain.CreateDomain("world-" + Guid.NewGuid().ToString("N"), null,
                 new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
             inside = (Inside)domain.CreateInstanceAndUnwrap(typeof(Inside).Assembly.FullName, typeof(Inside).FullName);
-            inside.Build();
+            inside.Build(loader);
         }
 
         public string Run(params string[] lines)
@@ -45,7 +45,7 @@ namespace Game.Tests
 
         class Inside : MarshalByRefObject
         {
-            public void Build() { Host.Scene.Build(Host.Scene.DefaultWorld); }
+            public void Build(bool loader) { Host.Scene.Start(Host.Scene.DefaultWorld, loader); }
             public string Run(string line) { return Host.Player.Run(line); }
             public T Eval<T>(Func<T> read) { return read(); }
             public T Eval<TArg, T>(Func<TArg, T> read, TArg arg) { return read(arg); }

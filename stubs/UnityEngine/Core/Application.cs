@@ -1,4 +1,5 @@
-// Stand-in for Unity's engine (UnityEngine): Application, the data folder and level loading (there are no scenes).
+// Stand-in for Unity's engine (UnityEngine): Application, the data folder and level loading (of the scenes the Host
+// registers in EngineLoop.Scenes).
 using System;
 using System.IO;
 
@@ -18,6 +19,11 @@ namespace UnityEngine
             }
         }
 
-        public static void LoadLevel(string name) { Debug.Log("Application.LoadLevel(\"" + name + "\"): no scenes in this player."); }
+        // The scene is loaded at the end of the frame.
+        public static void LoadLevel(string name)
+        {
+            if (EngineLoop.Scenes.ContainsKey(name)) EngineLoop.s_nextScene = name;
+            else Debug.Log("Application.LoadLevel(\"" + name + "\"): no such scene in this player.");
+        }
     }
 }

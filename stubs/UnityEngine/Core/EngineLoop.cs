@@ -11,6 +11,9 @@ namespace UnityEngine
     public static class EngineLoop
     {
         public static float FrameTime = 1f / 30f;
+        // The scenes Application.LoadLevel loads, by name: the Host's builders of them.
+        public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
+        internal static string s_nextScene;
 
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> s_live = new List<MonoBehaviour>();
@@ -54,7 +57,10 @@ namespace UnityEngine
             RunInvokes();
             Resume(false);
             Pass(live, Msg.LateUpdate);
+            GUI.labels.Clear();
+            GUI.buttons.Clear();
             Pass(live, Msg.OnGUI);
+            GUI.pressed = null;
             Resume(true);
             s_timed.RemoveAll(p => { if (p.Key > Time.s_time) return false; s_pending.Add(p.Value); return true; });
             while (s_pending.Count > 0)
@@ -67,6 +73,16 @@ namespace UnityEngine
             Time.s_time += Time.deltaTime;
             Time.s_unscaled += FrameTime;
             Time.frameCount++;
+            if (s_nextScene != null) LoadScene();
+        }
+
+        // Application.LoadLevel's load: the scene's objects are destroyed and the next scene is built.
+        static void LoadScene()
+        {
+            Action build = Scenes[s_nextScene];
+            s_nextScene = null;
+            DestroyAll();
+            build();
         }
 
         public static void RunSeconds(float s)
@@ -83,9 +99,7 @@ namespace UnityEngine
         // Destroys every object and starts Time and Input afresh (between tests).
         public static void Clear()
         {
-            for (int guard = 0; s_objects.Count > 0 && guard < 10; guard++)
-                foreach (GameObject g in s_objects.ToArray())
-                    if (g.transform.m_parent == null) DestroyNow(g);
+            DestroyAll();
             s_objects.Clear();
             s_live.Clear();
             s_invokes.Clear();
@@ -95,6 +109,13 @@ namespace UnityEngine
             Resources.s_registered.Clear();
             Time.Reset();
             Input.Reset();
+        }
+
+        static void DestroyAll()
+        {
+            for (int guard = 0; s_objects.Count > 0 && guard < 10; guard++)
+                foreach (GameObject g in s_objects.ToArray())
+                    if (g.transform.m_parent == null) DestroyNow(g);
         }
 
         // Keeps go out of the scene as a prefab: its scripts get no messages and lookups don't find it,
