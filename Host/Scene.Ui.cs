@@ -148,7 +148,13 @@ namespace Host
             menus.weaponscreen = weapons;
 
             MenuScreen(ms, Menuswitcher.MainMenus.Game_2a, "Do_Pause_", "pause", "Do_FastForward_", "fast forward", "Do_Diplomacy_", "diplomacy");
-            MenuScreen(ms, Menuswitcher.MainMenus.Pause_2b, "Do_Resume_", "resume", "Do_Restart_", "restart", "Do_Quit_", "quit");
+            s = MenuScreen(ms, Menuswitcher.MainMenus.Pause_2b, "Do_Resume_", "resume", "Do_Restart_", "restart", "Do_Quit_", "quit");
+            // The save and load buttons of save slot 2, their labels from the language file.
+            SaveLoadUIWrapperBoth saveLoad = Child(s, "SaveLoad").AddComponent<SaveLoadUIWrapperBoth>();
+            saveLoad.saveBtn = Button(saveLoad.gameObject, "Save");
+            Text(saveLoad.saveBtn.gameObject, "Label").gameObject.AddComponent<LocalizeThis>().myID = "02_TM_Save";
+            saveLoad.loadBtn = Button(saveLoad.gameObject, "Load");
+            Text(saveLoad.loadBtn.gameObject, "Label").gameObject.AddComponent<LocalizeThis>().myID = "02_TM_Load";
             s = MenuScreen(ms, Menuswitcher.MainMenus.Research_2c, "Do_AbortResearch_", "back");
             menus.techlevels = new tk2dTextMesh[4];
             for (int i = 0; i < 4; i++)

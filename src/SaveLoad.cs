@@ -172,14 +172,13 @@ public class SaveLoad : MonoBehaviour {
 		// Destroy in-flight rockets
 		menuswitcher.irl.DestroyMyRockets ();
 
-		state = States.loading;
-
 		LoadingDoneEvent = null;
 		LoadingDoneEvent += afterLoadTesting;
 
-		gamemodel.InitGameForLoad();
 		if(File.Exists(filePath))
 		{
+			state = States.loading;
+			gamemodel.InitGameForLoad();
 			SaveLoadUtil.BeforeLoadCleanUp();
 
 			UnityEngine.Debug.Log ("Loading game from " + filePath);

@@ -11,7 +11,7 @@ public class SaveLoadUIWrapperBoth : MonoBehaviour
   {
     if ((UnityEngine.Object) this.loadBtn != (UnityEngine.Object) null)
     {
-      if (SaveLoad.HasSaveGame(0))
+      if (SaveLoad.HasSaveGame(2))
       {
         Debug.Log("Found Savegame");
         this.loadBtn.OnClick += new Action(this.HandleLoad);
@@ -28,7 +28,7 @@ public class SaveLoadUIWrapperBoth : MonoBehaviour
     this.saveBtn.gameObject.SetActive(true);
   }
 
-  public void onDisable()
+  public void OnDisable()
   {
     if ((UnityEngine.Object) this.loadBtn != (UnityEngine.Object) null && this.loadRegistered)
     {
@@ -45,7 +45,10 @@ public class SaveLoadUIWrapperBoth : MonoBehaviour
   private void HandleSave()
   {
     SaveLoad.Save(2);
-    // Shows the load button right after saving, since a save now exists.
+    // Wires and shows the load button right after saving, since a save now exists.
+    if (!this.loadRegistered)
+      this.loadBtn.OnClick += new Action(this.HandleLoad);
+    this.loadRegistered = true;
     this.loadBtn.gameObject.SetActive(true);
   }
 }

@@ -79,6 +79,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMatchSavedWithThePauseScreensSaveButtonIsBackAfterItsLoadButton()
+        {
+            using (var world = new World())
+            {
+                world.Run(MatchTests.NewMatch);
+                world.Run("wait 40", "tap USA_California", "click SelectAttack_", "tap MX_Mexico", "wait 2", Pause);
+                Assert.Equal("no button Load on screen", world.Run("click Load"));
+                world.Run("click Save", "wait 0.1");
+                string[] saved = world.Eval(() => Facts());
+                Assert.Contains(saved, f => f.StartsWith("rocket at "));
+                world.Run("click Do_Resume_", "wait 20", Pause, "click Load");
+                Assert.Contains("menu: Game_2a", world.Run("screen"));
+                Assert.Equal(saved, world.Eval(() => Facts()));
+            }
+        }
+
+        [Fact]
         public void ContinueWithoutASaveStaysOnTheStartScreen()
         {
             using (var world = new World())
