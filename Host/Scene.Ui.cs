@@ -157,6 +157,14 @@ namespace Host
                 Button(s, "Do_Research_" + branch, "research " + branch.ToString().ToLower());
                 menus.techlevels[i] = Text(s, "Level" + branch);
             }
+            // The research of each super weapon slot, labelled from the language file: "research" and the slot's key name.
+            for (int slot = 0; slot < 2; slot++)
+            {
+                LocalizeThis label = Text(Button(s, "Do_ResearchSuperWeapon_" + slot).gameObject, "Label").gameObject.AddComponent<LocalizeThis>();
+                label.myID = "02_TM_Key_super_weapon_" + (slot + 1);
+                label.locPrefix = "02_TM_Key_research";
+                label.prefix = " ";
+            }
             s = MenuScreen(ms, Menuswitcher.MainMenus.Diplomacy_2d, "Do_BackToGame_", "back");
             // NAPView2 lives outside the screens: it takes each match's alliances at its start and clears the pacts at its end.
             NAPView2 nap = Child(ms, "NAPView").AddComponent<NAPView2>();

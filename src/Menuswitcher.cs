@@ -335,11 +335,30 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
         ChangeToMenu(MainMenus.Game_2a);
     }
 
+    /// <summary>
+    /// Starts the research of the slot's chosen super weapon, then leaves the screen as its back
+    /// button does.
+    /// </summary>
+    public void Do_ResearchSuperWeapon(string slot) {
+        int slotInt = int.Parse(slot);
+        Shell.Instance.Game.GetPlayerAlliance().SuperWeaponManager.ResearchSuperWeapon(slotInt, PlayerSelection.Instance.ChosenWeapons[slotInt]);
+        Do_AbortResearch();
+    }
+
+    /// <summary>
+    /// Shows the levels and offers the research of each slot's super weapon ("Do_ResearchSuperWeapon_"
+    /// and the slot) only while it can be researched and its research has not started.
+    /// </summary>
     public void updateTechTree() {
         TechTree techTree = Shell.Instance.Game.GetPlayerAlliance().GetTechTree();
         for (int i = 0; i < techlevels.Length; i++) {
             techlevels[i].text = techTree.GetLevel((TechTree.Branches)i).ToString();
             techlevels[i].Commit();
+        }
+        for (int slot = 0; slot < 2; slot++) {
+            transform.Find(MainMenus.Research_2c + "/Do_ResearchSuperWeapon_" + slot).gameObject.SetActive(
+                Shell.Instance.Game.GetPlayerAlliance().SuperWeaponManager.GetAssignedTypeForSlot(slot) == SuperWeaponTypes.NONE
+                && techTree.GetSuperWeaponState(PlayerSelection.Instance.ChosenWeapons[slot]) == TechTreeSuperWeapon.WeaponStates.CanResearch);
         }
     }
 

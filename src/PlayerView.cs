@@ -1176,8 +1176,9 @@ public class PlayerView : GameStatusListenerMonoBehaviour, IPlayerView, IObserve
 
     public void ResearchRequest(AI.TechTree.Branches branch)
     {
-        // Research is requested only below level 5.
-        if (controller.GetTechTree().GetLevel(branch) < 5)
+        // Research is requested only below level 5 and while no other nation of the alliance
+        // researches the branch.
+        if (controller.GetTechTree().GetLevel(branch) < 5 && controller.GetTechTree().BranchIsAvailable(branch))
         {
             nationSelection.Research(branch);
         }

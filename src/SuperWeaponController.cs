@@ -117,8 +117,8 @@ public class SuperWeaponController : HUDButton, ISaveLoad
 	}
 	
 	/// <summary>
-	/// Signature matches ProgressbarMenuFinishedEvent. It refreshes the button from the highest
-	/// state the tech tree reports for the assigned type; states are compared by enum order.
+	/// Signature matches ProgressbarMenuFinishedEvent. It refreshes the button from the state the
+	/// tech tree reports for its slot's weapon, Idle and unassigned ones included.
 	/// </summary>
 	public void UpdateSuperButtonState(object sender, ProgressbarMenu.ProgressbarMenuFinishedArgs args)
 	{
@@ -127,7 +127,7 @@ public class SuperWeaponController : HUDButton, ISaveLoad
         TechTreeSuperWeapon.WeaponStates lastWeaponState = TechTreeSuperWeapon.WeaponStates.Idle;
 
         foreach (KeyValuePair<SuperWeaponTypes, TechTreeSuperWeapon> entry in tree.SuperWeapons) {
-            if (tree.SuperWeapons[entry.Key].WeaponState > lastWeaponState && tree.SuperWeapons[entry.Key].WeaponType == type) {
+            if (tree.SuperWeapons[entry.Key].WeaponState >= lastWeaponState && tree.SuperWeapons[entry.Key].WeaponSlot == SlotInt) {
                 lastWeaponState = tree.SuperWeapons[entry.Key].WeaponState;
                 UpdateSuperButtonState(type, lastWeaponState);
             }

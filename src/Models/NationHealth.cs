@@ -58,8 +58,14 @@ namespace Models
             Health = Mathf.Max(0, this._health - 1);
         }
 
+        /// <summary>
+        /// NATION level 5 raises the tech tree's maximum by half (12 becomes 18), and health rises
+        /// with it: a full nation reaches the new maximum, a capital keeps its doubled health and a
+        /// destroyed nation stays at 0.
+        /// </summary>
         public void RecalculateMaxHealth()
         {
+            Health = Mathf.RoundToInt(_health * 1.5f);
         }
 
         public int Health

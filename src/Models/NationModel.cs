@@ -509,7 +509,7 @@ namespace Models
             isCapital = true;
             Arsenal.AdditionalRocketCapacity = 1;
             // Doubles the current health, not the maximum. For example 3 becomes 6. A later
-            // RecalculateMaxHealth may not keep this bonus.
+            // RecalculateMaxHealth raises it by half, so the bonus stays.
             NationHealth.Health *= 2;
             emblem.gameObject.SetActive(true);
             // The emblem is placed 1.2 units out along the direction from the world origin through
@@ -1400,9 +1400,11 @@ namespace Models
                     if (Alliance != null && Alliance.IsHuman)
                     {
                         SuperWeaponController[] swC = Component.FindObjectsOfType<SuperWeaponController>() as SuperWeaponController[];
+                        // The buttons show their weapons' states again instead of the capital down;
+                        // one with a running research or build is refreshed when it ends.
                         foreach (SuperWeaponController sw in swC)
                         {
-                            sw.EnableButton();
+                            if (!sw.InProgress) sw.UpdateSuperButtonState(this, new ProgressbarMenu.ProgressbarMenuFinishedArgs());
                         }
                     }
 

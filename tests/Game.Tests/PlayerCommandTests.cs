@@ -167,6 +167,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABranchAnotherNationResearchesIsNotStartedTwiceAndNationFiveRaisesHealthByHalf()
+        {
+            using (World world = Match())
+            {
+                world.Eval(() => { for (int i = 0; i < 4; i++) Tree.UpdateResearch(TechTree.Branches.NATION); return true; });
+                world.Run("tap USA_Texas", "click SelectResearch_", "click Do_Research_NATION", "tap USA_California", "click SelectResearch_", "click Do_Research_NATION");
+                Assert.Equal(NationState.States.active.ToString(), world.Eval(() => Nation("USA_California").CurrentState.ToString()));
+                world.Run("wait 36");
+                Assert.Equal(5, world.Eval(() => Tree.GetLevel(TechTree.Branches.NATION)));
+                Assert.Equal(new[] { 36, 18, 18 }, world.Eval(() => new[] { "USA_British_Columbia", "USA_California", "USA_Texas" }.Select(n => Nation(n).Health).ToArray()));
+            }
+        }
+
+        [Fact]
         public void AFirstStrikeFiresTheWholeArsenalInReach()
         {
             using (World world = Match())

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 15: a super weapon is chosen, researched, built and used on a target through the Host.</summary>
+    /// <summary>Job 15: a super weapon is chosen, researched from the research screen, built and used on a target through the Host.</summary>
     public class SuperWeaponTests
     {
         static NationModel Nation(string name) { return NationView.GetNation(name).GetModel(); }
@@ -21,14 +21,12 @@ namespace Game.Tests
             return true;
         }
 
-        // Both branches the slot needs at level 5, as finished research raises them, then the weapon's research
-        // started as the research minister starts it (the research menu of the super weapons is not in src).
-        static bool Research(int slot)
+        // Both branches the slot needs at level 5 (slot 0: all four), as finished research raises them.
+        static bool RaiseBranches(int slot)
         {
             TechTree tree = Shell.Instance.Game.GetPlayerAlliance().GetTechTree();
             if (slot == 0) SaveLoad.testRandom();
             else for (int i = 0; i < 5; i++) { tree.UpdateResearch(TechTree.Branches.MISSILE); tree.UpdateResearch(TechTree.Branches.NATION); }
-            Shell.Instance.Game.GetPlayerAlliance().SuperWeaponManager.ResearchSuperWeapon(slot, PlayerSelection.Instance.ChosenWeapons[slot]);
             return true;
         }
 
@@ -67,8 +65,8 @@ namespace Game.Tests
             world.Eval(() => typeof(UnlockManager).GetFields().Where(f => f.Name.StartsWith("unlocked")).All(f => { f.SetValue(UnlockManager.Instance, true); return true; }));
             world.Run("click Do_Start_", "click Do_NewGame_", "click Do_ChooseWeapon_" + (type == SuperWeaponTypes.TRIDENT ? "STEALTHBOMBER" : "TRIDENT"),
                 "click Do_ChooseWeapon_" + type, "click Do_StartGame_", "wait 3");
-            world.Eval(s => Research(s), 1);
-            world.Run("wait 61", "click Do_NewSuperWeapon1_", "wait " + (world.Eval(t => AISettings.TIME_TO_BUILD_SUPERWEAPON[t], type) + 1));
+            world.Eval(s => RaiseBranches(s), 1);
+            world.Run("key R", "click Do_ResearchSuperWeapon_1", "wait 61", "click Do_NewSuperWeapon1_", "wait " + (world.Eval(t => AISettings.TIME_TO_BUILD_SUPERWEAPON[t], type) + 1));
             Assert.Equal("ready", Status(world.Run("screen"), 1));
             string target = world.Eval(n => Aim(n), type == SuperWeaponTypes.IRONDOME ? "USA_Texas" : "");
             world.Run("click Do_NewSuperWeapon1_", "wait 2");
@@ -96,9 +94,13 @@ namespace Game.Tests
                 world.Eval(() => Seed());
                 world.Run(MatchTests.NewMatch);
                 Assert.Equal("locked", Status(world.Run("screen"), 0));
-                world.Eval(s => Research(s), 0);
+                Assert.DoesNotContain("Do_ResearchSuperWeapon_0", world.Run("key R", "screen"));
+                world.Eval(s => RaiseBranches(s), 0);
+                Assert.Equal("not researched", Status(world.Run("key Escape", "screen"), 0));
+                world.Run("key R", "click Do_ResearchSuperWeapon_0");
                 Assert.Equal("researching", Status(world.Run("screen"), 0));
-                world.Run("wait 61");
+                Assert.DoesNotContain("Do_ResearchSuperWeapon_0", world.Run("key R", "screen"));
+                world.Run("key Escape", "wait 61");
                 Assert.Equal("ready to build", Status(world.Run("screen"), 0));
                 world.Run("click Do_NewSuperWeapon0_");
                 Assert.Equal("building", Status(world.Run("screen"), 0));
@@ -113,6 +115,22 @@ namespace Game.Tests
                 Assert.Equal("ready to build", Status(world.Run("screen"), 0));
                 world.Run("wait 20");
                 Assert.Contains("damaged=True", world.Eval(t => Describe(t), target));
+            }
+        }
+
+        [Fact]
+        public void ACapitalTakenBackShowsTheSuperWeaponsStatesInsteadOfBlocked()
+        {
+            using (var world = new World())
+            {
+                world.Run(MatchTests.NewMatch);
+                world.Eval(s => RaiseBranches(s), 1);
+                world.Eval(() => { Nation("USA_British_Columbia").ReceiveDamage(Nation("USA_British_Columbia").Health); return true; });
+                Assert.Equal("blocked", Status(world.Run("screen"), 1));
+                world.Run("tap USA_California", "click SelectExpand_", "tap USA_British_Columbia", "wait 76");
+                string screen = world.Run("screen");
+                Assert.Equal("locked", Status(screen, 0));
+                Assert.Equal("not researched", Status(screen, 1));
             }
         }
 
