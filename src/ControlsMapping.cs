@@ -116,7 +116,6 @@ public class ControlsMapping : GameStatusListenerMonoBehaviour
 		{
 			allKeys = new GameObject[IM.KeyboardController.Actions.Count];
 		}
-		LoadInputSet();
 		PopulateActionSetKeyboard( );
 		//attach event triggers on button up...
 		IM.KeyboardController.ListenOptions.OnBindingAdded += onRebind;
@@ -125,15 +124,6 @@ public class ControlsMapping : GameStatusListenerMonoBehaviour
 		LocalizationManager.OnUpdateLanguage += UpdateTextMeshes;
 	}
 	
-	private void LoadInputSet()
-	{
-		if (PlayerPrefs.HasKey("mappedControls"))
-		{
-			string prefsData = PlayerPrefs.GetString("mappedControls");
-			IM.KeyboardController.Load(prefsData);
-		}		
-	}
-
 	void OnDestroy( )
 	{
 		TearDownGameStatusListener();

@@ -53,9 +53,12 @@ public class InputManager : GameStatusListenerMonoBehaviour
 	
 	public void Awake()
 	{
-		// Bindings start as defaults; ControlsMapping overwrites them from PlayerPrefs in its
-		// Start.
+		// Bindings start as defaults, overwritten by those ControlsMapping saved in PlayerPrefs.
 		KeyboardController = InputSet.CreateWithDefaultBindings();
+		if (PlayerPrefs.HasKey("mappedControls"))
+		{
+			KeyboardController.Load(PlayerPrefs.GetString("mappedControls"));
+		}
 		InControl.InputManager.OnSetup += OnSetup;
 		Debug.Log("InputManager setup");
 	}

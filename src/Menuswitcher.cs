@@ -196,12 +196,13 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
     }
 
     /// <summary>
-    /// The number of enemies is kept between 1 and what the game can field: the other unlocked
-    /// alliances plus at most two locked ones, and no more than 10.
+    /// The number of enemies is kept between 2, the fewest the diplomacy screen starts with, and
+    /// what the game can field: the other unlocked alliances plus at most two locked ones, and no
+    /// more than 10.
     /// </summary>
     void ShowSelection() {
         PlayerSelection ps = PlayerSelection.Instance;
-        ps.NumCPUEnemies = Mathf.Clamp(ps.NumCPUEnemies, 1, Mathf.Min(10, UnlockManager.Instance.GetNumOfUnlockedAlliances() + 1));
+        ps.NumCPUEnemies = Mathf.Clamp(ps.NumCPUEnemies, 2, Mathf.Min(10, UnlockManager.Instance.GetNumOfUnlockedAlliances() + 1));
         nationrotations.RotateTo(selectedalliance, 1f);
         alliancetext.text = LocalizationManager.getLocalizedString(selectedalliance.ToString().ToLower(), selectedalliance.ToString())
             + (UnlockManager.Instance.IsAllianceUnlocked(selectedalliance) ? "" : " - " + LocalizationManager.getLocalizedString("14_locked", "locked"));
@@ -320,7 +321,12 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
         NAP.NAPView2.Instance.Enter();
     }
 
+    /// <summary>
+    /// Leaves only while the back button shows: it is hidden while the player's pact request runs,
+    /// and the keys that reach here must not leave it either.
+    /// </summary>
     public void Do_BackToGame() {
+        if (!NAP.NAPView2.Instance.btnBack.activeSelf) return;
         NAP.NAPView2.Instance.Exit();
         ChangeToMenu(MainMenus.Game_2a);
     }

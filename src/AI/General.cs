@@ -38,6 +38,7 @@ namespace AI
                 Order.OrderType.Defend,
                 Order.OrderType.CounterStrike,
                 Order.OrderType.FirstStrike,
+                Order.OrderType.AutoDefend,
             };
 
             // Without a tech tree no super weapon ever becomes usable, so both slots stay NONE and
@@ -76,8 +77,6 @@ namespace AI
                 case Order.OrderType.Defend:
                     Defend();
                     break;
-                // AutoDefend is not in acceptedOrders, yet it is still handled here if such an
-                // order reaches the queue.
                 case Order.OrderType.AutoDefend:
                     AutoDefend(currentOrder.nationInNeed, currentOrder.attackingWeapon);
                     break;

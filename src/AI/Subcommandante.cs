@@ -652,15 +652,14 @@ public class Subcommandante : Agent, Models.IMenuSwitcherRelaySender, ISaveLoad
 			}else if (GameModel.Random.NextDouble() < 0.1f){
 				this.RequestDefence();
 			}
-			
-			// An attack while a NAP request is pending is reported separately from one breaking an
-			// existing NAP.
-			if (this.alliance.IsNAPBlocked){
-				NAPManager2.Instance.ReportAttackDuringNAPRequest(this.alliance);
-			}else{
-				if(NAPManager2.Instance.AreInNAP(this.alliance, weapon.alliance)){
-					NAPManager2.Instance.ReportAttackInsideNAP(this.alliance, weapon);
-				}
+		}
+		// An attack while a NAP request is pending is reported separately from one breaking an
+		// existing NAP, for the player's alliance as for the computer's.
+		if (this.alliance.IsNAPBlocked){
+			NAPManager2.Instance.ReportAttackDuringNAPRequest(this.alliance);
+		}else{
+			if(NAPManager2.Instance.AreInNAP(this.alliance, weapon.alliance)){
+				NAPManager2.Instance.ReportAttackInsideNAP(this.alliance, weapon);
 			}
 		}
 	}

@@ -35,5 +35,22 @@ namespace Game.Tests
                 Assert.True(standard.Sum(c => c[2]) > 0, "no computer alliance launched a rocket");
             }
         }
+
+        [Fact]
+        public void AComputerAllianceAtEfficiencyFiveShootsDownAnIncomingRocket()
+        {
+            using (var world = new World())
+            {
+                world.Eval(() => SuperWeaponTests.Seed());
+                world.Run(MatchTests.NewMatch);
+                // The second computer alliance fires an ICBM at the first, which has researched EFFICIENCY to 5.
+                int health = world.Eval(() => { AllianceModel[] ai = Shell.Instance.Game.GetAlliancesList().Where(a => a.IsAI).ToArray();
+                    for (int i = 0; i < 5; i++) ai[0].GetTechTree().UpdateResearch(TechTree.Branches.EFFICIENCY);
+                    ai[1].Nations[0].View.RequestRocketLaunch(ai[0].Nations[0].Position, false, Weapon.WeaponType.ICBM, ai[1].Nations[0], ai[0].Nations[0]);
+                    return ai[0].Nations[0].Health; });
+                world.Run("wait 20");
+                Assert.Equal(health, world.Eval(() => Shell.Instance.Game.GetAlliancesList().First(a => a.IsAI).Nations[0].Health));
+            }
+        }
     }
 }

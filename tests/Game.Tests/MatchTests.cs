@@ -1,4 +1,5 @@
 using System.Linq;
+using Models;
 using Xunit;
 
 namespace Game.Tests
@@ -21,6 +22,18 @@ namespace Game.Tests
                 Assert.Contains("menu: Game_2a", world.Run("screen"));
                 Assert.Equal("USA", world.Eval(() => Shell.Instance.Game.GetPlayerAlliance().Name.ToString()));
                 Assert.Equal(world.Eval(() => FirstStrike.Player.PlayerSelection.Instance.NumCPUEnemies + 1), world.Eval(() => Shell.Instance.Game.GetAlliancesList().Count));
+            }
+        }
+
+        [Fact]
+        public void TheEnemyCountStopsAtTwoAndSuchAMatchStarts()
+        {
+            using (var world = new World())
+            {
+                Assert.Contains("EnemiesText: 2\n", world.Run("click Do_Start_", "click Do_NewGame_", "click Do_EnemiesDown_", "click Do_EnemiesDown_", "screen"));
+                world.Run(NewMatch.Skip(2).ToArray());
+                Assert.Contains("menu: Game_2a", world.Run("screen"));
+                Assert.Equal(3, world.Eval(() => Shell.Instance.Game.GetAlliancesList().Count));
             }
         }
 
@@ -115,6 +128,21 @@ namespace Game.Tests
                 Assert.True(world.Eval(name => NAP.NAPManager2.Instance.AreInNAP(Shell.Instance.Game.GetPlayerAlliance(),
                     Shell.Instance.Game.GetAlliancesList().First(a => a.Name.ToString() == name)), other));
                 Assert.Contains("menu: Game_2a", world.Run("click Do_BackToGame_", "screen"));
+            }
+        }
+
+        [Fact]
+        public void APactPartnersRocketAtThePlayerBreaksThePact()
+        {
+            using (var world = new World())
+            {
+                world.Run(MatchStart);
+                world.Run("click Do_Diplomacy_", "click NAPListEntry(Clone)/Select", "click CreatePact", "wait 11", "click Do_BackToGame_");
+                world.Eval(() => { AllianceModel usa = Shell.Instance.Game.GetPlayerAlliance();
+                    NationModel from = NAP.NAPManager2.Instance.ListPacts.First(p => p.Contains(usa)).ListOfMembers.First(a => a != usa).Nations[0];
+                    return from.View.RequestRocketLaunch(usa.Nations[0].Position, false, Weapon.WeaponType.ICBM, from, usa.Nations[0]); });
+                for (int i = 0; i < 60 && world.Eval(() => NAP.NAPManager2.Instance.AreInNAP(Shell.Instance.Game.GetPlayerAlliance(), Shell.Instance.Game.GetPlayerAlliance())); i++) world.Run("wait 0.5");
+                Assert.Contains("pact broken", world.Run("screen"));
             }
         }
     }

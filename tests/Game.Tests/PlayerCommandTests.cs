@@ -223,14 +223,15 @@ namespace Game.Tests
             }
             using (World world = new World(folder))
             {
+                // The saved key works before the pause screen is first opened.
                 world.Run(MatchTests.NewMatch);
-                world.Run("key P");
-                Assert.Contains("KeyRebind13/Label: b", world.Run("screen"));
-                world.Run("key P", "tap USA_California", "key A");
+                world.Run("tap USA_California", "key A");
                 Assert.Equal(PlayerView.Command.selected.ToString(), world.Eval(() => View.selectedcommand.ToString()));
                 world.Run("key B");
                 Assert.Equal(PlayerView.Command.readyattack.ToString(), world.Eval(() => View.selectedcommand.ToString()));
-                world.Run("key P", "click ResetControls");
+                world.Run("key P");
+                Assert.Contains("KeyRebind13/Label: b", world.Run("screen"));
+                world.Run("click ResetControls");
                 Assert.Contains("KeyRebind13/Label: a", world.Run("screen"));
                 Assert.False(world.Eval(() => PlayerPrefs.HasKey("mappedControls")));
             }

@@ -14,7 +14,7 @@ namespace Game.Tests
 
         // The computer alliances' choices (and whether they shoot a weapon down) are drawn from the game's random
         // numbers: seeded, a run plays the same way each time.
-        static bool Seed()
+        internal static bool Seed()
         {
             UnityEngine.Random.InitState(1);
             typeof(GameModel).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(1));
