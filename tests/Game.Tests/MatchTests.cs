@@ -1,4 +1,5 @@
 using System.Linq;
+using Models;
 using Xunit;
 
 namespace Game.Tests
@@ -25,12 +26,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AMatchStartSendsTheScreensShownTheStartEventTheAllianceAndTheNumberOfEnemies()
+        public void TheEnemyCountStopsAtTwoAndTheMatchStartSendsTheScreensTheStartEventTheAllianceAndTheEnemies()
         {
             using (var world = new World())
             {
-                world.Run("click Do_Start_", "click Do_NewGame_", "click Do_EnemiesDown_");
+                Assert.Contains("EnemiesText: 2\n", world.Run("click Do_Start_", "click Do_NewGame_", "click Do_EnemiesDown_", "click Do_EnemiesDown_", "screen"));
                 world.Run(MatchStart.Skip(2).ToArray());
+                Assert.Equal(3, world.Eval(() => Shell.Instance.Game.GetAlliancesList().Count));
                 Assert.Equal(new[] { "t=screenview&cd=Title_1a", "t=screenview&cd=Start_1b", "t=screenview&cd=Select_1d", "t=event&ec=Game&ea=Start",
                     "t=screenview&cd1=USA&cd=fakeScreenCustDim", "t=screenview&cm1=2&cd=fakeScreenCustMet", "t=screenview&cd=Game_2a" },
                     world.Eval(() => Analytics.gua.hits.ToArray()));
@@ -141,6 +143,21 @@ namespace Game.Tests
                 Assert.True(world.Eval(name => NAP.NAPManager2.Instance.AreInNAP(Shell.Instance.Game.GetPlayerAlliance(),
                     Shell.Instance.Game.GetAlliancesList().First(a => a.Name.ToString() == name)), other));
                 Assert.Contains("menu: Game_2a", world.Run("click Do_BackToGame_", "screen"));
+            }
+        }
+
+        [Fact]
+        public void APactPartnersRocketAtThePlayerBreaksThePact()
+        {
+            using (var world = new World())
+            {
+                world.Run(MatchStart);
+                world.Run("click Do_Diplomacy_", "click NAPListEntry(Clone)/Select", "click CreatePact", "wait 11", "click Do_BackToGame_");
+                world.Eval(() => { AllianceModel usa = Shell.Instance.Game.GetPlayerAlliance();
+                    NationModel from = NAP.NAPManager2.Instance.ListPacts.First(p => p.Contains(usa)).ListOfMembers.First(a => a != usa).Nations[0];
+                    return from.View.RequestRocketLaunch(usa.Nations[0].Position, false, Weapon.WeaponType.ICBM, from, usa.Nations[0]); });
+                for (int i = 0; i < 60 && world.Eval(() => NAP.NAPManager2.Instance.AreInNAP(Shell.Instance.Game.GetPlayerAlliance(), Shell.Instance.Game.GetPlayerAlliance())); i++) world.Run("wait 0.5");
+                Assert.Contains("pact broken", world.Run("screen"));
             }
         }
     }
