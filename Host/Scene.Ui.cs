@@ -132,6 +132,7 @@ namespace Host
             s = MenuScreen(ms, Menuswitcher.MainMenus.Select_1d, "Do_SwipeL_", "<", "Do_SwipeR_", ">", "Do_EnemiesDown_", "-", "Do_EnemiesUp_", "+", "Do_Hardcore_", "hardcore");
             menus.alliancetext = Text(s, "AllianceText");
             menus.enemiestext = Text(s, "EnemiesText");
+            menus.missiontexts = Enumerable.Range(1, 5).Select(i => Text(s, "Mission" + i)).ToArray();
             foreach (SuperWeaponTypes type in Enum.GetValues(typeof(SuperWeaponTypes)))
                 if (type != SuperWeaponTypes.NONE) Button(s, "Do_ChooseWeapon_" + type, type.ToString().ToLower());
             SuperWeaponScreen weapons = Child(s, "SuperWeaponScreen").AddComponent<SuperWeaponScreen>();

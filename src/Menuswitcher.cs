@@ -33,6 +33,10 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
     public tk2dTextMesh enemiestext;
     public tk2dTextMesh resulttext;
     /// <summary>
+    /// The select screen's mission lines of the shown alliance, one a line, marked [x] when done.
+    /// </summary>
+    public tk2dTextMesh[] missiontexts;
+    /// <summary>
     /// The research screen's level of each TechTree.Branches value, in its order.
     /// </summary>
     public tk2dTextMesh[] techlevels;
@@ -137,6 +141,8 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
 
     public void Do_Credits() {
         ChangeToMenu(MainMenus.Credits_1c);
+        UnlockManager.Instance.lookedAtCredits = true;
+        UnlockManager.Instance.SaveState();
         StartCoroutine(BuildCreditsNextFrame());
     }
 
@@ -208,6 +214,11 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
         alliancetext.Commit();
         enemiestext.text = ps.NumCPUEnemies + (ps.HardcoreMode ? " - " + LocalizationManager.getLocalizedString("hardcore", "hardcore") : "");
         enemiestext.Commit();
+        UnlockManager um = UnlockManager.Instance;
+        for (int i = 0; i < missiontexts.Length; i++) {
+            missiontexts[i].text = um.CheckLineAvailability(i, selectedalliance) ? (um.CheckLineDone(i, selectedalliance) ? "[x] " : "[ ] ") + um.CheckLineMessage(i, selectedalliance) : "";
+            missiontexts[i].Commit();
+        }
     }
 
     /// <summary>

@@ -32,6 +32,7 @@ public class Shell : MonoBehaviour {
     /// harvests the scene's alliance and nation views.
     /// </summary>
     void Start() {
+        UnlockManager.Instance.SyncWithSteamAchievements = SteamManager.Initialized;
         UnlockManager.Instance.LoadState();
         GameView gameView = FindObjectOfType<GameView>();
         gameView.model = Game;

@@ -176,6 +176,7 @@ public sealed class UnlockManager
 		wonAgainstNine = GetBool("wonAgainstNine") || wonAgainstNine;
 		wonAgainstTen = GetBool("wonAgainstTen") || wonAgainstTen;
 		decipheredMessage = GetBool("decipheredMessage") || decipheredMessage;
+		lookedAtCredits = GetBool("lookedAtCredits") || lookedAtCredits;
 
 		// This branch runs only while no "decryptedChars" key exists yet. It reads the "decode"
 		// key only to log it.
@@ -450,6 +451,7 @@ public sealed class UnlockManager
 		SetBool("wonAgainstNine", wonAgainstNine);
 		SetBool("wonAgainstTen", wonAgainstTen);
 		SetBool("decipheredMessage", decipheredMessage);
+		SetBool("lookedAtCredits", lookedAtCredits);
 		SetBool("unlockedKazakhstan", unlockedKazakhstan);
 
 		SetBool("wonHCModeUSA", wonHCModeUSA);
@@ -933,13 +935,14 @@ public sealed class UnlockManager
 	}
 
 	/// <summary>
-	/// Sums the played* counters listed here. The played*games thresholds and the platform's
+	/// Sums every played* counter. The played*games thresholds and the platform's
 	/// total-games stat both come from this sum.
 	/// </summary>
 	public int NrOfGames()
 	{
 		int numOfGames = 0;
 		numOfGames+=playedUSA;
+		numOfGames+=playedWE;
 		numOfGames+=playedNK;
 		numOfGames+=playedRussia;
 		numOfGames+=playedIP;
@@ -949,6 +952,7 @@ public sealed class UnlockManager
 		numOfGames+=playedAustralia;
 		numOfGames+=playedChina;
 		numOfGames+=playedIran;
+		numOfGames+=playedKasachstan;
 
 
 		return numOfGames;

@@ -281,9 +281,11 @@ namespace Models {
 
 		private void HandleNumOfWeaponsChangedEvent (object sender, NumOfWeaponsChangedArgs e) {
 			// A computer alliance with no weapons left is stopped; human alliances keep running at
-			// zero weapons.
-			if(IsAI && e.NumWeapons == 0) {
-				StopAlliance();
+			// zero weapons. Either may be the last to disarm on the way to the true ending.
+			if(e.NumWeapons == 0) {
+				if(IsAI) {
+					StopAlliance();
+				}
 				if(gameModel.TowardsTrueEnding) {
 					gameModel.CheckForTrueEnding();
 				}

@@ -44,7 +44,7 @@ namespace Models
 
 		/// <summary>
 		/// Ends the match when no nation in any alliance has a rocket left. The inTrueEnding flag
-		/// keeps this to one run per model, and nothing shown resets it.
+		/// keeps this to one run per match.
 		/// </summary>
 		public void CheckForTrueEnding()
         {
@@ -67,15 +67,7 @@ namespace Models
 					gameModel.StopGame();
 
 					this.inTrueEnding = true;
-
-					// This raises the relay directly and does not call TrueEnding(), so
-					// GameOverCleanups does not run on this path: no stats update and no save
-					// clear.
-					if (MenuSwitcherRelayEvent != null) {
-						MenuSwitcherRelayArgs arg = new MenuSwitcherRelayArgs();
-						arg.Type = MenuSwitcherRelayArgs.RelayTypes.ShowTrueEnding;
-						MenuSwitcherRelayEvent (this, arg);
-					}
+					TrueEnding();
 				}
 			}
         }
@@ -100,11 +92,12 @@ namespace Models
         }
 
         /// <summary>
-        /// Clears the mode at each new match start; inTrueEnding is not cleared here.
+        /// Clears the mode and inTrueEnding at each new match start.
         /// </summary>
         protected override void HandleGameStateStarted()
         {
             currentMode = GameOverMode.NONE;
+            inTrueEnding = false;
         }
 
         /// <summary>
@@ -140,12 +133,13 @@ namespace Models
 
         /// <summary>
         /// TrueEnding sits below the "&gt;" threshold, so cleanups skip play and win counts. The
-        /// explicit SaveState persists whatever the unlock manager already holds.
+        /// explicit SaveState persists the found true ending.
         /// </summary>
         private void TrueEnding()
         {
             this.currentMode = GameOverMode.TrueEnding;
             this.GameOverCleanups();
+            unlockManager.foundTrueEnding = true;
             unlockManager.SaveState();
 
             if (MenuSwitcherRelayEvent != null)
@@ -202,9 +196,6 @@ namespace Models
             if (this.unlockManager != null)
 
             {
-                // Kazakhstan has no case here, so a Kazakhstan match adds no play count although
-                // the win switch below counts its wins; alliance names with no case change
-                // nothing.
                 switch (FirstStrike.Player.PlayerSelection.Instance.AllianceName)
                 {
                     case UsedAlliances.AllianceName.USA:
@@ -239,6 +230,9 @@ namespace Models
                         break;
                     case UsedAlliances.AllianceName.Iran:
                         unlockManager.playedIran++;
+                        break;
+                    case UsedAlliances.AllianceName.Kazakhstan:
+                        unlockManager.playedKasachstan++;
                         break;
                 }
 
@@ -331,6 +325,10 @@ namespace Models
                             }
                             break;
                     }
+                    int enemies = FirstStrike.Player.PlayerSelection.Instance.NumCPUEnemies;
+                    unlockManager.wonAgainstEight |= enemies >= 8;
+                    unlockManager.wonAgainstNine |= enemies >= 9;
+                    unlockManager.wonAgainstTen |= enemies >= 10;
                 }
                 // Persists all counters at once after both switches; an early return above this
                 // line would lose the increments.

@@ -75,14 +75,29 @@ namespace Game.Tests
             }
         }
 
+        static void Disarm(World world, params string[] nations)
+        {
+            foreach (string nation in nations)
+                world.Run("tap " + nation, "click SelectDestroy_", "click DestroyRequest1", "wait 5");
+        }
+
+        // First the computer alliances are emptied while the player keeps a rocket, so the player disarms
+        // last; played again, the computers disarm last.
         [Fact]
-        public void DisarmingEveryRocketAtTheStartLeadsToTheTrueEnding()
+        public void DisarmingEveryRocketAtTheStartLeadsToTheTrueEndingWhichClearsTheContinueSaveAndIsStored()
         {
             using (var world = new World())
             {
                 world.Run(NewMatch);
-                foreach (string nation in new[] { "USA_Texas", "USA_California", "USA_British_Columbia" })
-                    world.Run("tap " + nation, "click SelectDestroy_", "click DestroyRequest1", "wait 5");
+                world.Run("click Do_Pause_", "click Do_Resume_");
+                Disarm(world, "USA_Texas", "USA_California");
+                world.Eval(() => { foreach (var a in Shell.Instance.Game.GetAlliancesList().Where(a => a.IsAI)) foreach (var n in a.Nations) n.Arsenal.Clear(); return 0; });
+                Assert.Contains("menu: Game_2a", world.Run("wait 5", "screen"));
+                Disarm(world, "USA_British_Columbia");
+                Assert.Contains("ResultText: no rockets are left in the world", world.Run("wait 5", "screen"));
+                Assert.Equal(new[] { 0, 1 }, world.Eval(() => new[] { SaveLoad.canContinue() ? 1 : 0, UnityEngine.PlayerPrefs.GetInt("foundTrueEnding") }));
+                world.Run("click Do_Restart_", "wait 3");
+                Disarm(world, "USA_Texas", "USA_California", "USA_British_Columbia");
                 Assert.Contains("ResultText: no rockets are left in the world", world.Run("wait 60", "screen"));
             }
         }

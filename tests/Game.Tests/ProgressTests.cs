@@ -4,7 +4,6 @@ using System.Linq;
 using Localization;
 using UnityEngine;
 using Xunit;
-using Alliance = Models.UsedAlliances.AllianceName;
 
 namespace Game.Tests
 {
@@ -53,28 +52,48 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnAlliancesMissionsReportTheirLinesAndWhichAreDone()
+        public void TheSelectScreenListsTheShownAlliancesMissionsWithThoseDoneAfterAWin()
         {
             using (var world = new World())
             {
                 world.Run(MatchTests.NewMatch);
-                world.Eval(() => { Shell.Instance.Game.GetPlayerAlliance().Surrender(); return 0; });
-                Assert.Equal(new[] { "done " + Text("04_M_played"), "open " + Text("04_M_win"), "open " + Text("04_M_winx2"), "open " + Text("04_M_USA_SAmerica"), "open " + Text("v13_04_HC_win") },
-                    world.Eval(() => Enumerable.Range(0, UnlockManager.Instance.CheckNrOfLineAvailability(Alliance.USA))
-                        .Select(i => (UnlockManager.Instance.CheckLineDone(i, Alliance.USA) ? "done " : "open ") + UnlockManager.Instance.CheckLineMessage(i, Alliance.USA)).ToArray()));
-                Assert.Equal(new[] { true, false }, world.Eval(() => new[] { UnlockManager.Instance.CheckGoalFinish((int)GoalMissions.PLAYEDUSA), UnlockManager.Instance.CheckGoalFinish((int)GoalMissions.WONUSA) }));
+                WinBySurrender(world);
+                string select = world.Run("click Do_Quit_", "click Do_Start_", "click Do_NewGame_", "screen").Replace("\r", "");
+                Assert.Contains("Mission1: [x] " + Text("04_M_played") + "\n", select);
+                Assert.Contains("Mission2: [x] " + Text("04_M_won") + "\n", select);
+                Assert.Contains("Mission3: [ ] " + Text("04_M_winx2") + "\n", select);
+                Assert.Contains("Mission5: [ ] " + Text("v13_04_HC_win") + "\n", select);
+                Assert.Equal(new[] { true, true }, world.Eval(() => new[] { UnlockManager.Instance.CheckGoalFinish((int)GoalMissions.PLAYEDUSA), UnlockManager.Instance.CheckGoalFinish((int)GoalMissions.WONUSA) }));
+                Assert.DoesNotContain("Mission2:", world.Run("click Do_SwipeL_", "screen"));
+            }
+        }
+
+        // Steam is switched on at the start; Kazakhstan is unlocked as the newsletter signup does.
+        [Fact]
+        public void AWonKazakhstanMatchCountsAsAGameAndReachesTheSteamStats()
+        {
+            using (var world = new World())
+            {
+                world.Eval(() => UnlockManager.Instance.unlockedKazakhstan = true);
+                world.Run("click Do_Start_", "click Do_NewGame_", "click Do_SwipeL_");
+                world.Run(MatchTests.NewMatch.Skip(2).ToArray());
+                WinBySurrender(world);
+                Assert.Equal(new[] { 1, 1, 1 }, world.Eval(() => new[] { UnlockManager.Instance.playedKasachstan, SteamStatsAndAchievements.Instance.m_play_total, SteamStatsAndAchievements.Instance.m_win_total }));
             }
         }
 
         [Fact]
-        public void WithSteamSyncOnAWonMatchReachesTheSteamStats()
+        public void AWinAgainstEightEnemiesAndALookAtTheCreditsAreStored()
         {
             using (var world = new World())
             {
-                world.Eval(() => UnlockManager.Instance.SyncWithSteamAchievements = true);
-                world.Run(MatchTests.NewMatch);
+                // Nine alliances unlocked: two wins with each starting alliance and every continent conquered.
+                world.Eval(() => { UnlockManager u = UnlockManager.Instance; u.wonUSA = u.wonWE = u.wonNK = 2; u.conqueredSouthAmerica = u.conqueredAfrica = u.conqueredOzeania = true; u.SaveState(); return 0; });
+                world.Run("click Do_Start_", "click Do_Credits_", "click Do_Back_", "click Do_NewGame_");
+                Assert.Contains("EnemiesText: 8", world.Run(Enumerable.Repeat("click Do_EnemiesUp_", 5).Concat(new[] { "screen" }).ToArray()));
+                world.Run(MatchTests.NewMatch.Skip(2).ToArray());
                 WinBySurrender(world);
-                Assert.Equal(new[] { 1, 1 }, world.Eval(() => new[] { SteamStatsAndAchievements.Instance.m_play_total, SteamStatsAndAchievements.Instance.m_win_total }));
+                Assert.Equal(new[] { 1, 0, 1 }, world.Eval(() => new[] { PlayerPrefs.GetInt("wonAgainstEight"), PlayerPrefs.GetInt("wonAgainstNine"), PlayerPrefs.GetInt("lookedAtCredits") }));
             }
         }
 
