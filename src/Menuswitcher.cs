@@ -383,14 +383,15 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
     /// and the slot) only while it can be researched and its research has not started.
     /// </summary>
     public void updateTechTree() {
-        TechTree techTree = Shell.Instance.Game.GetPlayerAlliance().GetTechTree();
+        AllianceModel player = Shell.Instance.Game.GetPlayerAlliance();
+        TechTree techTree = player.GetTechTree();
         for (int i = 0; i < techlevels.Length; i++) {
             techlevels[i].text = techTree.GetLevel((TechTree.Branches)i).ToString();
             techlevels[i].Commit();
         }
         for (int slot = 0; slot < 2; slot++) {
             transform.Find(MainMenus.Research_2c + "/Do_ResearchSuperWeapon_" + slot).gameObject.SetActive(
-                Shell.Instance.Game.GetPlayerAlliance().SuperWeaponManager.GetAssignedTypeForSlot(slot) == SuperWeaponTypes.NONE
+                player.SuperWeaponManager.GetAssignedTypeForSlot(slot) == SuperWeaponTypes.NONE
                 && techTree.GetSuperWeaponState(PlayerSelection.Instance.ChosenWeapons[slot]) == TechTreeSuperWeapon.WeaponStates.CanResearch);
         }
     }

@@ -117,6 +117,7 @@ namespace Game.Tests
             using (var world = new World())
             {
                 world.Run(NewMatch);
+                // Pausing saves for continue: the ending must clear that save.
                 world.Run("click Do_Pause_", "click Do_Resume_");
                 Disarm(world, "USA_Texas", "USA_California");
                 world.Eval(() => { foreach (var a in Shell.Instance.Game.GetAlliancesList().Where(a => a.IsAI)) foreach (var n in a.Nations) n.Arsenal.Clear(); return 0; });
@@ -171,7 +172,7 @@ namespace Game.Tests
                 world.Eval(() => { AllianceModel usa = Shell.Instance.Game.GetPlayerAlliance();
                     NationModel from = NAP.NAPManager2.Instance.ListPacts.First(p => p.Contains(usa)).ListOfMembers.First(a => a != usa).Nations[0];
                     return from.View.RequestRocketLaunch(usa.Nations[0].Position, false, Weapon.WeaponType.ICBM, from, usa.Nations[0]); });
-                for (int i = 0; i < 60 && world.Eval(() => NAP.NAPManager2.Instance.AreInNAP(Shell.Instance.Game.GetPlayerAlliance(), Shell.Instance.Game.GetPlayerAlliance())); i++) world.Run("wait 0.5");
+                for (int i = 0; i < 60 && world.Eval(() => NAP.NAPManager2.Instance.ListPacts.Any(p => p.Contains(Shell.Instance.Game.GetPlayerAlliance()))); i++) world.Run("wait 0.5");
                 Assert.Contains("pact broken", world.Run("screen"));
             }
         }
