@@ -142,10 +142,18 @@ public class Menuswitcher : MonoBehaviour, IMenuSwitcher {
 
     public void Do_Continue() {
         if (SaveLoad.canContinue()) {
-            SaveLoadUtil.ReadContinueSelection();
-            StartMatch(true);
+            StartSavedMatch(0);
             SaveLoad.Continue();
         }
+    }
+
+    /// <summary>
+    /// Starts the match the slot was saved in (its alliances, enemies, mode and weapons), for the
+    /// slot to be loaded into.
+    /// </summary>
+    public void StartSavedMatch(int slot) {
+        SaveLoadUtil.ReadSelection(slot);
+        StartMatch(true);
     }
 
     public void Do_Credits() {

@@ -169,14 +169,14 @@ public class SaveLoad : MonoBehaviour {
 			menuswitcher.irl.launching = false;
 		}
 
-		// Destroy in-flight rockets
-		menuswitcher.irl.DestroyMyRockets ();
-
 		LoadingDoneEvent = null;
 		LoadingDoneEvent += afterLoadTesting;
 
 		if(File.Exists(filePath))
 		{
+			// Destroy in-flight rockets
+			menuswitcher.irl.DestroyMyRockets ();
+
 			state = States.loading;
 			gamemodel.InitGameForLoad();
 			SaveLoadUtil.BeforeLoadCleanUp();

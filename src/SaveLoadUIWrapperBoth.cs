@@ -40,7 +40,19 @@ public class SaveLoadUIWrapperBoth : MonoBehaviour
     this.saveBtn.OnClick -= new Action(this.HandleSave);
   }
 
-  private void HandleLoad() => SaveLoad.Load(2);
+  /// <summary>
+  /// The running match is reset, which stops its actions, and the saved match is started before
+  /// the slot is loaded into it.
+  /// </summary>
+  private void HandleLoad()
+  {
+    if (SaveLoad.HasSaveGame(2))
+    {
+      Shell.Instance.Game.ResetGame();
+      ((Menuswitcher) Shell.Instance.Game.View.GetMenuSwitcher()).StartSavedMatch(2);
+    }
+    SaveLoad.Load(2);
+  }
 
   private void HandleSave()
   {

@@ -15,14 +15,14 @@ public static class SaveLoadUtil
 	static bool selectionOnly;
 
 	/// <summary>
-	/// A save is loaded into a running match of its alliances, so the continue slot's PlayerSelection
-	/// is read first (every other Load is skipped) to start that match.
+	/// A save is loaded into a running match of its alliances, so the slot's PlayerSelection is read
+	/// first (every other Load is skipped) to start that match.
 	/// </summary>
-	public static void ReadContinueSelection()
+	public static void ReadSelection(int slot)
 	{
 		selectionOnly = true;
 		try {
-			using (FileStream file = File.OpenRead(SaveLoad.getSaveFilePath(0)))
+			using (FileStream file = File.OpenRead(SaveLoad.getSaveFilePath(slot)))
 				SaveLoad.getBinaryFormatter().Deserialize(file);
 		} finally {
 			selectionOnly = false;

@@ -79,7 +79,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AMatchSavedWithThePauseScreensSaveButtonIsBackAfterItsLoadButton()
+        public void AMatchSavedWithThePauseScreensSaveButtonIsBackAfterItsLoadButtonInAnotherMatch()
         {
             using (var world = new World())
             {
@@ -89,7 +89,8 @@ namespace Game.Tests
                 world.Run("click Save", "wait 0.1");
                 string[] saved = world.Eval(() => Facts());
                 Assert.Contains(saved, f => f.StartsWith("rocket at "));
-                world.Run("click Do_Resume_", "wait 20", Pause, "click Load");
+                // A match with one enemy more, whose builds and researches run when Load is pressed.
+                world.Run("click Do_Quit_", "click Do_Start_", "click Do_NewGame_", "click Do_EnemiesUp_", "click Do_StartGame_", "wait 20", Pause, "click Load");
                 Assert.Contains("menu: Game_2a", world.Run("screen"));
                 Assert.Equal(saved, world.Eval(() => Facts()));
             }
