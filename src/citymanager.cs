@@ -56,6 +56,8 @@ public class citymanager : Models.GameStatusListenerMonoBehaviour
 		for(int i = 0; i < allcities.Length; i++)
 		{
 			totalpopulation += allcities[i].population;
+			// A loaded city brings its own flag, so the array is refreshed from the cities.
+			destroyed[i] = allcities[i].destroyed;
 			if(destroyed[i])
 				restpopulation += allcities[i].population;
 		}
