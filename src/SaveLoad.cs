@@ -141,6 +141,7 @@ public class SaveLoad : MonoBehaviour {
 		ss.AddSurrogate(typeof(NAPRequest2), new StreamingContext(StreamingContextStates.All), new SaveLoadSerializationSurrogate<NAPRequest2>());
 
 		formatter.SurrogateSelector = ss;
+		formatter.Binder = new SaveGameBinder();
 
 		return formatter;
 	}
