@@ -199,6 +199,7 @@ public class Weapon : MonoBehaviour, ISaveLoad
         this.ID = (int)info.GetValue("ID", typeof(int));
         this.weaponType = (WeaponType)info.GetValue("weaponType", typeof(WeaponType));
         this.superWeaponType = (SuperWeaponTypes)info.GetValue("superWeaponType", typeof(SuperWeaponTypes));
+        this.isAdvanced = (bool)info.GetValue("isAdvanced", typeof(bool));
         
         this.alliance = SaveLoadUtil.GetAllianceByName(info, "alliance");
 
