@@ -7,12 +7,14 @@ public partial class city : ISaveLoad
 
 	/// <summary>
 	/// Does not create a city. It finds the existing city whose name matches and overwrites its
-	/// state. If no city has that name, mycity is null.
+	/// state. If no city has that name, nothing is restored and the load goes on.
 	/// </summary>
 	public object Load(SerializationInfo info)
 	{
 		string cityname = (string) info.GetValue("name", typeof(System.String));
 		city mycity = new System.Collections.Generic.List<city>(((Menuswitcher)Shell.Instance.Game.View.GetMenuSwitcher()).citymanag.allcities).FirstOrDefault(mcity => cityname == mcity.name);
+		if (mycity == null)
+			return null;
 		mycity.population = (int) info.GetValue("population", typeof(System.Int32));
 		mycity.destroyed =(bool) info.GetValue("destroyed", typeof(bool));
 		if (mycity.destroyed)

@@ -63,6 +63,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASaveHoldingACityThisWorldLacksContinuesAsItWas()
+        {
+            string folder = Frames.NewDataFolder();
+            string[] saved;
+            using (var world = new World(folder))
+            {
+                world.Run(MatchTests.NewMatch);
+                // A city renamed before saving stands for a city the save has and this world lacks.
+                world.Eval(() => UnityEngine.Object.FindObjectOfType<city>().name = "Atlantis");
+                world.Run(Pause, "wait 0.1");
+                saved = world.Eval(() => Facts());
+            }
+            using (var world = new World(folder))
+            {
+                world.Run("click Do_Start_", "click Do_Continue_");
+                Assert.Equal(saved, world.Eval(() => Facts()));
+            }
+        }
+
+        [Fact]
         public void AStealthBomberInFlightIsRebuiltAndStrikesAfterAContinue()
         {
             string folder = Frames.NewDataFolder();
