@@ -253,7 +253,7 @@ public class SaveLoad : MonoBehaviour {
 				NationModel attacker = SaveLoadUtil.GetNationByName (expansionInfo.attacker);
 				NationModel target = SaveLoadUtil.GetNationByName (expansionInfo.target);
 				if (target.CurrentState != NationState.States.getaquired)
-					break;
+					continue;
 				target.CurrentState = NationState.States.idle;
 				Agent agent = SaveLoadUtil.getAgent (attacker, Subcommandante.Ministers.INTERIOR);
 
@@ -411,11 +411,13 @@ public class SaveLoad : MonoBehaviour {
 		var formatter = getBinaryFormatter();
 		UnityEngine.Debug.Log ("Saving to "+filePath);
 		FileStream file = File.Create(filePath);
-		formatter.Serialize (file, save);
-		file.Close ();
-
-		//No crashes = SaveComplete
-		state = States.idle;
+		try{
+			formatter.Serialize (file, save);
+		}finally{
+			file.Close ();
+			//Done or crashed, the save is no longer running
+			state = States.idle;
+		}
 
 		UnityEngine.Debug.Log ("Saving Done");
 	}
