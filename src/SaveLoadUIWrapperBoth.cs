@@ -57,6 +57,8 @@ public class SaveLoadUIWrapperBoth : MonoBehaviour
   private void HandleSave()
   {
     SaveLoad.Save(2);
+    if (!((UnityEngine.Object) this.loadBtn != (UnityEngine.Object) null))
+      return;
     // Wires and shows the load button right after saving, since a save now exists.
     if (!this.loadRegistered)
       this.loadBtn.OnClick += new Action(this.HandleLoad);
