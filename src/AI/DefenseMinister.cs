@@ -46,9 +46,12 @@ namespace AI
 
         public override void TearDown()
         {
-            // Assumes techTree is non-null. Resetting the slots to NONE keeps a later reuse from
-            // building a stale superweapon.
-            techTree.SuperWeaponUpdateEvent -= OnSuperWeaponUpdate;
+            // Unsubscribes only when a tech tree exists, as Init subscribes. Resetting the slots to
+            // NONE keeps a later reuse from building a stale superweapon.
+            if (techTree != null)
+            {
+                techTree.SuperWeaponUpdateEvent -= OnSuperWeaponUpdate;
+            }
             acceptedOrders.Clear();
             SWAvailableToBuild = new Dictionary<int, SuperWeaponTypes>
             {

@@ -54,8 +54,8 @@ namespace AI
         public override void TearDown()
         {
             // Removal works with a fresh delegate because delegates on the same method and target
-            // compare equal. TearDown assumes techTree is non-null, unlike Init.
-            techTree.SuperWeaponUpdateEvent -= new System.EventHandler<SuperWeaponUpdateArgs>(OnSuperWeaponUpdate);
+            // compare equal. Like Init, TearDown skips it without a tech tree.
+            if (techTree != null) techTree.SuperWeaponUpdateEvent -= new System.EventHandler<SuperWeaponUpdateArgs>(OnSuperWeaponUpdate);
             acceptedOrders.Clear();
             SWAvailableToUse = new Dictionary<int, SuperWeaponTypes>() { { 0, SuperWeaponTypes.NONE }, { 1, SuperWeaponTypes.NONE } };
             base.TearDown();
@@ -193,7 +193,7 @@ namespace AI
 
                             // Beyond 52 only an ICBM is sent, between 35 and 52 an ICBM or IRBM,
                             // and within 35 any of cruise, ICBM or IRBM. The first matching nation
-                            // launches and the method returns.
+                            // launches and the method returns; a nation without one goes on to the next.
                             if (dist > 2704f && n.HasWeaponOfType(Weapon.WeaponType.ICBM))
                             {
                                 n.RequestRocketLaunch(this, attackNation.Position, attackNation);
@@ -201,7 +201,7 @@ namespace AI
                                 return;
                             }
 
-                            if (dist > 1225f)
+                            if (dist > 1225f && dist <= 2704f)
                             {
                                 if (n.HasWeaponOfType(Weapon.WeaponType.ICBM) || n.HasWeaponOfType(Weapon.WeaponType.IRBM))
                                 {
@@ -211,8 +211,8 @@ namespace AI
                                 }
                             }
 
-                            if (n.HasWeaponOfType(Weapon.WeaponType.Cruise) || n.HasWeaponOfType(Weapon.WeaponType.ICBM)
-                            || n.HasWeaponOfType(Weapon.WeaponType.IRBM))
+                            if (dist <= 1225f && (n.HasWeaponOfType(Weapon.WeaponType.Cruise) || n.HasWeaponOfType(Weapon.WeaponType.ICBM)
+                            || n.HasWeaponOfType(Weapon.WeaponType.IRBM)))
                             {
                                 n.RequestRocketLaunch(this, attackNation.Position, attackNation);
                                 decisionMap.ReportDraw(DecisionMap.DrawType.Attack, DME.Alliance, attackNation.Alliance);

@@ -63,8 +63,8 @@ namespace AI
 
 
             NationModel expandNation = null;
-            // The first active nation in random order that borders a neutral or destroyed nation
-            // is picked to expand.
+            // The first active nation in random order that borders an idle or destroyed nation of
+            // no alliance is picked to expand.
             foreach (NationModel n in nations)
             {
                 if (n.CurrentState == NationState.States.active)
@@ -73,7 +73,7 @@ namespace AI
                     foreach (NationView neighbor in n.AllNeighbors)
                     {
                         neighborModel = neighbor.GetModel();
-                        if (neighborModel.CurrentState == NationState.States.idle || neighborModel.CurrentState == NationState.States.destroyed)
+                        if (neighborModel.Alliance == null && (neighborModel.CurrentState == NationState.States.idle || neighborModel.CurrentState == NationState.States.destroyed))
                         {
                             expandNation = n;
                             break;
@@ -86,9 +86,8 @@ namespace AI
 
             if (expandNation != null)
             {
-                // This shuffles the nation's own neighbour list in place. The target must also
-                // belong to no alliance, which the search above did not require, so this can still
-                // fail.
+                // This shuffles the nation's own neighbour list in place. The search above found such
+                // a neighbour, so a target is found.
                 List<NationView> neighbors = expandNation.AllNeighbors;
                 neighbors.Shuffle();
 

@@ -26,14 +26,14 @@ namespace AI {
         }
 
         public Models.NationModel AttackingNation { get { return _attackingNation; } }
-        public Models.AllianceModel AttackingAlliance { get { return _attackedNation.Alliance; } }
+        public Models.AllianceModel AttackingAlliance { get { return _attackingNation.Alliance; } }
         public Models.NationModel AttackedNation { get { return _attackedNation; } }
         /// <summary>
         /// Returns null when the attacked nation belongs to no alliance; such rockets never match
         /// an alliance query in RocketMap.
         /// </summary>
         public Models.AllianceModel AttackedAlliance { get {
-            if(_attackingNation == null) { Debug.LogError("_attackingNation == null"); return null; }
+            if(_attackedNation == null) { Debug.LogError("_attackedNation == null"); return null; }
             if (_attackedNation.Alliance != null) {
                 return _attackedNation.Alliance;
             }

@@ -45,9 +45,9 @@ namespace AI {
         }
 
         public Models.AllianceModel GetRandomAlliance() {
-            // If Next has an exclusive upper bound, the last alliance is never picked. With a
-            // single entry, the range is 0 to 0.
-            int eval = Models.GameModel.Random.Next( 0, tft.Count - 1 );
+            // Returns null when no alliance is recorded, as GetMostEvilAlliance does.
+            if(tft.Count == 0) return null;
+            int eval = Models.GameModel.Random.Next( 0, tft.Count );
 
             return tft.ElementAt(eval).Value.Alliance;
         }

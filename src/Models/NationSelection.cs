@@ -211,13 +211,14 @@ namespace Models
         }
         /// <summary>
         /// Enemy neighbours of all active selected nations, with duplicates removed through a
-        /// HashSet. Unlike the other members, it does not check currentSelection for null.
+        /// HashSet. A null selection gives an empty list.
         /// </summary>
         public List<NationView> AllNeighbors
         {
             get
             {
                 var helper = new List<NationView>();
+                if (currentSelection == null) return helper;
 
                 foreach (var n in this.currentSelection)
                     if (n.CurrentState == NationState.States.active)
@@ -305,10 +306,9 @@ namespace Models
             foreach (var n in currentSelection) this.firstStrikeGlobe.DrawATarget(point, n);
         }
         /// <summary>
-        /// Position of the most recently added nation. Last() throws when the selection exists but
-        /// is empty.
+        /// Position of the most recently added nation, or zero when the selection is null or empty.
         /// </summary>
-        public Vector3 Position { get { return currentSelection == null ? Vector3.zero : currentSelection.Last().Position; } }
+        public Vector3 Position { get { return currentSelection == null || currentSelection.Count == 0 ? Vector3.zero : currentSelection.Last().Position; } }
 
         public void RequestInterceptorLaunch(Weapon weapon)
         {

@@ -52,5 +52,17 @@ namespace Game.Tests
                 Assert.Equal(health, world.Eval(() => Shell.Instance.Game.GetAlliancesList().First(a => a.IsAI).Nations[0].Health));
             }
         }
+
+        [Fact]
+        public void TitForTatsRandomPickReachesTheLastRecordedAlliance()
+        {
+            using (var world = new World())
+            {
+                world.Run(MatchTests.NewMatch);
+                Assert.Equal(2, world.Eval(() => { TitForTat tft = new TitForTat(); AllianceModel[] ai = Shell.Instance.Game.GetAlliancesList().Where(a => a.IsAI).Take(2).ToArray();
+                    foreach (var a in ai) tft.AddDraw(true, a);
+                    return Enumerable.Range(0, 40).Select(i => tft.GetRandomAlliance()).Distinct().Count(); }));
+            }
+        }
     }
 }
