@@ -84,6 +84,7 @@ public class Subcommandante : Agent, Models.IMenuSwitcherRelaySender, ISaveLoad
 
 		// setup event handlers
 		SetUpGameModelHandlers();
+		JumpOnFirstStrikeBandwagonEvent += HandleJumpOnFirstStrikeBandwagonEvent;
 	}
 
 	/// <summary>

@@ -382,7 +382,7 @@ namespace Models {
 		}
 
 		private void ResumeAlliance () {
-			_running = true;
+			_running = _runningBeforePause;
 		}
 
 		private void StopAlliance() {
@@ -519,6 +519,8 @@ namespace Models {
             got._blockedByNAP = (bool)info.GetBoolean("_blockedByNAP");
 
             IPlayer player = (IPlayer)info.GetValue("player", typeof(IPlayer));
+            // The player the match started with is torn down, so only the loaded AI keeps handlers.
+            got.player.TearDown();
             got.SetPlayer(player);
             // The player is linked back before super weapons are set up, since SetUpSuperWeapons
             // checks IsHuman through the player.

@@ -62,6 +62,12 @@ namespace NAP {
             }
         }
 
+        // Stops the bar without raising either event and unhooks the view.
+        public void AbortRequest () {
+            pv.AbortRequest ();
+            CleanUp (pv);
+        }
+
         private void CleanUp ( NAPRequestProgressView pv ) {
             pv.ProgressBarFullEvent -= HandleProgressBarFullEvent;
             pv.ProgressBarCancelledEvent -= HandleProgressBarCancelledEvent;
@@ -140,8 +146,9 @@ namespace NAP {
             if ( runningNAP.Requester.IsHuman || runningNAP.Requestee.IsHuman ) {
                 NAPAlert.Create ( NAPAlert.NAPAlertType.Failure,runningNAP.Requestee );
             }
-            // Cancelling through the manager handler does not stop the progress view or unhook its
-            // events; it only releases the blocks and drops the request.
+            // The progress view is stopped and unhooked first; the manager handler then releases
+            // the blocks and drops the request.
+            runningNAP.AbortRequest ();
             OnRequestProgressCancelled ( runningNAP, "attack_during_request" );
         }
 
@@ -261,9 +268,10 @@ namespace NAP {
                 NAPRequest2 req = GetNAPRequestByAlliance ( alliance );
                 req.Requester.ReleaseNAPBlock ();
                 req.Requestee.ReleaseNAPBlock ();
+                req.AbortRequest ();
                 OnRequestProgressCancelled ( req, "internal: alliance destroyed" );
             }
-            else if ( AreInNAP ( alliance,alliance ) ) {
+            if ( AreInNAP ( alliance,alliance ) ) {
                 ReleaseNAP ( alliance );
             }
 

@@ -176,5 +176,49 @@ namespace Game.Tests
                 Assert.Contains("pact broken", world.Run("screen"));
             }
         }
+
+        [Fact]
+        public void AComputerAllianceStoppedForHavingNoRocketsStaysStoppedAfterAPause()
+        {
+            using (var world = new World())
+            {
+                world.Run(NewMatch);
+                world.Run("wait 6");
+                string name = world.Eval(() => { AllianceModel a = Shell.Instance.Game.GetAlliancesList().First(x => x.IsAI);
+                    foreach (var n in a.Nations) n.Arsenal.Clear(); a.GetPlayer().DME.SetDirtyFlag(); return a.Name.ToString(); });
+                world.Run("wait 6");
+                Assert.False(world.Eval(n => Shell.Instance.Game.GetAlliancesList().First(a => a.Name.ToString() == n).Running, name));
+                world.Run("click Do_Pause_", "click Do_Resume_", "wait 1");
+                Assert.False(world.Eval(n => Shell.Instance.Game.GetAlliancesList().First(a => a.Name.ToString() == n).Running, name));
+            }
+        }
+
+        [Fact]
+        public void AnAttackDuringThePlayersPactRequestStopsItsProgressBar()
+        {
+            using (var world = new World())
+            {
+                world.Run(MatchStart);
+                world.Run("click Do_Diplomacy_", "click NAPListEntry(Clone)/Select", "click CreatePact", "wait 2");
+                world.Eval(() => { NAP.NAPManager2.Instance.ReportAttackDuringNAPRequest(Shell.Instance.Game.GetPlayerAlliance()); return 0; });
+                Assert.False(world.Eval(() => NAP.NAPView2.Instance.progressView.gameObject.activeSelf));
+            }
+        }
+
+        [Fact]
+        public void APactPartnerDestroyedWhileRequestingAnotherPactLeavesItsPact()
+        {
+            using (var world = new World())
+            {
+                world.Run(MatchStart);
+                world.Run("click Do_Diplomacy_", "click NAPListEntry(Clone)/Select", "click CreatePact", "wait 11");
+                world.Eval(() => { AllianceModel usa = Shell.Instance.Game.GetPlayerAlliance();
+                    AllianceModel partner = NAP.NAPManager2.Instance.ListPacts.First(p => p.Contains(usa)).ListOfMembers.First(a => a != usa);
+                    NAP.NAPManager2.Instance.TryNAPRequest(partner, Shell.Instance.Game.GetAlliancesList().First(a => a != usa && a != partner));
+                    foreach (var n in partner.Nations.ToArray()) n.ReceiveDamage(100); return 0; });
+                world.Run("wait 1");
+                Assert.Equal(0, world.Eval(() => NAP.NAPManager2.Instance.ListPacts.Count));
+            }
+        }
     }
 }

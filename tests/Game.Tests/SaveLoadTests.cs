@@ -40,6 +40,9 @@ namespace Game.Tests
                 world.Run("click Do_Start_", "click Do_Continue_");
                 Assert.Contains("menu: Game_2a", world.Run("screen"));
                 Assert.Equal(saved, world.Eval(() => Facts()));
+                // Each loaded AI joins the other alliances' first strikes.
+                Assert.True(world.Eval(() => { var e = (System.Delegate)typeof(Subcommandante).GetField("JumpOnFirstStrikeBandwagonEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                    return Shell.Instance.Game.GetAlliancesList().All(a => e.GetInvocationList().Any(d => d.Target == ((NPlayer)a.GetPlayer()).AI)); }));
             }
         }
 
