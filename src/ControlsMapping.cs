@@ -69,17 +69,17 @@ public class ControlsMapping : GameStatusListenerMonoBehaviour
 	{
 		for(int i = 0; i < myButtons.Count; i++)
 		{
-			// Row i shows action i + StartKeysToDisplay, which matches the population order only
-			// while no action in that range was skipped.
-			PlayerAction action = IM.KeyboardController.Actions[i + StartKeysToDisplay];
-			string actionName = LocalizationManager.UseRussianFont ? LocalizationManager.getLocalizedString(LocalizationStrings[i + StartKeysToDisplay], "---").ToUpper() : LocalizationManager.getLocalizedString(LocalizationStrings[i + StartKeysToDisplay], "---").ToLower();
+			// A row's action index is its slot in allKeys, since skipped actions get no row.
+			int index = Array.IndexOf(allKeys, myButtons[i]);
+			PlayerAction action = IM.KeyboardController.Actions[index];
+			string actionName = LocalizationManager.UseRussianFont ? LocalizationManager.getLocalizedString(LocalizationStrings[index], "---").ToUpper() : LocalizationManager.getLocalizedString(LocalizationStrings[index], "---").ToLower();
 			myButtons[i].transform.GetChild(1).GetComponent<tk2dTextMesh>( ).text = actionName;
 			myButtons[i].transform.GetChild(1).GetComponent<tk2dTextMesh>( ).Commit( );
-			myButtons[i].transform.GetChild(1).GetComponent<LocalizeThis>( ).myID = LocalizationStrings[i + StartKeysToDisplay];
+			myButtons[i].transform.GetChild(1).GetComponent<LocalizeThis>( ).myID = LocalizationStrings[index];
 			
 			myButtons[i].transform.GetChild(2).GetComponent<tk2dTextMesh>( ).text = actionName;
 			myButtons[i].transform.GetChild(2).GetComponent<tk2dTextMesh>( ).Commit( );
-			myButtons[i].transform.GetChild(2).GetComponent<LocalizeThis>( ).myID = LocalizationStrings[i + StartKeysToDisplay];
+			myButtons[i].transform.GetChild(2).GetComponent<LocalizeThis>( ).myID = LocalizationStrings[index];
 			
 			// Throws if a rebind left the action with no bindings, since First() needs at least
 			// one element.
@@ -93,15 +93,16 @@ public class ControlsMapping : GameStatusListenerMonoBehaviour
 	{
 		for(int i = 0; i < myButtons.Count; i++)
 		{
-			PlayerAction action = IM.KeyboardController.Actions[i + StartKeysToDisplay];
-			string actionName = LocalizationManager.UseRussianFont ? LocalizationManager.getLocalizedString(LocalizationStrings[i + StartKeysToDisplay], "---").ToUpper() : LocalizationManager.getLocalizedString(LocalizationStrings[i + StartKeysToDisplay], "---").ToLower();
+			int index = Array.IndexOf(allKeys, myButtons[i]);
+			PlayerAction action = IM.KeyboardController.Actions[index];
+			string actionName = LocalizationManager.UseRussianFont ? LocalizationManager.getLocalizedString(LocalizationStrings[index], "---").ToUpper() : LocalizationManager.getLocalizedString(LocalizationStrings[index], "---").ToLower();
 			myButtons[i].transform.GetChild(1).GetComponent<tk2dTextMesh>( ).text = actionName;
 			myButtons[i].transform.GetChild(1).GetComponent<tk2dTextMesh>( ).Commit( );
-			myButtons[i].transform.GetChild(1).GetComponent<LocalizeThis>( ).myID = LocalizationStrings[i + StartKeysToDisplay];
+			myButtons[i].transform.GetChild(1).GetComponent<LocalizeThis>( ).myID = LocalizationStrings[index];
 			
 			myButtons[i].transform.GetChild(2).GetComponent<tk2dTextMesh>( ).text = actionName;
 			myButtons[i].transform.GetChild(2).GetComponent<tk2dTextMesh>( ).Commit( );
-			myButtons[i].transform.GetChild(2).GetComponent<LocalizeThis>( ).myID = LocalizationStrings[i + StartKeysToDisplay];
+			myButtons[i].transform.GetChild(2).GetComponent<LocalizeThis>( ).myID = LocalizationStrings[index];
 			// Child 2 is the highlight copy of the label shown while listening; the reset view
 			// hides it.
 			myButtons[i].transform.GetChild(2).gameObject.SetActive(false);
@@ -216,7 +217,8 @@ public class ControlsMapping : GameStatusListenerMonoBehaviour
 	private void Rebind(int index)
 	{
 		// Old bindings are cleared before listening, so until a new key arrives the action has no
-		// binding.
+		// binding; a cancelled rebind loads them back from boundControls.
+		boundControls = IM.KeyboardController.Save();
 		IM.KeyboardController.Actions[index].ClearBindings();
 		IM.KeyboardController.Actions[index].ListenForBinding();
 		// Color takes components in the 0 to 1 range, so 241 and 199 are clamped to full
@@ -264,6 +266,7 @@ public class ControlsMapping : GameStatusListenerMonoBehaviour
 			//stop listening for all options
 			IM.KeyboardController.Actions[i].StopListeningForBinding();
         }
+		if (mapping) IM.KeyboardController.Load(boundControls);
 		mapping = false;
 		ResetBindingDisplays();
 	}
@@ -473,4 +476,9 @@ public class ControlsMapping : GameStatusListenerMonoBehaviour
 	/// Static, so it is shared by every ControlsMapping instance.
 	/// </summary>
 	public static bool mapping = false;
+
+	/// <summary>
+	/// The bindings saved just before a rebind cleared its action, for a cancel to restore.
+	/// </summary>
+	public static string boundControls;
 }

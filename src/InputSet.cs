@@ -160,11 +160,12 @@ public class InputSet : PlayerActionSet {
 		// should be rejected.
 		// Here we reject the default binding if it is so bound.
 		inputSet.ListenOptions.OnBindingFound = (action, binding) => {
-			// Escape cancels remapping. Listening stops, the shared mapping flag is cleared and
-			// every ControlsMapping redraws its labels. Returning false keeps Escape from being
-			// stored as the new binding.
+			// Escape cancels remapping. Listening stops, the bindings from before the rebind come
+			// back, the shared mapping flag is cleared and every ControlsMapping redraws its labels.
+			// Returning false keeps Escape from being stored as the new binding.
 			if (binding == new KeyBindingSource( Key.Escape )) {
 				action.StopListeningForBinding();
+				inputSet.Load(ControlsMapping.boundControls);
                 ControlsMapping.mapping = false;
                 ControlsMapping[] cmapping = GameObject.FindObjectsOfType<ControlsMapping>();
                 foreach (ControlsMapping cm in cmapping)

@@ -252,6 +252,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EscapeCancelsARemapAndTheOldKeyStillWorks()
+        {
+            using (World world = Match())
+            {
+                world.Run("key P", "click KeyRebind13", "key Escape", "click Do_Resume_", "tap USA_California", "key A");
+                Assert.Equal(PlayerView.Command.readyattack.ToString(), world.Eval(() => View.selectedcommand.ToString()));
+            }
+        }
+
+        [Fact]
         public void EachHotkeyReachesTheMethodItsButtonReaches()
         {
             using (World world = Match())
