@@ -47,8 +47,7 @@ public class LookUpTextureColor: MonoBehaviour {
 				
 		pickupLayerMask = (LayerMask)512;
 
-        // The layer mask is passed as the distance argument, not as a mask.
-        if (!Physics.Raycast(worldposition, -worldposition, out hit,(float)RaycastLayerMask))
+        if (!Physics.Raycast(worldposition, -worldposition, out hit, Mathf.Infinity, RaycastLayerMask))
             return null;
 			
 		if(hit.collider.gameObject.tag=="selector") {
@@ -74,24 +73,24 @@ public class LookUpTextureColor: MonoBehaviour {
 		RaycastHit hit;
 		// The first cast's result is only a starting value and can be replaced by the RaycastAll
 		// loop below.
-		Physics.Raycast(mycam.ScreenPointToRay(mouseposition), out hit, RaycastLayerMask);
+		Physics.Raycast(mycam.ScreenPointToRay(mouseposition), out hit, Mathf.Infinity, RaycastLayerMask);
 		
 		if(castForAll) {
 			RaycastHit[] checknext = 
-				Physics.RaycastAll(mycam.ScreenPointToRay(mouseposition),RaycastLayerMask);
+				Physics.RaycastAll(mycam.ScreenPointToRay(mouseposition), Mathf.Infinity, RaycastLayerMask);
 			float boost=0;
 			if(checknext.Length>0) {
 				foreach (RaycastHit nexthit in checknext)
 				{
-	    			if(ignoreOverlays && hit.collider.gameObject.layer!=11) {
-						if(hit.point.sqrMagnitude>boost) {
-							boost = hit.point.sqrMagnitude;
+	    			if(ignoreOverlays && nexthit.collider.gameObject.layer!=11) {
+						if(nexthit.point.sqrMagnitude>boost) {
+							boost = nexthit.point.sqrMagnitude;
 							hit = nexthit;
 						}
 					}
-					else {
-						if(hit.point.sqrMagnitude>boost) {
-							boost = hit.point.sqrMagnitude;
+					else if(!ignoreOverlays) {
+						if(nexthit.point.sqrMagnitude>boost) {
+							boost = nexthit.point.sqrMagnitude;
 							hit = nexthit;
 						}
 					}

@@ -47,7 +47,7 @@ public class WriteFogAlpha : GameStatusListenerMonoBehaviour
         // dit zorgt ervoor dat je raycast gewoon tot het middelpunt gaat
 
         LayerMask layerMask = 1 << 9;
-        if (!Physics.Raycast(worldposition, -worldposition, out rhit, layerMask))
+        if (!Physics.Raycast(worldposition, -worldposition, out rhit, Mathf.Infinity, layerMask))
             return false;
 
         if (rhit.collider.gameObject.tag == "selector")
