@@ -41,9 +41,9 @@ public class NationRotations : GameStatusListenerMonoBehaviour {
 		{
 			
 			currentRotation = Vector3.Lerp(startRotation, targetRotation, (1/rotateTime)*currentRotateTime);
-			// deltaTime is scaled, so dividing by timeScale keeps the turn in real seconds. At
-			// timeScale 2 the step is halved, so a 1 s turn still takes 1 real second.
-			currentRotateTime+=Time.deltaTime/Time.timeScale;
+			// unscaledDeltaTime keeps the turn in real seconds, also while paused. At timeScale 2
+			// a 1 s turn still takes 1 real second.
+			currentRotateTime+=Time.unscaledDeltaTime;
 			Apply();
 			if(currentRotateTime >= rotateTime)
 			{
@@ -58,7 +58,7 @@ public class NationRotations : GameStatusListenerMonoBehaviour {
 		if(idleRotate){
 			// A negative rotationSpeed lowers yaw by 3 degrees per real second. The += also stores
 			// the new y back in currentRotation.
-			currentRotation = new Vector3(currentRotation.x,currentRotation.y += Time.deltaTime*rotationSpeed/Time.timeScale,currentRotation.z);
+			currentRotation = new Vector3(currentRotation.x,currentRotation.y += Time.unscaledDeltaTime*rotationSpeed,currentRotation.z);
 			Apply();
 		}
 		
@@ -77,7 +77,12 @@ public class NationRotations : GameStatusListenerMonoBehaviour {
 		rotationSpeed = -3f; 
 		idleRotate = true;
 		trueWinRotate = false;
-        // OnDisable removes this recognizer and unsubscribes from it.
+        // OnDisable removes this recognizer and unsubscribes from it; a reset while enabled
+        // removes the previous one here.
+        if (swiper != null) {
+            swiper.Updated -= OnSwipe;
+            FingersScript.Instance.RemoveGesture(swiper);
+        }
         swiper = new SwipeGestureRecognizer();
         swiper.Direction = SwipeGestureRecognizerDirection.Any;
         swiper.DirectionThreshold = 1.0f; // allow a slope of up to 1.0 in either direction

@@ -7,6 +7,6 @@ public class PlanetRotate : MonoBehaviour
     void Update()
     {
         // Turns speed degrees per second of scaled time, so it stops while paused.
-        transform.Rotate(transform.up * Time.deltaTime * speed);
+        transform.Rotate(Vector3.up * Time.deltaTime * speed);
     }
 }

@@ -11,8 +11,7 @@ public class orbit: MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Dividing by timeScale keeps the spin rate independent of game speed; a timeScale of zero
-		// makes this divide by zero.
-		transform.Rotate (0F, rotationSpeed * Time.deltaTime / Time.timeScale, 0F);
+		// Unscaled time keeps the spin rate independent of game speed, also while paused.
+		transform.Rotate (0F, rotationSpeed * Time.unscaledDeltaTime, 0F);
 	}
 }
