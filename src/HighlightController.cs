@@ -118,8 +118,8 @@ public class HighlightController : HUDButton, ISaveLoad {
         UpdateButtonState();
 
         if (cooldownProgress > 0) {
-            // A resumed cooldown uses a 15 second duration, unlike the 60 seconds of a fresh one.
-            ShowProgressBar(15, cooldownProgress);
+            // A resumed cooldown uses the 60 second duration of a fresh one.
+            ShowProgressBar(60f, cooldownProgress);
         }
     }
 }
