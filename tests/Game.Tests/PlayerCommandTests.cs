@@ -46,6 +46,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATapRightAfterResumingFromThePauseZoomSelectsTheNation()
+        {
+            using (World world = Match())
+            {
+                world.Run("key P", "wait 2", "click Do_Resume_", "tap USA_Texas");
+                Assert.Equal(new[] { "USA_Texas" }, world.Eval(() => Selected()));
+            }
+        }
+
+        [Fact]
         public void ShiftF1StoresTheSelectionF1RecallsItAndCtrlASelectsTheWholeAlliance()
         {
             using (World world = Match())
