@@ -46,6 +46,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATapRightAfterResumingFromThePauseZoomSelectsTheNation()
+        {
+            using (World world = Match())
+            {
+                world.Run("key P", "wait 2", "click Do_Resume_", "tap USA_Texas");
+                Assert.Equal(new[] { "USA_Texas" }, world.Eval(() => Selected()));
+            }
+        }
+
+        [Fact]
         public void ShiftF1StoresTheSelectionF1RecallsItAndCtrlASelectsTheWholeAlliance()
         {
             using (World world = Match())
@@ -248,6 +258,16 @@ namespace Game.Tests
                 world.Run("click ResetControls");
                 Assert.Contains("KeyRebind13/Label: a", world.Run("screen"));
                 Assert.False(world.Eval(() => PlayerPrefs.HasKey("mappedControls")));
+            }
+        }
+
+        [Fact]
+        public void EscapeCancelsARemapAndTheOldKeyStillWorks()
+        {
+            using (World world = Match())
+            {
+                world.Run("key P", "click KeyRebind13", "key Escape", "click Do_Resume_", "tap USA_California", "key A");
+                Assert.Equal(PlayerView.Command.readyattack.ToString(), world.Eval(() => View.selectedcommand.ToString()));
             }
         }
 
