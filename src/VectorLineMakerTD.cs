@@ -77,9 +77,9 @@ public class VectorLineMakerTD : MonoBehaviour
 		if (animated)
 		{
 			rotation = rotation + anglespeed * Time.fixedDeltaTime;
-			linepoints[0] = new Vector2(center.x + newinsideradius * Mathf.Cos(rotation * 2f * Mathf.PI), center.y + newinsideradius * Mathf.Sin(rotation * 2f * Mathf.PI));
-			linepoints[1] = new Vector2(center.x + newoutsideradius * Mathf.Cos(rotation * 2f * Mathf.PI), center.y + newoutsideradius * Mathf.Sin(rotation * 2f * Mathf.PI));
-			// The Vector2 array is changed in place after the line was built from its ToList copy.
+			myLine.points2[0] = new Vector2(center.x + newinsideradius * Mathf.Cos(rotation * 2f * Mathf.PI), center.y + newinsideradius * Mathf.Sin(rotation * 2f * Mathf.PI));
+			myLine.points2[1] = new Vector2(center.x + newoutsideradius * Mathf.Cos(rotation * 2f * Mathf.PI), center.y + newoutsideradius * Mathf.Sin(rotation * 2f * Mathf.PI));
+			// The line's own points are changed in place, since it was built from a ToList copy of the array.
 			myLine.Draw();
 		}
 	}
@@ -112,11 +112,12 @@ public class VectorLineMakerTD : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Draws a new line without destroying the current one.
+	/// Destroys the current line and draws a new one.
 	/// </summary>
 	public void RedrawIt(float newRot)
 	{
 		rotation = newRot;
+		VectorLine.Destroy (ref myLine);
 		DrawIt();
 	}
 	

@@ -135,7 +135,8 @@ public class VectorSegmentTD : MonoBehaviour
         segmentDegree = width;
         myColor = theColor;
 
-        // DrawIt creates a new arc line without destroying the current one.
+        // The current arc line is destroyed before DrawIt creates a new one.
+        VectorLine.Destroy(ref myLine);
         DrawIt();
     }
 }

@@ -32,7 +32,8 @@ public class vectorlinks : MonoBehaviour {
       
       
 
-      // Each call makes a new line, and only the latest is kept in myLine for DestroyTheLine.
+      // Each call replaces the previous line, which is destroyed first, so myLine holds the only one for DestroyTheLine.
+      VectorLine.Destroy(ref myLine);
       myLine = new VectorLine("MyLine", linePoints.ToList(), lineMat.mainTexture, linethick);
       myLine.color = Color.cyan;
       myLine.material = lineMat;
