@@ -44,6 +44,11 @@ public class SuperWeaponManagerView : GameStatusListenerMonoBehaviour, ISuperWea
 	{
 		SetupGameStatusListener();
 	}
+
+	private void OnDestroy ()
+	{
+		TearDownGameStatusListener();
+	}
 	
 	public SuperWeaponManagerModel GetModel ()
 	{	
