@@ -565,8 +565,8 @@ public class NationView : GameStatusListenerMonoBehaviour, INationView, IObserve
                 buildprogress.Updatepercentage(1f / waitingTime * waiting);
             }
             yield return new WaitForEndOfFrame();
-            expandCoroutine = null;
         }
+        expandCoroutine = null;
         this.DestroyExpander();
         // The target is taken only if it still has no alliance when the timer ends. Otherwise
         // OnExpanded receives null, meaning nothing was gained.
@@ -780,8 +780,8 @@ public class NationView : GameStatusListenerMonoBehaviour, INationView, IObserve
                 buildprogress.Updatepercentage(1f / waitingTime * waiting);
             }
             yield return new WaitForEndOfFrame();
-            researchCoroutine = null;
         }
+        researchCoroutine = null;
         // Research progress is applied before OnReseached so the model sees the new tech level.
         techTree.UpdateResearch(branch);
         model.OnReseached();

@@ -92,6 +92,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnExpansionAndAResearchRunningWhenTheMatchIsWonStopWithIt()
+        {
+            using (var world = new World())
+            {
+                world.Run(NewMatch);
+                world.Run("tap USA_Texas", "click SelectExpand_", "tap MX_Mexico", "tap USA_California", "click SelectResearch_", "click Do_Research_MISSILE", "wait 2");
+                world.Eval(() => { foreach (var a in Shell.Instance.Game.GetAlliancesList().Where(a => !a.IsHuman).ToArray()) foreach (var n in a.Nations.ToArray()) n.ReceiveDamage(100); return 0; });
+                Assert.Contains("ResultText: you won", world.Run("wait 40", "screen"));
+                Assert.True(world.Eval(() => NationView.GetNation("MX_Mexico").Model.Alliance == null));
+                Assert.Equal(0, world.Eval(() => Shell.Instance.Game.GetPlayerAlliance().GetTechTree().GetLevel(AI.TechTree.Branches.MISSILE)));
+            }
+        }
+
+        [Fact]
         public void AMatchIsLostWhenThePlayersAllianceIsDestroyed()
         {
             using (var world = new World())
