@@ -634,6 +634,8 @@ public class NationView : GameStatusListenerMonoBehaviour, INationView, IObserve
 
         try
         {
+            // One burn runs at a time: its timer and its spread are shared by all targets.
+            if (burnCoroutine != null) this.StopCoroutine(burnCoroutine);
             burnCoroutine = BurnToSub(targetNation);
             this.StartCoroutine(burnCoroutine);
         }

@@ -119,6 +119,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASiloBurnSpreadingToTwoNeighboursDestroysTheNationAfterTwentySeconds()
+        {
+            using (var world = new World())
+            {
+                world.Eval(() => Seed());
+                world.Run(MatchTests.NewMatch);
+                world.Run("tap USA_California", "click SelectBuild_", "click BuildRequest1", "wait 9");
+                // Its two rockets pick both neighbours, Texas and British Columbia, to burn next.
+                world.Eval(() => { Nation("USA_California").SiloBurnerHit(1, 1, Nation("AF_SouthAfrika").View, false); return true; });
+                world.Run("wait 12");
+                Assert.False(world.Eval(() => Nation("USA_California").WasDestroyed));
+                world.Run("wait 10");
+                Assert.True(world.Eval(() => Nation("USA_California").WasDestroyed));
+            }
+        }
+
+        [Fact]
         public void ACapitalTakenBackShowsTheSuperWeaponsStatesInsteadOfBlocked()
         {
             using (var world = new World())
