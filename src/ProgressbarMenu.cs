@@ -50,6 +50,7 @@ public class ProgressbarMenu : MonoBehaviour, ISaveLoad {
 	/// </summary>
 	public void DoCountown (float timer, float startWith) {
 		waiting = startWith;
+		coroutineexit = false;
 		Activate();
 		StartCoroutine(ProgressAndDeactivate(timer));
 	}
@@ -74,8 +75,9 @@ public class ProgressbarMenu : MonoBehaviour, ISaveLoad {
 	}
 	
 	public void Reset () {
-		// Raises the exit flag for about 0.2 real seconds so a running countdown ends on its next
-		// frame. Deactivate fires the finished event here too.
+		// Stops a running countdown at once and raises the exit flag for about 0.2 real seconds;
+		// a new countdown clears it. Deactivate fires the finished event here too.
+		StopAllCoroutines();
 		StartCoroutine(CoroutineKiller());
 		Deactivate();
 	}

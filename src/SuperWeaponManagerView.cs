@@ -58,16 +58,15 @@ public class SuperWeaponManagerView : GameStatusListenerMonoBehaviour, ISuperWea
 	#region ISuperWeaponManagerView implementation
 	public void StartCoroutineKiller ()
 	{
+		StopAllCoroutines();
 		StartCoroutine(CoroutineKiller());
 	}
 	
 	public void StartProgressDelayForSlot (int slot, float startWith = 0f)
 	{
-		// A resumed timer clears the abort flag at once, so a pending CoroutineKiller does not
-		// stop it.
-		if (startWith > 0) {
-			coroutineexit=false;
-		} 
+		// The killer stops running timers at once, so a new or resumed timer clears the abort flag
+		// and a pending CoroutineKiller does not stop it.
+		coroutineexit=false;
 		
 		StartCoroutine(ProgressDelay(slot, startWith));
 	}

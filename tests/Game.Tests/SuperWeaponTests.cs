@@ -119,6 +119,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AResearchStartedAsTheMatchStartsFinishesAndClosesItsProgressBar()
+        {
+            using (var world = new World())
+            {
+                world.Run(MatchTests.NewMatch.Take(MatchTests.NewMatch.Length - 1).ToArray());
+                world.Eval(s => RaiseBranches(s), 0);
+                world.Run("key R", "click Do_ResearchSuperWeapon_0", "key Escape", "wait 61");
+                Assert.Equal("ready to build", Status(world.Run("screen"), 0));
+                Assert.False(world.Eval(() => UnityEngine.Object.FindObjectsOfType<SuperWeaponController>().First(c => c.SlotInt == 0).InProgress));
+            }
+        }
+
+        [Fact]
         public void ASiloBurnSpreadingToTwoNeighboursDestroysTheNationAfterTwentySeconds()
         {
             using (var world = new World())
