@@ -359,8 +359,8 @@ public class PlayerView : GameStatusListenerMonoBehaviour, IPlayerView, IObserve
                                         ringNation = null;
 
                                         HostileActionAndCloseMenu();
-                                        // Reset only after firing, so fewer than three targets
-                                        // keep counting across releases.
+                                        // Reset after firing or cleanup, so fewer than three
+                                        // targets keep counting across releases.
                                         selectedTargetCount = 0;
                                     }
                                     else
@@ -615,6 +615,8 @@ public class PlayerView : GameStatusListenerMonoBehaviour, IPlayerView, IObserve
                                             // must pass that nation's trident range check.
                                             if (selectedTargetCount < 1)
                                             {
+                                                SingleFingerAnimation(hit10.point, superanimations[selectedTargetCount % 3],
+                                                    "superattack", 2.0f);
                                                 var playerTrans2 = GameObject.FindGameObjectWithTag("fng").gameObject;
                                                 if (ringNation != null) ringNation.DestroyTridentRings();
                                                 ringNation =
@@ -622,8 +624,6 @@ public class PlayerView : GameStatusListenerMonoBehaviour, IPlayerView, IObserve
                                                         superanimations[selectedTargetCount % 3].gameObject.transform
                                                             .position);
                                                 if (ringNation != null) ringNation.DisplayTridentRings();
-                                                SingleFingerAnimation(hit10.point, superanimations[selectedTargetCount % 3],
-                                                    "superattack", 2.0f);
                                                 tridentDenied = false;
                                                 selectedTargetCount++;
                                             }
@@ -1209,6 +1209,7 @@ public class PlayerView : GameStatusListenerMonoBehaviour, IPlayerView, IObserve
         CleanupFirstStrikeAnimation();
         CleanupSupershphereAnimation();
         castisbufered = false;
+        selectedTargetCount = 0;
         if (firstStrikeGlobe != null)
         {
             firstStrikeGlobe.DisableRenderer();

@@ -109,6 +109,8 @@ namespace Game.Tests
 
                 string target = world.Eval(n => Aim(n), "");
                 world.Run("click Do_NewSuperWeapon0_", "wait 2", "tap " + target.Split(':')[0], "wait 1", "tap " + target.Split(':')[0], "wait 1");
+                // Aborted and picked again, the trident counts its targets from the first again.
+                world.Run("key Escape", "click Do_NewSuperWeapon0_", "wait 2", "tap " + target.Split(':')[0], "wait 1", "tap " + target.Split(':')[0], "wait 1");
                 Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<TridentRocket>().Length));
                 world.Run("tap " + target.Split(':')[0], "wait 1");
                 Assert.Equal(1, world.Eval(() => UnityEngine.Object.FindObjectsOfType<TridentRocket>().Length));
