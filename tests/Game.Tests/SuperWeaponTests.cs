@@ -109,12 +109,44 @@ namespace Game.Tests
 
                 string target = world.Eval(n => Aim(n), "");
                 world.Run("click Do_NewSuperWeapon0_", "wait 2", "tap " + target.Split(':')[0], "wait 1", "tap " + target.Split(':')[0], "wait 1");
+                // Aborted and picked again, the trident counts its targets from the first again.
+                world.Run("key Escape", "click Do_NewSuperWeapon0_", "wait 2", "tap " + target.Split(':')[0], "wait 1", "tap " + target.Split(':')[0], "wait 1");
                 Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<TridentRocket>().Length));
                 world.Run("tap " + target.Split(':')[0], "wait 1");
                 Assert.Equal(1, world.Eval(() => UnityEngine.Object.FindObjectsOfType<TridentRocket>().Length));
                 Assert.Equal("ready to build", Status(world.Run("screen"), 0));
                 world.Run("wait 20");
                 Assert.Contains("damaged=True", world.Eval(t => Describe(t), target));
+            }
+        }
+
+        [Fact]
+        public void AResearchStartedAsTheMatchStartsFinishesAndClosesItsProgressBar()
+        {
+            using (var world = new World())
+            {
+                world.Run(MatchTests.NewMatch.Take(MatchTests.NewMatch.Length - 1).ToArray());
+                world.Eval(s => RaiseBranches(s), 0);
+                world.Run("key R", "click Do_ResearchSuperWeapon_0", "key Escape", "wait 61");
+                Assert.Equal("ready to build", Status(world.Run("screen"), 0));
+                Assert.False(world.Eval(() => UnityEngine.Object.FindObjectsOfType<SuperWeaponController>().First(c => c.SlotInt == 0).InProgress));
+            }
+        }
+
+        [Fact]
+        public void ASiloBurnSpreadingToTwoNeighboursDestroysTheNationAfterTwentySeconds()
+        {
+            using (var world = new World())
+            {
+                world.Eval(() => Seed());
+                world.Run(MatchTests.NewMatch);
+                world.Run("tap USA_California", "click SelectBuild_", "click BuildRequest1", "wait 9");
+                // Its two rockets pick both neighbours, Texas and British Columbia, to burn next.
+                world.Eval(() => { Nation("USA_California").SiloBurnerHit(1, 1, Nation("AF_SouthAfrika").View, false); return true; });
+                world.Run("wait 12");
+                Assert.False(world.Eval(() => Nation("USA_California").WasDestroyed));
+                world.Run("wait 10");
+                Assert.True(world.Eval(() => Nation("USA_California").WasDestroyed));
             }
         }
 
