@@ -51,7 +51,7 @@ public static class SaveLoadUtil
 
 	public static void WriteNationNamesList(List<NationModel> nations, SerializationInfo info, string key)
 	{
-		info.AddValue(key, nations != null ? nations.Select(n => n.NationName).ToArray() : null);
+		info.AddValue(key, nations != null ? nations.Select(n => n != null ? n.NationName : null).ToArray() : null);
 	}
 
 	public static void WriteNationNamesList(this SerializationInfo info, List<NationModel> nations, string key)

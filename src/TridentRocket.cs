@@ -213,13 +213,15 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
     private void setFakeTargets()
     {
         // Slots with no suitable nation keep Vector3.zero, which setMissileTarget passes through
-        // as the decoy's target.
+        // as the decoy's target, and a null entry in NationTargets.
         for(int i = 0; i < 3; i++)
         {
             Models.NationModel nation = getRandomNearbyNation();
 
             if(nation != null)
                 FakeTargets[i] = nation.Position;
+            else
+                NationTargets.Add(null);
         }
 
     }
@@ -230,7 +232,7 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
         List<NationView> _allNeighbours = new List<NationView>();
         List<NationView> _tempNeighbours = new List<NationView>();
 
-        foreach(Models.NationModel n in NationTargets)
+        foreach(Models.NationModel n in NationTargets.Where(t => t != null))
         {
             _tempNeighbours = n.GetLegacyNeighborViews().ToList();
 
@@ -258,8 +260,8 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
     }
 
     /// <summary>
-    /// Nations are found by sampling a lookup texture at each world point; points that hit no
-    /// nation add nothing, so NationTargets may hold fewer than three real entries.
+    /// Nations are found by sampling a lookup texture at each world point; a point that hits no
+    /// nation adds a null entry, so NationTargets keeps one entry per missile slot.
     /// </summary>
     private void setTargetNations(Vector3[] realTargets)
     {
@@ -272,10 +274,7 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
         foreach (Vector3 v in realTargets)
         {
             Models.NationModel mod = color.MakeColorCastFromWorld(v);
-            if (mod != null)
-            {
-                NationTargets.Add(mod);
-            }
+            NationTargets.Add(mod);
         }
     }
 
@@ -454,8 +453,8 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
             Missile missile = MissilesGO[missileIndex].GetComponentInChildren<Missile>();
 
             MissilesGO[missileIndex].transform.SetParent(null);
-            // NationTargets is indexed by missile index, so it assumes at least six entries; fewer
-            // nations found raises an out-of-range error here.
+            // NationTargets is indexed by missile index and holds six entries, null where no
+            // nation was found.
             missile.LaunchTo(missileTargetPos[missileIndex], firingN, NationTargets[missileIndex], MissilesGO[missileIndex].transform.forward, 15f);
         }
     }

@@ -118,6 +118,27 @@ namespace Game.Tests
             }
         }
 
+        // Australia's trident at New Zealand, whose only neighbour is Australia's own: no decoy nation is found,
+        // yet all six missiles fly and land.
+        [Fact]
+        public void ATridentWithNoDecoyNationsFiresAllItsMissiles()
+        {
+            using (var world = new World())
+            {
+                world.Eval(() => Seed());
+                world.Eval(() => typeof(UnlockManager).GetFields().Where(f => f.Name.StartsWith("unlocked")).All(f => { f.SetValue(UnlockManager.Instance, true); return true; }));
+                world.Run("click Do_Start_", "click Do_NewGame_", "click Do_SwipeL_", "click Do_SwipeL_", "click Do_SwipeL_", "click Do_SwipeL_");
+                world.Run(MatchTests.NewMatch.Skip(2).ToArray());
+                world.Eval(s => RaiseBranches(s), 0);
+                world.Run("key R", "click Do_ResearchSuperWeapon_0", "key Escape", "wait 61", "click Do_NewSuperWeapon0_", "wait 121");
+                world.Eval(n => Aim(n), "OZ_NewZealand");
+                world.Run("click Do_NewSuperWeapon0_", "wait 2", "tap OZ_NewZealand", "wait 1", "tap OZ_NewZealand", "wait 1", "tap OZ_NewZealand", "wait 1");
+                Assert.Equal(6, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Missile>().Length));
+                world.Run("wait 20");
+                Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Missile>().Length));
+            }
+        }
+
         [Fact]
         public void ACapitalTakenBackShowsTheSuperWeaponsStatesInsteadOfBlocked()
         {
