@@ -149,14 +149,19 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
                 m.SetLauncher(gameObject);
 
                 // Same local pose that SpawnMissiles uses, so a reloaded missile sits in its slot
-                // as it did before saving.
-                missileGO.transform.SetParent(MissilesGO[i].transform);
-                missileGO.transform.localRotation = Quaternion.Euler(90, 0, 0);
-                missileGO.transform.localPosition = new Vector3(.2f, -4.5f, 0);
-                missileGO.transform.localScale = new Vector3(.8f, .8f, .8f);
+                // as it did before saving; one launched before saving flies on where it was restored.
+                if (!missileLaunched[i])
+                {
+                    missileGO.transform.SetParent(MissilesGO[i].transform);
+                    missileGO.transform.localRotation = Quaternion.Euler(90, 0, 0);
+                    missileGO.transform.localPosition = new Vector3(.2f, -4.5f, 0);
+                    missileGO.transform.localScale = new Vector3(.8f, .8f, .8f);
+                }
 
                 MissilesGO[i] = missileGO;
             }
+            else
+                MissilesGO[i] = null;
         }
 
         // Matches the stage detach threshold in Update, so a save taken after detaching does not
@@ -684,14 +689,15 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
         info.AddValue("missileStuffSet", missileStuffSet);
         info.AddValue("fading", fading);
 
-        // Only non-null missile objects are packed from the front, so after a missile is gone the
-        // saved indices can shift against the MissilesGO slots that Start restores them into.
+        // Each missile object is saved at its own MissilesGO slot, null where it is gone, so Start
+        // restores it into the slot it left.
         _missiles = new Missile[6];
         int index = 0;
         foreach(GameObject g in MissilesGO)
         {
             if(g != null)
-                _missiles[index++] = g.GetComponent<Missile>();
+                _missiles[index] = g.GetComponent<Missile>();
+            index++;
         }
         info.AddValue("_missiles", _missiles);
     }
