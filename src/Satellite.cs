@@ -205,7 +205,7 @@ public class Satellite : Aircraft, ISuperWeapon
     /// </summary>
     public void Shoot()
     {
-        if (AllowFire)
+        if (AllowFire && !CoolingDown)
         {
             timesShot = 0;
             // Started by name so that CoolDown can stop it with StopCoroutine by the same name.
@@ -238,8 +238,9 @@ public class Satellite : Aircraft, ISuperWeapon
             timesShot++;
             yield return new WaitForSeconds(1f);
         }
-        // The lowercase coolDown skips the stop and leaves the CoolingDown flag untouched, so
-        // after a full burst the flag stays false; only an interrupted burst sets it.
+        // The lowercase coolDown skips the stop, as the burst is over; the CoolingDown flag is
+        // set here as CoolDown sets it for an interrupted burst.
+        CoolingDown = true;
         coolDown();
     }
 
@@ -460,7 +461,7 @@ public class Satellite : Aircraft, ISuperWeapon
             {
                 targetNationEuler = new Vector3(targetNationEuler.x - 360, targetNationEuler.y, targetNationEuler.z);
             }
-            if (targetNationEuler.x > 90)
+            if (myAllianceEuler.x > 90)
             {
                 myAllianceEuler = new Vector3(myAllianceEuler.x - 360, myAllianceEuler.y, myAllianceEuler.z);
             }
@@ -604,6 +605,7 @@ public class Satellite : Aircraft, ISuperWeapon
         }
         if (sat.cooling)
         {
+            sat.CoolingDown = true;
             sat.StartCoroutine(sat.LaserCooldown());
         }
         return sat;

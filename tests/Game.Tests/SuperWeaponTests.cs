@@ -139,6 +139,20 @@ namespace Game.Tests
             }
         }
 
+        // After a full burst the satellite's laser cools down: using it again meanwhile fires no shot, afterwards a new burst.
+        [Fact]
+        public void TheSatelliteFiresNoShotDuringItsCooldown()
+        {
+            using (var world = new World())
+            {
+                BuildAndUse(world, SuperWeaponTypes.SATELLITE);
+                world.Run("wait 3", "click Do_NewSuperWeapon1_", "wait 12", "click Do_NewSuperWeapon1_", "wait 1", "click Do_NewSuperWeapon1_", "wait 2");
+                Assert.Equal(10, world.Eval(() => Satellite.SatelliteList.Values.First().timesShot));
+                world.Run("wait 30", "click Do_NewSuperWeapon1_", "wait 2");
+                Assert.NotEqual(10, world.Eval(() => Satellite.SatelliteList.Values.First().timesShot));
+            }
+        }
+
         [Fact]
         public void ACapitalTakenBackShowsTheSuperWeaponsStatesInsteadOfBlocked()
         {
