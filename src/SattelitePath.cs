@@ -131,8 +131,8 @@ public class SattelitePath : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Builds a detached copy of the hinge chain advanced by inSeconds, but returns the real
-	/// satellite's current position; the dummy objects are left in the scene.
+	/// Builds a detached copy of the hinge chain advanced by inSeconds and returns the copied
+	/// satellite's position; the dummy objects are destroyed afterwards.
 	/// </summary>
 	public Vector3 GetPositionInSeconds(float inSeconds){
 		GameObject dummyhinge = new GameObject();
@@ -154,7 +154,9 @@ public class SattelitePath : MonoBehaviour {
 		dummyhinge.transform.localEulerAngles = new Vector3( myHinge.transform.localEulerAngles.x, myHinge.transform.localEulerAngles.y  , myHinge.transform.localEulerAngles.z + horizontalRotationSpeed * 0.1f * inSeconds);
 		dummyABHinge.transform.localEulerAngles = new Vector3( MyABHinge.transform.localEulerAngles.x + horizontalRotationSpeed * inSeconds * inverter, MyABHinge.transform.localEulerAngles.y , MyABHinge.transform.localEulerAngles.z);
 
-		return theSatelite.transform.position;
+		Vector3 ergPos = dummySat.transform.position;
+		Destroy(dummyhinge);
+		return ergPos;
 	}
 
 	public float GetSecondsTillDestination(Vector3 destination){
