@@ -149,14 +149,19 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
                 m.SetLauncher(gameObject);
 
                 // Same local pose that SpawnMissiles uses, so a reloaded missile sits in its slot
-                // as it did before saving.
-                missileGO.transform.SetParent(MissilesGO[i].transform);
-                missileGO.transform.localRotation = Quaternion.Euler(90, 0, 0);
-                missileGO.transform.localPosition = new Vector3(.2f, -4.5f, 0);
-                missileGO.transform.localScale = new Vector3(.8f, .8f, .8f);
+                // as it did before saving; one launched before saving flies on where it was restored.
+                if (!missileLaunched[i])
+                {
+                    missileGO.transform.SetParent(MissilesGO[i].transform);
+                    missileGO.transform.localRotation = Quaternion.Euler(90, 0, 0);
+                    missileGO.transform.localPosition = new Vector3(.2f, -4.5f, 0);
+                    missileGO.transform.localScale = new Vector3(.8f, .8f, .8f);
+                }
 
                 MissilesGO[i] = missileGO;
             }
+            else
+                MissilesGO[i] = null;
         }
 
         // Matches the stage detach threshold in Update, so a save taken after detaching does not
@@ -213,13 +218,15 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
     private void setFakeTargets()
     {
         // Slots with no suitable nation keep Vector3.zero, which setMissileTarget passes through
-        // as the decoy's target.
+        // as the decoy's target, and a null entry in NationTargets.
         for(int i = 0; i < 3; i++)
         {
             Models.NationModel nation = getRandomNearbyNation();
 
             if(nation != null)
                 FakeTargets[i] = nation.Position;
+            else
+                NationTargets.Add(null);
         }
 
     }
@@ -230,7 +237,7 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
         List<NationView> _allNeighbours = new List<NationView>();
         List<NationView> _tempNeighbours = new List<NationView>();
 
-        foreach(Models.NationModel n in NationTargets)
+        foreach(Models.NationModel n in NationTargets.Where(t => t != null))
         {
             _tempNeighbours = n.GetLegacyNeighborViews().ToList();
 
@@ -258,8 +265,8 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
     }
 
     /// <summary>
-    /// Nations are found by sampling a lookup texture at each world point; points that hit no
-    /// nation add nothing, so NationTargets may hold fewer than three real entries.
+    /// Nations are found by sampling a lookup texture at each world point; a point that hits no
+    /// nation adds a null entry, so NationTargets keeps one entry per missile slot.
     /// </summary>
     private void setTargetNations(Vector3[] realTargets)
     {
@@ -272,10 +279,7 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
         foreach (Vector3 v in realTargets)
         {
             Models.NationModel mod = color.MakeColorCastFromWorld(v);
-            if (mod != null)
-            {
-                NationTargets.Add(mod);
-            }
+            NationTargets.Add(mod);
         }
     }
 
@@ -454,8 +458,8 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
             Missile missile = MissilesGO[missileIndex].GetComponentInChildren<Missile>();
 
             MissilesGO[missileIndex].transform.SetParent(null);
-            // NationTargets is indexed by missile index, so it assumes at least six entries; fewer
-            // nations found raises an out-of-range error here.
+            // NationTargets is indexed by missile index and holds six entries, null where no
+            // nation was found.
             missile.LaunchTo(missileTargetPos[missileIndex], firingN, NationTargets[missileIndex], MissilesGO[missileIndex].transform.forward, 15f);
         }
     }
@@ -685,14 +689,15 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
         info.AddValue("missileStuffSet", missileStuffSet);
         info.AddValue("fading", fading);
 
-        // Only non-null missile objects are packed from the front, so after a missile is gone the
-        // saved indices can shift against the MissilesGO slots that Start restores them into.
+        // Each missile object is saved at its own MissilesGO slot, null where it is gone, so Start
+        // restores it into the slot it left.
         _missiles = new Missile[6];
         int index = 0;
         foreach(GameObject g in MissilesGO)
         {
             if(g != null)
-                _missiles[index++] = g.GetComponent<Missile>();
+                _missiles[index] = g.GetComponent<Missile>();
+            index++;
         }
         info.AddValue("_missiles", _missiles);
     }
