@@ -342,6 +342,8 @@ public class ArsenalThrower : GameStatusListenerMonoBehaviour, IWeapon, ISuperWe
 		arsenal.currentRocket = (int)info.GetValue("currentRocket", typeof(int));
 		arsenal.firingNation = SaveLoadUtil.GetNationByName(info, "firingNation");
 		arsenal._missiles = (Missile[])info.GetValue("_missiles", typeof(Missile[]));
+		// Saved during the set-up phase: the alignment that Ini invoked is invoked again.
+		if (!arsenal.aligning && !arsenal.launching && arsenal.currentRocket == 0) arsenal.Invoke("AlignToTarget", arsenal.SetUpDuration + 0.5f);
 
 		arsenal.Tower.transform.localRotation = (Quaternion)info.GetValue("Tower.localRotation", typeof(Quaternion));
 		arsenal.Revolver.transform.localRotation = (Quaternion)info.GetValue("Revolver.localRotation", typeof(Quaternion));
@@ -371,18 +373,17 @@ public class ArsenalThrower : GameStatusListenerMonoBehaviour, IWeapon, ISuperWe
 		info.AddValue("launching", this.launching);
 		info.AddValue("currentRocket", this.currentRocket);
 
-		// Remaining missiles are packed to the front in order. Gaps left by fired missiles shift
-		// later missiles to lower indices, which changes the slot each one returns to after
-		// loading.
+		// Remaining missiles keep their slot index; gaps left by fired missiles stay empty, so
+		// each one returns to its own slot after loading.
 		this._missiles = new Missile[6];
 		int index = 0;
 		foreach (var missileGO in this.Missiles)
 		{
 		     if (missileGO != null)
 		     {
-				this._missiles[index++] = missileGO.GetComponent<Missile>();
+				this._missiles[index] = missileGO.GetComponent<Missile>();
 		     }
-
+		     index++;
 		}
 
 		info.AddValue("_missiles", this._missiles);

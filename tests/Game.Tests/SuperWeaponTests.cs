@@ -134,6 +134,22 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void AnArsenalThrowerSavedAfterItsFirstMissileLandedFiresTheRestAfterAContinue()
+        {
+            string folder = Frames.NewDataFolder();
+            using (var world = new World(folder))
+            {
+                BuildAndUse(world, SuperWeaponTypes.ARSENALTHROWER);
+                world.Run("wait 5", "click UICamera/Menuswitcher/Game_2a/Do_Pause_", "wait 0.1");
+            }
+            using (var world = new World(folder))
+            {
+                world.Run("click Do_Start_", "click Do_Continue_", "wait 20");
+                Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<ArsenalThrower>().Length));
+            }
+        }
+
         [Theory]
         [InlineData(SuperWeaponTypes.TSAR, 20, "owner=- damaged=True")]
         [InlineData(SuperWeaponTypes.STEALTHBOMBER, 45, "damaged=True weapon=CanUse")]
