@@ -7,7 +7,7 @@ using System.Runtime.Serialization;
 /// Rocket that splits into silo missiles near the target; the first missile to hit a nation starts
 /// a fire that spreads up to BurnerReach neighbours.
 /// </summary>
-public class SiloBurner : NRocket, ISuperWeapon
+public class SiloBurner : NRocket, ISuperWeapon, ISaveLoad
 {
     public GameObject[] falloffs;
     public GameObject fallexplo;
@@ -23,7 +23,7 @@ public class SiloBurner : NRocket, ISuperWeapon
     {
         base.Start();
         // A loaded rocket reuses its saved missiles instead of spawning new ones; Awake has
-        // already spawned some, and those are overwritten here.
+        // already spawned some, and those are destroyed here.
         if (!loaded)
         {
             SpawnBalls();
@@ -34,6 +34,7 @@ public class SiloBurner : NRocket, ISuperWeapon
             for (int i = 0; i < _missiles.Length; i++)
             {
                 Missile missile = _missiles[i];
+                Destroy(balls[i]);
                 //if this missile is to be loaded;
                 if (missile != null)
                 {
@@ -41,10 +42,14 @@ public class SiloBurner : NRocket, ISuperWeapon
 
                     GameObject missileObj = missile.gameObject;
                     missile.SetLauncher(this.gameObject);
-                    missileObj.transform.SetParent(BallLocators[i]);
-                    missileObj.transform.localPosition = Vector3.zero;
-                    missileObj.transform.localScale = Vector3.one;
-                    missileObj.transform.localRotation = Quaternion.identity;
+                    // Missiles already in flight fly on; only those still on the rocket go back to their locators.
+                    if (!ballsLaunched)
+                    {
+                        missileObj.transform.SetParent(BallLocators[i]);
+                        missileObj.transform.localPosition = Vector3.zero;
+                        missileObj.transform.localScale = Vector3.one;
+                        missileObj.transform.localRotation = Quaternion.identity;
+                    }
                     balls[i] = missileObj;
 
                     if (ballsLaunched)
@@ -84,6 +89,8 @@ public class SiloBurner : NRocket, ISuperWeapon
         {
             GameObject missileObj = Instantiate(GraphicsManager.Instance.Missile(Weapon.WeaponType.SILOMISSILE), BallLocators[i].position, BallLocators[i].rotation) as GameObject;
             Missile missile = missileObj.GetComponent<Missile>();
+            // A missile spawned before (by Awake) gives way to the new one.
+            if (balls[i] != null) Destroy(balls[i]);
             missile.weaponType = Weapon.WeaponType.SILOMISSILE;
             missileObj.transform.SetParent(BallLocators[i]);
             missileObj.transform.localPosition = Vector3.zero;

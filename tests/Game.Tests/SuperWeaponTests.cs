@@ -150,6 +150,26 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void ASiloRocketCarriesOneSetOfMissilesAndIsGoneOnceTheyLandAfterAContinue()
+        {
+            string folder = Frames.NewDataFolder();
+            using (var world = new World(folder))
+            {
+                BuildAndUse(world, SuperWeaponTypes.SILOROCKET);
+                Assert.Equal(5, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Missile>().Count(m => m.weaponType == Weapon.WeaponType.SILOMISSILE)));
+                world.Run("wait 7.5", "click UICamera/Menuswitcher/Game_2a/Do_Pause_", "wait 0.1");
+            }
+            using (var world = new World(folder))
+            {
+                // The missiles in flight fly on, none sits on the rocket, which is gone once they land.
+                world.Run("click Do_Start_", "click Do_Continue_", "wait 0.1");
+                Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Missile>().Count(m => m.GetComponentInParent<SiloBurner>() != null)));
+                world.Run("wait 15");
+                Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<SiloBurner>().Length));
+            }
+        }
+
         [Theory]
         [InlineData(SuperWeaponTypes.TSAR, 20, "owner=- damaged=True")]
         [InlineData(SuperWeaponTypes.STEALTHBOMBER, 45, "damaged=True weapon=CanUse")]
