@@ -53,9 +53,8 @@ public class Cobalt : NRocket, ISuperWeapon, IWeapon, ISaveLoad {
 			// Only one ground sound per rocket. hasmadeeffect stops the ring passes from adding
 			// another one.
 			if(cobaltGroundSound!=null){
-				Instantiate (cobaltGroundSound,nation.Transform.position,Quaternion.identity,introrock.transform);
-                // This sets deadtime on the assigned GameObject, not on the instance just created.
-                cobaltGroundSound.GetComponent<DestroyTimed>().deadtime = 45;
+				GameObject groundSound = Instantiate (cobaltGroundSound,nation.Transform.position,Quaternion.identity,introrock.transform);
+                groundSound.GetComponent<DestroyTimed>().deadtime = 45;
 				hasmadeeffect = true;
 			}
 
@@ -83,8 +82,8 @@ public class Cobalt : NRocket, ISuperWeapon, IWeapon, ISaveLoad {
 
 				// The ring places the sound only when the centre cast found no nation.
 				if(cobaltGroundSound!=null && !hasmadeeffect){
-					Instantiate (cobaltGroundSound,nation.Transform.position,Quaternion.identity,introrock.transform);
-                    cobaltGroundSound.GetComponent<DestroyTimed>().deadtime = 45;
+					GameObject groundSound = Instantiate (cobaltGroundSound,nation.Transform.position,Quaternion.identity,introrock.transform);
+                    groundSound.GetComponent<DestroyTimed>().deadtime = 45;
                     hasmadeeffect = true;
 				}
 

@@ -109,10 +109,10 @@ public class DirtyRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad {
 		}
 
 		if(cobaltGroundSound!=null && !hasmadeeffect && nation != null){
-			Instantiate (cobaltGroundSound,nation.Transform.position,Quaternion.identity,introrock.transform);
+			GameObject groundSound = Instantiate (cobaltGroundSound,nation.Transform.position,Quaternion.identity,introrock.transform);
             // The long deadtime (36000) keeps the contamination sound playing far longer than
             // Cobalt's 45.
-            cobaltGroundSound.GetComponent<DestroyTimed>().deadtime = 36000;
+            groundSound.GetComponent<DestroyTimed>().deadtime = 36000;
             hasmadeeffect = true;
 		}
 

@@ -198,6 +198,8 @@ namespace Game.Tests
                 world.Run("wait " + seconds);
                 string described = world.Eval(t => Describe(t), target);
                 Assert.All(effect.Split(' '), e => Assert.Contains(e, described));
+                if (type == SuperWeaponTypes.DIRTYROCKET) // the contamination sound it leaves on the ground outlasts the other effects
+                    Assert.True(world.Eval(() => UnityEngine.Object.FindObjectsOfType<DestroyTimed>().Any(d => d.name.StartsWith("cobaltGroundSound"))));
             }
         }
     }
