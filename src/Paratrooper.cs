@@ -71,9 +71,9 @@ public class Paratrooper : Aircraft, ISuperWeapon, IWeapon, ISaveLoad {
         this.transform.LookAt(this.launchtarget);
         QuatRotationEnd = this.transform.rotation;
         VectRotationEnd = this.transform.eulerAngles;
-        // The path length is measured from the emblem to the target and is used for both the
-        // outbound and the return leg.
-        Vector3 distvec = this.launchtarget - this.firingNation.Alliance.GetEmblemTransform().position;
+        // The path length is measured from the emblem (without one, from the carrier) to the
+        // target and is used for both the outbound and the return leg.
+        Vector3 distvec = this.launchtarget - (firingNation.Alliance != null && firingNation.Alliance.GetEmblemTransform() != null ? firingNation.Alliance.GetEmblemTransform().position : this.transform.position);
         this.distance = Vector3.Magnitude(distvec);
         this._lerpPos = 0;
         this.learp_j = 0;
@@ -209,14 +209,13 @@ public class Paratrooper : Aircraft, ISuperWeapon, IWeapon, ISaveLoad {
             }
         }
 
-        // Return leg, slerping from the end rotation back to the start and using a lag of 0.1
-        // instead of a lead.
+        // Return leg, slerping from the end rotation back to the start, with the same lead of 0.1.
         while (this.learp_j < this.distance) {
             Vector3 bombertarget = Vector3.zero;
 
             float normtime = (1.0f / this.distance * this.learp_j);
             Quaternion lastbomberrotation = thebomber.rotation;
-            this.transform.rotation = Quaternion.Slerp(QuatRotationEnd, QuatRotationStart, Mathf.Max(0.0f, normtime - 0.1f));
+            this.transform.rotation = Quaternion.Slerp(QuatRotationEnd, QuatRotationStart, Mathf.Min(1.0f, normtime + 0.1f));
             bombertarget = thebomber.position;
 
             this.transform.rotation = Quaternion.Slerp(QuatRotationEnd, QuatRotationStart, normtime);

@@ -148,7 +148,7 @@ public class StealthBomber : Aircraft, ISuperWeapon
 
     base.FallDown(pos);
 
-    Invoke("InitiateFallDownRoutine", 1.5f);
+    Invoke("StartInitiateFallDownRoutin", 1.5f);
   }
 
   protected override void InitiateFallDownRoutine(float lerpPos = 0)
@@ -352,7 +352,6 @@ public class StealthBomber : Aircraft, ISuperWeapon
       bool hasexploded = false;
 
       float currenttime = 0;
-      shown_animations++;
       while (bomberanim.isPlaying)
       {
         currenttime += Time.deltaTime;
@@ -368,6 +367,8 @@ public class StealthBomber : Aircraft, ISuperWeapon
 
         yield return new WaitForEndOfFrame();
       }
+      // Counted once the drop clip is over, so a bomber saved during the clip drops again.
+      shown_animations++;
     }
     
 
@@ -380,8 +381,8 @@ public class StealthBomber : Aircraft, ISuperWeapon
 
       Quaternion lastbomberrotation = thebomber.rotation;
 
-      // Return leg runs End to Start, so the look-ahead is 0.1 behind in normtime.
-      transform.rotation = Quaternion.Slerp(QuatRotationEnd, QuatRotationStart, Mathf.Max(0, normtime - 0.1f));
+      // Return leg runs End to Start; the look-ahead is 0.1 ahead in normtime, as on the way out.
+      transform.rotation = Quaternion.Slerp(QuatRotationEnd, QuatRotationStart, Mathf.Min(1f, normtime + 0.1f));
       bombertarget = thebomber.position;
 
       transform.rotation = Quaternion.Slerp(QuatRotationEnd, QuatRotationStart, normtime);
@@ -501,6 +502,7 @@ public class StealthBomber : Aircraft, ISuperWeapon
     // Key "learp_i" holds _lerpPos; it must match the name Save writes.
     theBomber._lerpPos = (float)info.GetValue("learp_i", typeof(float));
     theBomber.learp_j = (float)info.GetValue("learp_j", typeof(float));
+    theBomber.hasPayLoad = (bool)info.GetValue("hasPayLoad", typeof(bool));
 
     // Restarts the routine matching the saved phase; the loop counters resume where they stopped.
     if (theBomber.started)
@@ -546,6 +548,7 @@ public class StealthBomber : Aircraft, ISuperWeapon
     info.AddValue("learp_i", this._lerpPos);
     info.AddValue("learp_j", this.learp_j);
     info.AddValue("shown_animations", this.shown_animations);
+    info.AddValue("hasPayLoad", this.hasPayLoad);
   }
 
 }

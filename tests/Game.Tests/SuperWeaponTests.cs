@@ -170,6 +170,23 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void AStealthBomberFacesTheWayItFliesOnItsWayHome()
+        {
+            using (var world = new World())
+            {
+                BuildAndUse(world, SuperWeaponTypes.STEALTHBOMBER);
+                world.Run("wait 5");
+                Assert.True(world.Eval(() =>
+                {
+                    UnityEngine.Transform bomber = UnityEngine.Object.FindObjectOfType<StealthBomber>().thebomber;
+                    UnityEngine.Vector3 from = bomber.position;
+                    UnityEngine.EngineLoop.RunFrame();
+                    return UnityEngine.Vector3.Dot(bomber.position - from, bomber.forward) > 0;
+                }));
+            }
+        }
+
         [Theory]
         [InlineData(SuperWeaponTypes.TSAR, 20, "owner=- damaged=True")]
         [InlineData(SuperWeaponTypes.STEALTHBOMBER, 45, "damaged=True weapon=CanUse")]
