@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System;
 using System.Runtime.Serialization;
 using Models;
@@ -109,8 +110,7 @@ public class IronDome : MonoBehaviour, IWeapon, ISuperWeapon, ISaveLoad {
         upTime += Time.deltaTime;
         timeSinceScan += Time.deltaTime;
         if (timeSinceScan >= scanningInterval) {
-            // timeSinceScan is never reset in the code shown, so once it passes scanningInterval
-            // the scan runs every frame.
+            timeSinceScan = 0;
             foreach (RocketMapEntry _rocketMapEntry in RocketMap.Instance.Map) {
                 if (_rocketMapEntry.ReturnRocket != null) {
                     Vector3 rocketPos = _rocketMapEntry.ReturnRocket.transform.position;
@@ -118,15 +118,14 @@ public class IronDome : MonoBehaviour, IWeapon, ISuperWeapon, ISaveLoad {
                     if (sqrDist <= sqrDomeRadius && !_rocketMapEntry.ReturnRocket.IsFlaggedForInterception 
                         && _rocketMapEntry.ReturnRocket.firingNation.Alliance != myAlliance) {
                         //If any loitering alert is about this rocket, don't regsiter it and stop check.
+                        bool queued = false;
                         foreach (var alert in targetQueue) {
                             if (alert.theTransform == _rocketMapEntry.ReturnRocket.transform) {
-                                // This return leaves the whole Update, so the rest of the rocket
-                                // scan, the aircraft scan and the lifetime check are all skipped
-                                // for this frame.
-                                return;
+                                queued = true;
+                                break;
                             }
                         }
-                        RegisterTarget(_rocketMapEntry.ReturnRocket.gameObject, _rocketMapEntry.ReturnRocket.Health);
+                        if (!queued) RegisterTarget(_rocketMapEntry.ReturnRocket.gameObject, _rocketMapEntry.ReturnRocket.Health);
                     }
                 }
             }
@@ -136,9 +135,8 @@ public class IronDome : MonoBehaviour, IWeapon, ISuperWeapon, ISaveLoad {
             if (myAlliance.Nations[0].GetAircrafts(transform.position).Count > 0) {
                 foreach(KeyValuePair<GameObject, float> kv in myAlliance.Nations[0].GetAircrafts(transform.position)) {
                     Aircraft theAircraft = kv.Key.GetComponentInParent<Aircraft>();
-                    if (theAircraft != null) {
-                        // Aircraft are registered on every scan with no duplicate check, so one
-                        // aircraft can sit in the queue several times.
+                    // An aircraft already in the queue is not registered again.
+                    if (theAircraft != null && !targetQueue.Any(alert => alert.theTransform == kv.Key.transform)) {
                         RegisterTarget(kv.Key, theAircraft.Health);
                     }
                 }
@@ -187,17 +185,15 @@ public class IronDome : MonoBehaviour, IWeapon, ISuperWeapon, ISaveLoad {
                     yield return new WaitForSeconds(0.1f);                     
                 }   
             }
-            if (targetQueue.Count > 0) {
-                // The target is dequeued after its volley starts, so RegisterTarget only starts a
-                // new FireFormation once this loop has emptied the queue.
-                targetQueue.Dequeue();
-            }
-            
-            
-
             // Waits out the volley; with health 2 this is 0.1 + 2 * 0.5 = 1.1 seconds before the
             // next target is taken.
             yield return new WaitForSeconds(0.1f + (float)itshealth * 0.5f);
+
+            if (targetQueue.Count > 0) {
+                // The target is dequeued after its volley, so RegisterTarget only starts a
+                // new FireFormation once this loop has emptied the queue.
+                targetQueue.Dequeue();
+            }
 
             if (targetQueue.Count > 0) {
                 IronDomeTarget ttt = targetQueue.Peek();

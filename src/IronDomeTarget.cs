@@ -25,11 +25,11 @@ public class IronDomeTarget : ISaveLoad {
         newIDom.theTransform = go.transform;
         newIDom.theTransform.rotation = (Quaternion)info.GetValue("rotation", typeof (Quaternion));
         newIDom.theTransform.position = (Vector3)info.GetValue("position", typeof (Vector3));
+        newIDom.theHealth = (int)info.GetValue("theHealth", typeof (int));
         return newIDom;
     }
 
     public void Save(SerializationInfo info) {
-        // theHealth is written here, but Load does not read it back.
         info.AddValue("theHealth",theHealth);
         info.AddValue("position", theTransform.position);
         info.AddValue("rotation", theTransform.rotation);

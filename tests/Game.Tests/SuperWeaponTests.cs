@@ -187,6 +187,31 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void AnIronDomeQueuesAnEnemyBomberOnceAndKeepsTheHealthOfAQueuedRocketAfterAContinue()
+        {
+            string folder = Frames.NewDataFolder();
+            using (var world = new World(folder))
+            {
+                BuildAndUse(world, SuperWeaponTypes.IRONDOME);
+                world.Eval(() => { SuperWeaponBaseBuilder.Instance.RequestSuperWeapon(SuperWeaponTypes.STEALTHBOMBER, Nation("USA_Texas").Position, Nation("USA_Texas"), Shell.Instance.Game.GetAlliancesList().First(a => a.IsAI)); return true; });
+                int most = 0;
+                for (int i = 0; i < 40; i++)
+                {
+                    world.Run("wait 0.25");
+                    most = System.Math.Max(most, world.Eval(() => UnityEngine.Object.FindObjectOfType<IronDome>().targetQueue.Count));
+                }
+                Assert.Equal(1, most);
+                world.Eval(t => FireAt(t), "USA_Texas");
+                world.Run("wait 9.5", "click UICamera/Menuswitcher/Game_2a/Do_Pause_", "wait 0.1");
+            }
+            using (var world = new World(folder))
+            {
+                world.Run("click Do_Start_", "click Do_Continue_");
+                Assert.Equal("1", world.Eval(() => string.Join(",", UnityEngine.Object.FindObjectOfType<IronDome>().targetQueue.Select(t => t.theHealth))));
+            }
+        }
+
         [Theory]
         [InlineData(SuperWeaponTypes.TSAR, 20, "owner=- damaged=True")]
         [InlineData(SuperWeaponTypes.STEALTHBOMBER, 45, "damaged=True weapon=CanUse")]
