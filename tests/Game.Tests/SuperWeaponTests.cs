@@ -212,6 +212,25 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void AnIronDomeFiresOneVolleyAtEachOfTwoRocketsComingOneAfterTheOther()
+        {
+            using (var world = new World())
+            {
+                BuildAndUse(world, SuperWeaponTypes.IRONDOME);
+                world.Eval(t => FireAt(t), "USA_Texas");
+                world.Run("wait 0.7");
+                world.Eval(t => FireAt(t), "USA_Texas");
+                // Each of the two domes fires health + 1 = 2 interceptors at each rocket.
+                Assert.Equal(8, world.Eval(() =>
+                {
+                    var fired = new System.Collections.Generic.HashSet<Rocket_Intercept_Crazy>();
+                    for (int i = 0; i < 600; i++) { UnityEngine.EngineLoop.RunFrame(); fired.UnionWith(UnityEngine.Object.FindObjectsOfType<Rocket_Intercept_Crazy>()); }
+                    return fired.Count;
+                }));
+            }
+        }
+
         [Theory]
         [InlineData(SuperWeaponTypes.TSAR, 20, "owner=- damaged=True")]
         [InlineData(SuperWeaponTypes.STEALTHBOMBER, 45, "damaged=True weapon=CanUse")]
