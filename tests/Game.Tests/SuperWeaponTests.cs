@@ -194,7 +194,14 @@ namespace Game.Tests
             using (var world = new World(folder))
             {
                 BuildAndUse(world, SuperWeaponTypes.IRONDOME);
-                world.Eval(() => { SuperWeaponBaseBuilder.Instance.RequestSuperWeapon(SuperWeaponTypes.STEALTHBOMBER, Nation("USA_Texas").Position, Nation("USA_Texas"), Shell.Instance.Game.GetAlliancesList().First(a => a.IsAI)); return true; });
+                // An enemy alliance with the bomber in its first slot sends it at the dome's nation.
+                world.Eval(() =>
+                {
+                    AllianceModel enemy = Shell.Instance.Game.GetAlliancesList().First(a => a.IsAI && a.GetTechTree().SuperWeapons.Keys.First() == SuperWeaponTypes.STEALTHBOMBER);
+                    enemy.SuperWeaponManager.ResearchSuperWeapon(0, SuperWeaponTypes.STEALTHBOMBER);
+                    SuperWeaponBaseBuilder.Instance.RequestSuperWeapon(SuperWeaponTypes.STEALTHBOMBER, Nation("USA_Texas").Position, Nation("USA_Texas"), enemy);
+                    return true;
+                });
                 int most = 0;
                 for (int i = 0; i < 40; i++)
                 {
