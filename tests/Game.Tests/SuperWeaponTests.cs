@@ -201,6 +201,110 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void AnArsenalThrowerSavedAfterItsFirstMissileLandedFiresTheRestAfterAContinue()
+        {
+            string folder = Frames.NewDataFolder();
+            using (var world = new World(folder))
+            {
+                BuildAndUse(world, SuperWeaponTypes.ARSENALTHROWER);
+                world.Run("wait 5", "click UICamera/Menuswitcher/Game_2a/Do_Pause_", "wait 0.1");
+            }
+            using (var world = new World(folder))
+            {
+                world.Run("click Do_Start_", "click Do_Continue_", "wait 20");
+                Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<ArsenalThrower>().Length));
+            }
+        }
+
+        [Fact]
+        public void ASiloRocketCarriesOneSetOfMissilesAndIsGoneOnceTheyLandAfterAContinue()
+        {
+            string folder = Frames.NewDataFolder();
+            using (var world = new World(folder))
+            {
+                BuildAndUse(world, SuperWeaponTypes.SILOROCKET);
+                Assert.Equal(5, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Missile>().Count(m => m.weaponType == Weapon.WeaponType.SILOMISSILE)));
+                world.Run("wait 7.5", "click UICamera/Menuswitcher/Game_2a/Do_Pause_", "wait 0.1");
+            }
+            using (var world = new World(folder))
+            {
+                // The missiles in flight fly on, none sits on the rocket, which is gone once they land.
+                world.Run("click Do_Start_", "click Do_Continue_", "wait 0.1");
+                Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Missile>().Count(m => m.GetComponentInParent<SiloBurner>() != null)));
+                world.Run("wait 15");
+                Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<SiloBurner>().Length));
+            }
+        }
+
+        [Fact]
+        public void AStealthBomberFacesTheWayItFliesOnItsWayHome()
+        {
+            using (var world = new World())
+            {
+                BuildAndUse(world, SuperWeaponTypes.STEALTHBOMBER);
+                world.Run("wait 5");
+                Assert.True(world.Eval(() =>
+                {
+                    UnityEngine.Transform bomber = UnityEngine.Object.FindObjectOfType<StealthBomber>().thebomber;
+                    UnityEngine.Vector3 from = bomber.position;
+                    UnityEngine.EngineLoop.RunFrame();
+                    return UnityEngine.Vector3.Dot(bomber.position - from, bomber.forward) > 0;
+                }));
+            }
+        }
+
+        [Fact]
+        public void AnIronDomeQueuesAnEnemyBomberOnceAndKeepsTheHealthOfAQueuedRocketAfterAContinue()
+        {
+            string folder = Frames.NewDataFolder();
+            using (var world = new World(folder))
+            {
+                BuildAndUse(world, SuperWeaponTypes.IRONDOME);
+                // An enemy alliance with the bomber in its first slot sends it at the dome's nation.
+                world.Eval(() =>
+                {
+                    AllianceModel enemy = Shell.Instance.Game.GetAlliancesList().First(a => a.IsAI && a.GetTechTree().SuperWeapons.Keys.First() == SuperWeaponTypes.STEALTHBOMBER);
+                    enemy.SuperWeaponManager.ResearchSuperWeapon(0, SuperWeaponTypes.STEALTHBOMBER);
+                    SuperWeaponBaseBuilder.Instance.RequestSuperWeapon(SuperWeaponTypes.STEALTHBOMBER, Nation("USA_Texas").Position, Nation("USA_Texas"), enemy);
+                    return true;
+                });
+                int most = 0;
+                for (int i = 0; i < 40; i++)
+                {
+                    world.Run("wait 0.25");
+                    most = System.Math.Max(most, world.Eval(() => UnityEngine.Object.FindObjectOfType<IronDome>().targetQueue.Count));
+                }
+                Assert.Equal(1, most);
+                world.Eval(t => FireAt(t), "USA_Texas");
+                world.Run("wait 9.5", "click UICamera/Menuswitcher/Game_2a/Do_Pause_", "wait 0.1");
+            }
+            using (var world = new World(folder))
+            {
+                world.Run("click Do_Start_", "click Do_Continue_");
+                Assert.Equal("1", world.Eval(() => string.Join(",", UnityEngine.Object.FindObjectOfType<IronDome>().targetQueue.Select(t => t.theHealth))));
+            }
+        }
+
+        [Fact]
+        public void AnIronDomeFiresOneVolleyAtEachOfTwoRocketsComingOneAfterTheOther()
+        {
+            using (var world = new World())
+            {
+                BuildAndUse(world, SuperWeaponTypes.IRONDOME);
+                world.Eval(t => FireAt(t), "USA_Texas");
+                world.Run("wait 0.7");
+                world.Eval(t => FireAt(t), "USA_Texas");
+                // Each of the two domes fires health + 1 = 2 interceptors at each rocket.
+                Assert.Equal(8, world.Eval(() =>
+                {
+                    var fired = new System.Collections.Generic.HashSet<Rocket_Intercept_Crazy>();
+                    for (int i = 0; i < 600; i++) { UnityEngine.EngineLoop.RunFrame(); fired.UnionWith(UnityEngine.Object.FindObjectsOfType<Rocket_Intercept_Crazy>()); }
+                    return fired.Count;
+                }));
+            }
+        }
+
         [Theory]
         [InlineData(SuperWeaponTypes.TSAR, 20, "owner=- damaged=True")]
         [InlineData(SuperWeaponTypes.STEALTHBOMBER, 45, "damaged=True weapon=CanUse")]
@@ -229,6 +333,8 @@ namespace Game.Tests
                 world.Run("wait " + seconds);
                 string described = world.Eval(t => Describe(t), target);
                 Assert.All(effect.Split(' '), e => Assert.Contains(e, described));
+                if (type == SuperWeaponTypes.DIRTYROCKET) // the contamination sound it leaves on the ground outlasts the other effects
+                    Assert.True(world.Eval(() => UnityEngine.Object.FindObjectsOfType<DestroyTimed>().Any(d => d.name.StartsWith("cobaltGroundSound"))));
             }
         }
     }
