@@ -12,7 +12,7 @@ namespace Assets.scripts.SaveLoad.Surrogates
 	/// </summary>
 	public class SaveGameBinder : SerializationBinder
 	{
-		static readonly string[] collections = { "System.Collections.Generic.List`1", "System.Collections.Generic.Dictionary`2",
+		static readonly string[] collections = { "System.Collections.Generic.List`1", "System.Collections.Generic.Queue`1", "System.Collections.Generic.Dictionary`2",
 			"System.Collections.Generic.KeyValuePair`2", "System.Collections.Generic.GenericEqualityComparer`1",
 			"System.Collections.Generic.EnumEqualityComparer`1", "System.Collections.Generic.ObjectEqualityComparer`1" };
 
