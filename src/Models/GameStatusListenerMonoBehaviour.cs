@@ -13,6 +13,8 @@ namespace Models
 
         protected void SetupGameStatusListener()
         {
+            // A game set up before is left first, so a listener follows only the current game.
+            if (this.mg != null) this.mg.GameStateChangedEvent -= HandleGameStateChangedEvent;
             this.mg = Shell.Instance.Game;
 
             // Removing before adding keeps one subscription even if setup runs repeatedly, for
