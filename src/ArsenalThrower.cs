@@ -2,6 +2,7 @@ using UnityEngine;
 using Models;
 using Utils;
 using System.Runtime.Serialization;
+using System.Linq;
 using AI;
 using System;
 
@@ -98,17 +99,24 @@ public class ArsenalThrower : GameStatusListenerMonoBehaviour, IWeapon, ISuperWe
 				Missile missile = this._missiles[i];
 				if (missile != null)
 				{
-					
+					// A missile in flight is in the rocket map too, which loads its own copy: that copy flies on,
+					// and the last one's hit handler, which is not saved, is given again.
+					AI.RocketMapEntry entry = missile.launched ? AI.RocketMap.Instance.Map.FirstOrDefault(r => r.ReturnRocket && r.ReturnRocket.ID == missile.ID) : null;
+					if (entry != null) { Destroy(missile.gameObject); missile = (Missile)entry.ReturnRocket; }
+					if (i == 5 && currentRocket >= 5) missile.OnHitNation += new EventHandler<EventArgs<NationModel>>(onHitNation);
 					// RocketPositions must have at least as many entries as _missiles (6), and
 					// Missiles is fixed at 6. This holds for SpawnArsenal as well.
 					var t = RocketPositions[i];
 					var go = missile.gameObject;
-					go.transform.SetParent(t);
-					go.transform.localScale = Vector3.one;
-					go.transform.localPosition = Vector3.zero;
-					// Euler(-90,0,0) stands each missile upright in its slot, the same as when it
-					// was first spawned.
-					go.transform.localRotation = Quaternion.Euler(-90, 0, 0);
+					if (!missile.launched)
+					{
+						go.transform.SetParent(t);
+						go.transform.localScale = Vector3.one;
+						go.transform.localPosition = Vector3.zero;
+						// Euler(-90,0,0) stands each missile upright in its slot, the same as when it
+						// was first spawned.
+						go.transform.localRotation = Quaternion.Euler(-90, 0, 0);
+					}
                     Missiles[i] = go;
                 }
 			}

@@ -205,10 +205,20 @@ namespace Game.Tests
         public void AnArsenalThrowerSavedAfterItsFirstMissileLandedFiresTheRestAfterAContinue()
         {
             string folder = Frames.NewDataFolder();
+            int missiles;
             using (var world = new World(folder))
             {
                 BuildAndUse(world, SuperWeaponTypes.ARSENALTHROWER);
-                world.Run("wait 5", "click UICamera/Menuswitcher/Game_2a/Do_Pause_", "wait 0.1");
+                world.Run("wait 5");
+                missiles = world.Eval(() => UnityEngine.Object.FindObjectsOfType<Missile>().Length);
+                world.Run("click UICamera/Menuswitcher/Game_2a/Do_Pause_", "wait 0.1");
+            }
+            using (var world = new World(folder))
+            {
+                // The missiles in flight are not doubled; saved again once the last one flies, the launcher still goes.
+                world.Run("click Do_Start_", "click Do_Continue_", "wait 0.1");
+                Assert.Equal(missiles, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Missile>().Length));
+                world.Run("wait 3", "click UICamera/Menuswitcher/Game_2a/Do_Pause_", "wait 0.1");
             }
             using (var world = new World(folder))
             {
@@ -232,6 +242,7 @@ namespace Game.Tests
                 // The missiles in flight fly on, none sits on the rocket, which is gone once they land.
                 world.Run("click Do_Start_", "click Do_Continue_", "wait 0.1");
                 Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Missile>().Count(m => m.GetComponentInParent<SiloBurner>() != null)));
+                Assert.Equal(5, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Missile>().Length));
                 world.Run("wait 15");
                 Assert.Equal(0, world.Eval(() => UnityEngine.Object.FindObjectsOfType<SiloBurner>().Length));
             }
