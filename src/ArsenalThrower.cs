@@ -2,7 +2,6 @@ using UnityEngine;
 using Models;
 using Utils;
 using System.Runtime.Serialization;
-using System.Linq;
 using AI;
 using System;
 
@@ -99,10 +98,8 @@ public class ArsenalThrower : GameStatusListenerMonoBehaviour, IWeapon, ISuperWe
 				Missile missile = this._missiles[i];
 				if (missile != null)
 				{
-					// A missile in flight is in the rocket map too, which loads its own copy: that copy flies on,
-					// and the last one's hit handler, which is not saved, is given again.
-					AI.RocketMapEntry entry = missile.launched ? AI.RocketMap.Instance.Map.FirstOrDefault(r => r.ReturnRocket && r.ReturnRocket.ID == missile.ID) : null;
-					if (entry != null) { Destroy(missile.gameObject); missile = (Missile)entry.ReturnRocket; }
+					missile = missile.InFlightCopy();
+					// The last missile's hit handler, which is not saved, is given again.
 					if (i == 5 && currentRocket >= 5) missile.OnHitNation += new EventHandler<EventArgs<NationModel>>(onHitNation);
 					// RocketPositions must have at least as many entries as _missiles (6), and
 					// Missiles is fixed at 6. This holds for SpawnArsenal as well.

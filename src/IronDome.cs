@@ -117,15 +117,9 @@ public class IronDome : MonoBehaviour, IWeapon, ISuperWeapon, ISaveLoad {
                     float sqrDist = Vector3.SqrMagnitude(transform.position - rocketPos);
                     if (sqrDist <= sqrDomeRadius && !_rocketMapEntry.ReturnRocket.IsFlaggedForInterception 
                         && _rocketMapEntry.ReturnRocket.firingNation.Alliance != myAlliance) {
-                        //If any loitering alert is about this rocket, don't regsiter it and stop check.
-                        bool queued = false;
-                        foreach (var alert in targetQueue) {
-                            if (alert.theTransform == _rocketMapEntry.ReturnRocket.transform) {
-                                queued = true;
-                                break;
-                            }
-                        }
-                        if (!queued) RegisterTarget(_rocketMapEntry.ReturnRocket.gameObject, _rocketMapEntry.ReturnRocket.Health);
+                        //If any loitering alert is about this rocket, don't regsiter it.
+                        if (!targetQueue.Any(alert => alert.theTransform == _rocketMapEntry.ReturnRocket.transform))
+                            RegisterTarget(_rocketMapEntry.ReturnRocket.gameObject, _rocketMapEntry.ReturnRocket.Health);
                     }
                 }
             }

@@ -82,13 +82,7 @@ public class LookUpTextureColor: MonoBehaviour {
 			if(checknext.Length>0) {
 				foreach (RaycastHit nexthit in checknext)
 				{
-	    			if(ignoreOverlays && nexthit.collider.gameObject.layer!=11) {
-						if(nexthit.point.sqrMagnitude>boost) {
-							boost = nexthit.point.sqrMagnitude;
-							hit = nexthit;
-						}
-					}
-					else if(!ignoreOverlays) {
+	    			if(!ignoreOverlays || nexthit.collider.gameObject.layer!=11) {
 						if(nexthit.point.sqrMagnitude>boost) {
 							boost = nexthit.point.sqrMagnitude;
 							hit = nexthit;

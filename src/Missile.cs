@@ -45,6 +45,19 @@ public class Missile : NRocket, ISaveLoad
         startTrans = launcher.transform;
     }
 
+    /// <summary>
+    /// A loaded missile in flight is in the rocket map too, which loads its own copy: that copy
+    /// flies on, and this one is destroyed. Otherwise the missile itself is returned.
+    /// </summary>
+    public Missile InFlightCopy()
+    {
+        RocketMapEntry entry = launched ? RocketMap.Instance.Map.Find(r => r.ReturnRocket && r.ReturnRocket.ID == ID) : null;
+        if (entry == null)
+            return this;
+        Destroy(gameObject);
+        return (Missile)entry.ReturnRocket;
+    }
+
     public void SetLineProps(Color start, Color end, float width)
     {
         lineStartColor = start;

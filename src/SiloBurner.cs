@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Linq;
 using Models;
 using System;
 using System.Runtime.Serialization;
@@ -39,9 +38,7 @@ public class SiloBurner : NRocket, ISuperWeapon, ISaveLoad
                 //if this missile is to be loaded;
                 if (missile != null)
                 {
-                    // A missile in flight is in the rocket map too, which loads its own copy: that copy flies on.
-                    AI.RocketMapEntry entry = missile.launched ? AI.RocketMap.Instance.Map.FirstOrDefault(r => r.ReturnRocket && r.ReturnRocket.ID == missile.ID) : null;
-                    if (entry != null) { Destroy(missile.gameObject); missile = (Missile)entry.ReturnRocket; }
+                    missile = missile.InFlightCopy();
 
                     GameObject missileObj = missile.gameObject;
                     missile.SetLauncher(this.gameObject);
