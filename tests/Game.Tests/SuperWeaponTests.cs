@@ -272,10 +272,13 @@ namespace Game.Tests
             using (var world = new World(folder))
             {
                 BuildAndUse(world, SuperWeaponTypes.IRONDOME);
-                // An enemy alliance with the bomber in its first slot sends it at the dome's nation.
+                // An enemy alliance with the bomber in its first slot sends it at the dome's nation; the bomber joins
+                // its weapons where the random draw at the start did not give it.
                 world.Eval(() =>
                 {
-                    AllianceModel enemy = Shell.Instance.Game.GetAlliancesList().First(a => a.IsAI && a.GetTechTree().SuperWeapons.Keys.First() == SuperWeaponTypes.STEALTHBOMBER);
+                    AllianceModel enemy = Shell.Instance.Game.GetAlliancesList().First(a => a.IsAI);
+                    if (!enemy.GetTechTree().SuperWeapons.ContainsKey(SuperWeaponTypes.STEALTHBOMBER))
+                        enemy.GetTechTree().SuperWeapons.Add(SuperWeaponTypes.STEALTHBOMBER, new TechTreeSuperWeapon(SuperWeaponTypes.STEALTHBOMBER, enemy.GetTechTree(), 0));
                     enemy.SuperWeaponManager.ResearchSuperWeapon(0, SuperWeaponTypes.STEALTHBOMBER);
                     SuperWeaponBaseBuilder.Instance.RequestSuperWeapon(SuperWeaponTypes.STEALTHBOMBER, Nation("USA_Texas").Position, Nation("USA_Texas"), enemy);
                     return true;
