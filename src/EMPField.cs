@@ -57,7 +57,7 @@ public class EMPField : MonoBehaviour, ISaveLoad
     public object Load(SerializationInfo info)
     {
         GameObject prefab = SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[(int)SuperWeaponTypes.EMP].GetComponent<EMPRocket>().EMPEffectPrefab;
-        GameObject fieldGO = (GameObject)Instantiate(prefab, (Vector3)info.GetValue("position", typeof(Vector3)), (Quaternion)info.GetValue("rotation", typeof(Quaternion)));
+        GameObject fieldGO = Instantiate(prefab, (Vector3)info.GetValue("position", typeof(Vector3)), (Quaternion)info.GetValue("rotation", typeof(Quaternion)));
         EMPField field = fieldGO.GetComponent<EMPField>();
         field.owner = SaveLoadUtil.GetAllianceByName(info, "owner");
         field.upTime = (float)info.GetValue("upTime", typeof(float));
