@@ -171,7 +171,7 @@ public class Missile : NRocket, ISaveLoad
     public new object Load(SerializationInfo info)
     {
         WeaponType billedWeaponType = (WeaponType)info.GetValue("weaponType", typeof(WeaponType));
-        GameObject missileGO = (GameObject)Instantiate(GraphicsManager.Instance.Missile(billedWeaponType));
+        GameObject missileGO = Instantiate(GraphicsManager.Instance.Missile(billedWeaponType));
         Missile missile = missileGO.GetComponent<Missile>();
         ((NRocket)missile).Load(info);
         missile.flightStart = (Vector3)info.GetValue("missile.flightStart", typeof(Vector3));
