@@ -278,8 +278,7 @@ public class TridentRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad
         // Set real targets
         foreach (Vector3 v in realTargets)
         {
-            Models.NationModel mod = color.MakeColorCastFromWorld(v);
-            NationTargets.Add(mod);
+            NationTargets.Add(color.MakeColorCastFromWorld(v));
         }
     }
 
