@@ -244,7 +244,7 @@ public class SuperWeaponController : HUDButton, ISaveLoad
 		TechTreeSuperWeapon.WeaponStates lastWeaponState = TechTreeSuperWeapon.WeaponStates.Idle;
 		
 		foreach (KeyValuePair<SuperWeaponTypes, TechTreeSuperWeapon> entry in tree.SuperWeapons) {
-			// Unlike the event handler, this matches by slot, not by assigned type, and keeps the
+			// Like the event handler, this matches by slot, not by assigned type, and keeps the
 			// highest state.
 			if (tree.SuperWeapons[entry.Key].WeaponSlot == SlotInt && tree.SuperWeapons[entry.Key].WeaponState > lastWeaponState) {
 				lastWeaponState = tree.SuperWeapons[entry.Key].WeaponState;
