@@ -33,14 +33,14 @@ namespace AI {
             // resets to Punishment.
             if(currentMode.Equals(Mode.Punishment)) {
                 counter ++;
-                if(counter > 12) {
+                if(counter > AISettings.TIT_FOR_TAT_PAROLE_DRAWS) {
                     currentMode = Mode.Parole;
                     counter=0;
                 }
             } else if(currentMode.Equals(Mode.Parole)) {
                 if(!unfriendly) {
                     counter++;
-                    if(counter > 32) {
+                    if(counter > AISettings.TIT_FOR_TAT_PAROLE_CLEAN_DRAWS) {
                         currentMode = Mode.Standard;
                         counter=0;
                     }
@@ -82,22 +82,22 @@ namespace AI {
 
         bool UnfriendlyLast1Rounds {
             get {
-                return GetUnfriendlyCount(1) >= 1;
+                return GetUnfriendlyCount(1) >= AISettings.TIT_FOR_TAT_TRIGGER_N1;
             }
         }
 
         bool UnfriendlyLast3Rounds {
             get {
-                return GetUnfriendlyCount(3) >= 2;
+                return GetUnfriendlyCount(3) >= AISettings.TIT_FOR_TAT_TRIGGER_N3;
             }
         }
 
         bool UnfriendlyLast20Rounds {
             get {
-                int baseCount = 5;
+                int baseCount = AISettings.TIT_FOR_TAT_TRIGGER_N20;
                 if(currentMode.Equals(Mode.Parole)) {
                     // On Parole the thresholds drop: 5 × 0.6 becomes 3 and 12 × 0.6 becomes 7.
-                    baseCount = (int)(baseCount * 0.6f);
+                    baseCount = (int)(baseCount * AISettings.TIT_FOR_TAT_PAROLE_FACTOR);
                 }
 
                 return GetUnfriendlyCount(20) >= baseCount;
@@ -106,9 +106,9 @@ namespace AI {
 
         bool UnfriendlyLast100Rounds {
             get {
-                int baseCount = 12;
+                int baseCount = AISettings.TIT_FOR_TAT_TRIGGER_N100;
                 if(currentMode.Equals(Mode.Parole)) {
-                    baseCount = (int)(baseCount * 0.6f);
+                    baseCount = (int)(baseCount * AISettings.TIT_FOR_TAT_PAROLE_FACTOR);
                 }
 
                 return GetUnfriendlyCount(100) >= baseCount;
