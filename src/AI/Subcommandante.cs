@@ -394,7 +394,7 @@ public class Subcommandante : Agent, Models.IMenuSwitcherRelaySender, ISaveLoad
 	/// a standard turn.
 	/// </summary>
 	private void ActCrazy(){
-		if (GameModel.Random.NextDouble() < 0.05f){
+		if (GameModel.Random.NextDouble() < AISettings.AI_CRAZY_PROBABILITY_FIRSTSTRIKE){
 			general.SetOrder(new Order(Order.OrderType.FirstStrike, Order.OrderPrio.High));
 			general.Act();
 
@@ -463,11 +463,11 @@ public class Subcommandante : Agent, Models.IMenuSwitcherRelaySender, ISaveLoad
 		if (!this.isWorldLeader){
 			// Integer division happens before the cast, so 57/28 yields 2 and does not count as
 			// above 2.
-			if((float)(this.DME.Alliance.Nations.Count / nationsInfluenceFactor) > 2){
+			if((float)(this.DME.Alliance.Nations.Count / nationsInfluenceFactor) > AISettings.CRAZY_UPPER_TRIGGER){
 				this.isWorldLeader=true;
 			}
 		}else{
-			if((float)this.DME.Alliance.Nations.Count / nationsInfluenceFactor < 0.2f){
+			if((float)this.DME.Alliance.Nations.Count / nationsInfluenceFactor < AISettings.CRAZY_LOWER_TRIGGER){
 				this._commandMode = CommandMode.Crazy;
 						return true;
 				}
@@ -670,10 +670,10 @@ public class Subcommandante : Agent, Models.IMenuSwitcherRelaySender, ISaveLoad
 	#region
 	
 	private bool DecideOnSpontaneousFirstStrike(){
-		// single entry action frequency implementation: tweak numbers here
-		if (GameModel.Random.NextDouble() < 0.01f){
+		// single entry action frequency implementation
+		if (GameModel.Random.NextDouble() < AISettings.AI_STANDARD_FIRST_STRIKE_PROBABILITY){
 			// at least five rockets?
-			if (this.DME.NumRocketsTotal >= 5){
+			if (this.DME.NumRocketsTotal >= AISettings.AI_STANDARD_FIRST_STRIKE_MIN_ROCKET_COUNT){
 				general.SetOrder(new Order(Order.OrderType.FirstStrike, Order.OrderPrio.High));
 				general.Act();
 				return true;
