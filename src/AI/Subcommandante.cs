@@ -461,9 +461,9 @@ public class Subcommandante : Agent, Models.IMenuSwitcherRelaySender, ISaveLoad
 		float nationsInfluenceFactor = (112f/this.game.GetAlliancesList().Count);
 		
 		if (!this.isWorldLeader){
-			// Integer division happens before the cast, so 57/28 yields 2 and does not count as
-			// above 2.
-			if((float)(this.DME.Alliance.Nations.Count / nationsInfluenceFactor) > AISettings.CRAZY_UPPER_TRIGGER){
+			// The count is divided by a float, so 57 nations over a factor of 28 give about 2.04,
+			// which counts as above 2.
+			if(this.DME.Alliance.Nations.Count / nationsInfluenceFactor > AISettings.CRAZY_UPPER_TRIGGER){
 				this.isWorldLeader=true;
 			}
 		}else{
