@@ -117,7 +117,7 @@ namespace AI
                 // Iron Dome is never fired offensively. Otherwise a super weapon is tried on about
                 // one Attack in four, and only if the alliance may launch one.
                 if (usableSWSlot >= 0 && SWAvailableToUse[usableSWSlot] != SuperWeaponTypes.IRONDOME //DefMod has taken over for Iron Dome
-                    && GameModel.Random.NextDouble() < 0.25 && alliance.CanLaunchSuperweapon)
+                    && GameModel.Random.NextDouble() < AISettings.AI_USE_SUPERWEAPON_PROBABILITY && alliance.CanLaunchSuperweapon)
                 {
                     bool swUsed = false;
                     // A satellite is fired only if CanUseSatellite allows it. If it refuses,
@@ -379,8 +379,8 @@ namespace AI
         {
             // About 80% of counter strike orders are carried out, after a 2 second delay. The rest
             // report failure.
-            if (GameModel.Random.NextDouble() < 0.8f)
-				Shell.Instance.CallDelayed (CounterStrikeExec, 2f);
+            if (GameModel.Random.NextDouble() < AISettings.AI_COUNTERSTRIKE_REACTION_PROB)
+				Shell.Instance.CallDelayed (CounterStrikeExec, AISettings.AI_COUNTERSTRIKE_REACTION_TIME);
 			else
 				OnCurrentActFailed ();
         }

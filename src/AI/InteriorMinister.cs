@@ -43,7 +43,7 @@ namespace AI
                 case Order.OrderType.Expand:
                     // About 92.5% of Expand orders try to expand; the rest try a pact with a
                     // similarly armed alliance.
-                    if (GameModel.Random.NextDouble() < 0.925f)
+                    if (GameModel.Random.NextDouble() < AISettings.AI_NAP_EXPAND_VS_NAP_FACTOR)
                         Expand();
                     else
                         BuildUpNAP();

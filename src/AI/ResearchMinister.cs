@@ -107,7 +107,7 @@ namespace AI
 
                 // About one Research order in four goes to a researchable super weapon when a slot
                 // holds one.
-                if (usableSWSlot >= 0 && GameModel.Random.NextDouble() < 0.25)
+                if (usableSWSlot >= 0 && GameModel.Random.NextDouble() < AISettings.AI_RESEARCH_SUPERWEAPON_PROBABILTY)
                 {
                     SuperWeaponTypes typeToResearch = SWAvailableToResearch[usableSWSlot];
                     DME.Alliance.SuperWeaponManager.ResearchSuperWeapon(usableSWSlot, typeToResearch);
