@@ -87,7 +87,7 @@ namespace AI{
 			_timeToResearch = 35.0f;
 			_timeScaleInMenu = 0.25f;
 			_maxRocketCapacity = 2;
-			_maxHealth = 12;
+			_maxHealth = AISettings.MAX_HEALTH;
 			
 			_drawtargetlines = false;
 			_dualcruisebuild = false;
@@ -385,7 +385,7 @@ namespace AI{
 
 				// About 9 times in 10 an AI alliance gets its mapped weapon in slot 0, otherwise a
 				// random one. Slot 1 is drawn with slot 0's type excluded.
-				if (rand.NextDouble() <= 0.9f) {
+				if (rand.NextDouble() <= AISettings.AI_SELECT_OWN_SUPERWEAPON_PROBABILITY) {
 					waponList[0] = UsedAlliances.SuperWeaponAllianceMapping[alliance.Name];
 					UsedAlliances.GetInstance().RemoveSWTypeFromListForSlot(0, waponList[0]);
 				} else {
