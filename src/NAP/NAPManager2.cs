@@ -353,7 +353,7 @@ namespace NAP {
 			// requester has already more than 2 napact peers
 			NAPact napPact = _pacts.FirstOrDefault(p => p.Contains(requester));
 			// CountMembers of 3 or more blocks the request, so a pact grows to at most 4 members.
-			if (napPact != null && napPact.CountMembers >= 3) {
+			if (napPact != null && napPact.CountMembers >= AI.AISettings.AI_NAP_MAX_PEERS) {
 				requestValidity.isValid = false;
 				requestValidity.msg = "max_peers_exceeded";
 				return requestValidity;

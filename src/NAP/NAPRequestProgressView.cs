@@ -67,9 +67,9 @@ namespace NAP {
         private IEnumerator PBarSubroutine () {
             // Progress is napTimer/10, e.g. 2.5 seconds gives a quarter bar. Because napTimer is
             // saved, a loaded request continues from its saved time.
-            while ( napTimer < 10f ) {
+            while ( napTimer < AI.AISettings.AI_NAP_REQUEST_TIME ) {
                 napTimer += Time.deltaTime;
-                UpdateProgressBar ( napTimer/10f );
+                UpdateProgressBar ( napTimer/AI.AISettings.AI_NAP_REQUEST_TIME );
                 yield return new WaitForEndOfFrame();
             }
             if ( ProgressBarFullEvent != null ) {
