@@ -230,8 +230,8 @@ namespace NAP {
 					listDelta.Sort();
 					// Spans from the smallest to the largest member angle in degrees; angles
 					// -2pi/3 and pi/3 give 180 degrees starting at -120.
-					vectorSegments[pactId].segmentDegree = (float)(listDelta.Last() - listDelta.First())/(2*Mathf.PI)*360;
-					vectorSegments[pactId].offset = (float)(listDelta.First())/(2*Mathf.PI)*360;
+					vectorSegments[pactId].segmentDegree = (listDelta.Last() - listDelta.First())/(2*Mathf.PI)*360;
+					vectorSegments[pactId].offset = listDelta.First()/(2*Mathf.PI)*360;
 					vectorSegments[pactId].gameObject.SetActive(true);
 				}
 				UpdatePactLineOnGlobe(pact);
