@@ -19,7 +19,7 @@ namespace Models
             this.nationModel = nationModel;
             // Placeholder until an alliance is assigned, at which point the tech tree maximum
             // replaces it.
-            this._health = 12;
+            this._health = AISettings.MAX_HEALTH;
             this.nationModel.AllianceAssignedEvent += HandleAllianceAssignedEvent;
         }
 

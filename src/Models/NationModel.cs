@@ -612,7 +612,7 @@ namespace Models
             {
                 response = false;
             }
-            else if (distance > Math.Pow(76f, 2f))
+            else if (distance > Math.Pow(AI.AISettings.REACH_ICBM, 2f))
             {
                 if (Alliance == null)
                 {
@@ -624,14 +624,14 @@ namespace Models
                     response = true;
                 }
             }
-            else if (distance > Math.Pow(52f, 2f))
+            else if (distance > Math.Pow(AI.AISettings.REACH_IRBM, 2f))
             {
                 if (arsenal.HasWeaponOfType(Weapon.WeaponType.ICBM))
                 {
                     response = true;
                 }
             }
-            else if (distance > Math.Pow(35f, 2f))
+            else if (distance > Math.Pow(AI.AISettings.REACH_CRUISE, 2f))
             {
                 if (arsenal.HasWeaponOfType(Weapon.WeaponType.IRBM))
                 {
@@ -677,21 +677,21 @@ namespace Models
                 {
                     canReach = true;
                 }
-                else if (distance < Math.Pow(76f, 2))
+                else if (distance < Math.Pow(AI.AISettings.REACH_ICBM, 2))
                 {
                     canReach = true;
                 }
             }
             else if (arsenal.HasWeaponOfType(Weapon.WeaponType.IRBM))
             {
-                if (distance < Math.Pow(52f, 2))
+                if (distance < Math.Pow(AI.AISettings.REACH_IRBM, 2))
                 {
                     canReach = true;
                 }
             }
             else if (arsenal.HasWeaponOfType(Weapon.WeaponType.Cruise))
             {
-                if (distance < Math.Pow(35f, 2))
+                if (distance < Math.Pow(AI.AISettings.REACH_CRUISE, 2))
                 {
                     canReach = true;
                 }
@@ -956,7 +956,7 @@ namespace Models
             Weapon.WeaponType type = Weapon.WeaponType.NONE;
             float distance = (target - view.GetGameObjectTransform().position).magnitude;
 
-            if (distance > 76)
+            if (distance > AI.AISettings.REACH_ICBM)
             {
                 if (Alliance.GetTechTree().Icbmupgrade && arsenal.HasWeaponOfType(Weapon.WeaponType.ICBM))
                 {
@@ -966,14 +966,14 @@ namespace Models
                     }
                 }
             }
-            else if (distance > 52)
+            else if (distance > AI.AISettings.REACH_IRBM)
             {
                 if (arsenal.HasWeaponOfType(Weapon.WeaponType.ICBM))
                 {
                     type = Weapon.WeaponType.ICBM;
                 }
             }
-            else if (distance > 35)
+            else if (distance > AI.AISettings.REACH_CRUISE)
             {
                 if (arsenal.HasWeaponOfType(Weapon.WeaponType.IRBM))
                 {
@@ -1013,7 +1013,7 @@ namespace Models
             {
                 _numAttacksOverall++;
                 CurrentState = NationState.States.cooldown;
-                view.WaitAfterLaunch(agent, 30);
+                view.WaitAfterLaunch(agent, AI.AISettings.WAIT_AFTER_LAUNCH_TIME);
             }
             else
             {
@@ -1041,7 +1041,7 @@ namespace Models
             {
                 if (weapon.GetType() == typeof(HyperSonic))
                 {
-                    if (GameModel.Random.NextDouble() < 0.5)
+                    if (GameModel.Random.NextDouble() < AI.AISettings.AI_HYPERSONIC_MISS_FACTOR)
                     {
                         GetRocketBase().FireInterceptRocketToMissTarget(weapon.InterceptTargetGO, Alliance.GetTechTree().Cruiseupgrade);
                     }
@@ -1058,7 +1058,7 @@ namespace Models
                 weapon.FlagForInterception();
                 arsenal.RemoveWeapon(Weapon.WeaponType.Cruise);
                 CurrentState = NationState.States.cooldown;
-                view.WaitAfterLaunch(agent, 30);
+                view.WaitAfterLaunch(agent, AI.AISettings.WAIT_AFTER_LAUNCH_TIME);
             }
             else
             {
@@ -1699,7 +1699,7 @@ namespace Models
                     case NationState.States.cooldown:
                         agent =
                             SaveLoadUtil.getAgent(nation, AI.Subcommandante.Ministers.DEFENSE);
-                        nation.view.WaitAfterLaunch(agent, 30, saveLoadProgress);
+                        nation.view.WaitAfterLaunch(agent, AI.AISettings.WAIT_AFTER_LAUNCH_TIME, saveLoadProgress);
                         break;
                     case NationState.States.building:
                         agent =
