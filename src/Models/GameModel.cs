@@ -249,7 +249,7 @@ namespace Models {
 
             // At most two locked alliances are added, and none if unlocked alliances already cover
             // every remaining name.
-            int lockedAlianceNumber = Math.Min(2, allianceNames.Count - n);
+            int lockedAlianceNumber = Math.Min(AISettings.MAX_LOCKED_ALLIANCES, allianceNames.Count - n);
             foreach (UsedAlliances.AllianceName allianceName in allianceNames) {
                 bool enemyUnlocked = um.IsAllianceUnlocked(allianceName);
                 AllianceModel a = null;
