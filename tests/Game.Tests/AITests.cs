@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 16: the computer alliances act on their own in a match started through the Host.</summary>
+    /// <summary>The computer alliances act on their own in a match started through the Host.</summary>
     public class AITests
     {
         // Per computer alliance: nations, tech levels summed and rockets launched (attacks of its nations).

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The player's commands on the globe (jobs 4-14), key remapping (24) and the hotkeys (25), through the Host.</summary>
+    /// <summary>The player's commands on the globe, key remapping and the hotkeys, through the Host.</summary>
     public class PlayerCommandTests
     {
         static NationModel Nation(string name) { return NationView.GetNation(name).GetModel(); }

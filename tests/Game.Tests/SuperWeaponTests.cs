@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 15: a super weapon is chosen, researched from the research screen, built and used on a target through the Host.</summary>
+    /// <summary>A super weapon is chosen, researched from the research screen, built and used on a target through the Host.</summary>
     public class SuperWeaponTests
     {
         static NationModel Nation(string name) { return NationView.GetNation(name).GetModel(); }
