@@ -51,7 +51,7 @@ namespace InControl
 
 		public override string Name
 		{
-			get { return string.Join("+", Keys.OrderBy(k => !IsModifier(k)).Select(k => k >= Key.Key0 && k <= Key.Key9 ? ((int)(k - Key.Key0)).ToString() : k.ToString()).ToArray()); }
+			get { return string.Join("+", Keys.OrderBy(k => !IsModifier(k)).Select(k => k >= Key.Key0 && k <= Key.Key9 ? (k - Key.Key0).ToString() : k.ToString()).ToArray()); }
 		}
 
 		public override string DeviceName { get { return "Keyboard"; } }
