@@ -149,9 +149,9 @@ namespace Game.Tests
             {
                 BuildAndUse(world, SuperWeaponTypes.SATELLITE);
                 world.Run("wait 3", "click Do_NewSuperWeapon1_", "wait 12", "click Do_NewSuperWeapon1_", "wait 1", "click Do_NewSuperWeapon1_", "wait 2");
-                Assert.Equal(10, world.Eval(() => Satellite.SatelliteList.Values.First().timesShot));
+                Assert.Equal(Satellite.nrOfShots, world.Eval(() => Satellite.SatelliteList.Values.First().timesShot));
                 world.Run("wait 30", "click Do_NewSuperWeapon1_", "wait 2");
-                Assert.NotEqual(10, world.Eval(() => Satellite.SatelliteList.Values.First().timesShot));
+                Assert.NotEqual(Satellite.nrOfShots, world.Eval(() => Satellite.SatelliteList.Values.First().timesShot));
             }
         }
 
