@@ -54,7 +54,7 @@ public class Cobalt : NRocket, ISuperWeapon, IWeapon, ISaveLoad {
 			// another one.
 			if(cobaltGroundSound!=null){
 				GameObject groundSound = Instantiate (cobaltGroundSound,nation.Transform.position,Quaternion.identity,introrock.transform);
-                groundSound.GetComponent<DestroyTimed>().deadtime = 45;
+                groundSound.GetComponent<DestroyTimed>().deadtime = AISettings.COBALT_DURATION;
 				hasmadeeffect = true;
 			}
 
@@ -83,7 +83,7 @@ public class Cobalt : NRocket, ISuperWeapon, IWeapon, ISaveLoad {
 				// The ring places the sound only when the centre cast found no nation.
 				if(cobaltGroundSound!=null && !hasmadeeffect){
 					GameObject groundSound = Instantiate (cobaltGroundSound,nation.Transform.position,Quaternion.identity,introrock.transform);
-                    groundSound.GetComponent<DestroyTimed>().deadtime = 45;
+                    groundSound.GetComponent<DestroyTimed>().deadtime = AISettings.COBALT_DURATION;
                     hasmadeeffect = true;
 				}
 

@@ -37,7 +37,7 @@ using System.Runtime.Serialization;
         public override void InitAndStart() {
             base.InitAndStart();
             // First strike needs at least nine rockets in total, matching the nine mini rockets.
-            IsAvailable = (Player.GetPlayerAlliance().DME.NumRocketsTotal >= 9);
+            IsAvailable = (Player.GetPlayerAlliance().DME.NumRocketsTotal >= AISettings.MIN_ROCKETS_NEEDED_FOR_FIRSTSTRIKE);
             UpdateButtonState();
             Player.GetPlayerAlliance().DME.NumOfWeaponsChangedEvent += HandleNumOfWeaponsChangedEvent;
         }
@@ -68,7 +68,7 @@ using System.Runtime.Serialization;
 
         private void HandleNumOfWeaponsChangedEvent(object sender, NumOfWeaponsChangedArgs e) {
             // Availability follows the current weapon count on every change, so it can lock again.
-            IsAvailable = (e.NumWeapons >= 9);
+            IsAvailable = (e.NumWeapons >= AISettings.MIN_ROCKETS_NEEDED_FOR_FIRSTSTRIKE);
             UpdateButtonState();
         }
 
@@ -115,7 +115,7 @@ using System.Runtime.Serialization;
 
             if (progress > 0) {
                 // A saved countdown resumes with a 15 second duration from its stored progress.
-                ShowProgressBar(15, progress);
+                ShowProgressBar(AISettings.HUD_FIRSTSTRIKE_COOLDOWN, progress);
             }            
         }
     }

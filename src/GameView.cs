@@ -71,7 +71,7 @@ public class GameView : MonoBehaviour, IGameView, IObserver
         // Guards against stacking several repeating invokes. Recalculation first runs after 5 s,
         // then every 5 s.
         if(!IsInvoking(DM_RECALC_METHOD_NAME))
-            InvokeRepeating(DM_RECALC_METHOD_NAME, 5f, 5f);
+            InvokeRepeating(DM_RECALC_METHOD_NAME, AI.AISettings.DECISION_MAP_RECALC_INTERVAL, AI.AISettings.DECISION_MAP_RECALC_INTERVAL);
         // The continue slot is saved every minute of a running match.
         if(!IsInvoking(AUTOSAVE_METHOD_NAME))
             InvokeRepeating(AUTOSAVE_METHOD_NAME, 60f, 60f);

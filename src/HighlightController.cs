@@ -67,7 +67,7 @@ public class HighlightController : HUDButton, ISaveLoad {
 		statusText.CheckOverset();
 		statusText.Commit();
         // Starting the cooldown disables the button for 60 seconds.
-        ShowProgressBar(60f, startWith);
+        ShowProgressBar(AISettings.HUD_HIGHLIGHTING_COOLDOWN, startWith);
     }
 
     private void HandleTechTreeUpdateEvent(object sender, TechTreeUpdateArgs e) {
@@ -119,7 +119,7 @@ public class HighlightController : HUDButton, ISaveLoad {
 
         if (cooldownProgress > 0) {
             // A resumed cooldown uses the 60 second duration of a fresh one.
-            ShowProgressBar(60f, cooldownProgress);
+            ShowProgressBar(AISettings.HUD_HIGHLIGHTING_COOLDOWN, cooldownProgress);
         }
     }
 }
