@@ -112,7 +112,7 @@ public class DirtyRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad {
 			GameObject groundSound = Instantiate (cobaltGroundSound,nation.Transform.position,Quaternion.identity,introrock.transform);
             // The long deadtime (36000) keeps the contamination sound playing far longer than
             // Cobalt's 45.
-            groundSound.GetComponent<DestroyTimed>().deadtime = 36000;
+            groundSound.GetComponent<DestroyTimed>().deadtime = AISettings.DIRTY_DURATION;
             hasmadeeffect = true;
 		}
 

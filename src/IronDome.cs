@@ -56,7 +56,7 @@ public class IronDome : MonoBehaviour, IWeapon, ISuperWeapon, ISaveLoad {
         // square root.
         sqrDomeRadius = Mathf.Pow(transform.lossyScale.x / 2.0f, 2);
         targetQueue = new Queue<IronDomeTarget>();
-        lifetime = 45;
+        lifetime = AISettings.IRONDOME_DURATION;
 
         introrock = GameObject.FindGameObjectWithTag("irl");
 
