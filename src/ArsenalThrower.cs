@@ -325,7 +325,7 @@ public class ArsenalThrower : GameStatusListenerMonoBehaviour, IWeapon, ISuperWe
 		var rotation = (Quaternion)info.GetValue("rotation", typeof(Quaternion));
 
 		// Prefab index 11 must be the arsenal launcher in superWeaponPrefabs.
-		var arsenalGO = (GameObject)Instantiate(SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[11], position, rotation);
+		var arsenalGO = Instantiate(SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[11], position, rotation);
 		var arsenal = arsenalGO.GetComponentInChildren<ArsenalThrower>();
 
 

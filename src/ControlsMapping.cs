@@ -169,7 +169,7 @@ public class ControlsMapping : GameStatusListenerMonoBehaviour
 
 			// Rows step down by heightDif per index; action 3 with Start 0 sits at 3 * -0.15 =
 			// -0.45 below the template.
-			newButton = Instantiate(prefabButton, prefabButton.transform.position + (i - StartKeysToDisplay) * offsetVector, Quaternion.identity) as GameObject;
+			newButton = Instantiate(prefabButton, prefabButton.transform.position + (i - StartKeysToDisplay) * offsetVector, Quaternion.identity);
 			newButton.name = "KeyRebind_" + action.Name.ToLower();
 			// The trailing digits of this name are the action index that RequestRebind parses back
 			// out, so the suffix must stay a plain number.
@@ -197,7 +197,7 @@ public class ControlsMapping : GameStatusListenerMonoBehaviour
 		{
 			// The reset button goes one step below the last index visited; if the loop never runs,
 			// j is 0 and it sits one step below the template.
-			newButton3 = Instantiate(resetButton, resetButton.transform.position + (j - StartKeysToDisplay + 1) * offsetVector, Quaternion.identity) as GameObject;
+			newButton3 = Instantiate(resetButton, resetButton.transform.position + (j - StartKeysToDisplay + 1) * offsetVector, Quaternion.identity);
 			newButton3.gameObject.name = "Reset";
 			newButton3.transform.SetParent(this.transform);
 			newButton3.transform.GetChild(0).gameObject.GetComponent<tk2dUIItem>( ).OnClickUIItem += ResetBinding;

@@ -135,7 +135,7 @@ public class DirtyRocket : NRocket, ISuperWeapon, IWeapon, ISaveLoad {
 
 		Destroy(receive);
 
-		GameObject newexplo = Instantiate(explosion, position,this.transform.rotation) as GameObject;
+		GameObject newexplo = Instantiate(explosion, position,this.transform.rotation);
 		newexplo.transform.parent = introrock.transform;
 
 

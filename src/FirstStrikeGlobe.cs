@@ -78,7 +78,7 @@ public class FirstStrikeGlobe : MonoBehaviour {
 		
 
 		GameObject tmp;
-		tmp = Instantiate(aTrail, Vector3.zero, Quaternion.identity) as GameObject;
+		tmp = Instantiate(aTrail, Vector3.zero, Quaternion.identity);
 		// Lines are parented here so DestroyTheLines can remove them all.
 		tmp.transform.parent = transform;
 		tmp.transform.position = start;
@@ -102,7 +102,7 @@ public class FirstStrikeGlobe : MonoBehaviour {
 
         for (int i = 0; i < 30; ++i) {
 			// Example: i = 29 gives count 1, so the last vertex lands exactly on the end point.
-			float count = 0.0f + Mathf.Clamp((float)i * 1.0f / 29.0f,0.0f,1.0f);
+			float count = 0.0f + Mathf.Clamp(i * 1.0f / 29.0f,0.0f,1.0f);
 			Vector3 linePos = Vector3.Lerp(startpos, endpos, count);
 			// Lifts each point outward from the centre along a sine arch that is zero at both
 			// ends, growing with the line's length and its square, plus a small sideways cosine

@@ -181,7 +181,7 @@ public class IronDome : MonoBehaviour, IWeapon, ISuperWeapon, ISaveLoad {
             }
             // Waits out the volley; with health 2 this is 0.1 + 2 * 0.5 = 1.1 seconds before the
             // next target is taken.
-            yield return new WaitForSeconds(0.1f + (float)itshealth * 0.5f);
+            yield return new WaitForSeconds(0.1f + itshealth * 0.5f);
 
             if (targetQueue.Count > 0) {
                 // The target is dequeued after its volley, so RegisterTarget only starts a
@@ -253,7 +253,7 @@ public class IronDome : MonoBehaviour, IWeapon, ISuperWeapon, ISaveLoad {
                 rocketpath.transform.rotation = transform.rotation;
                 // Each interceptor is parented to a new empty object placed at the dome's own
                 // position and rotation.
-                GameObject cRocket = Instantiate(crazyRocket, domesTrans[domeNr].position + (domesTrans[domeNr].up * 2.0f), domesTrans[domeNr].rotation) as GameObject;
+                GameObject cRocket = Instantiate(crazyRocket, domesTrans[domeNr].position + (domesTrans[domeNr].up * 2.0f), domesTrans[domeNr].rotation);
                 cRocket.transform.parent = rocketpath.transform;
                 Rocket_Intercept_Crazy cRockScript = cRocket.GetComponent<Rocket_Intercept_Crazy>();
                 if (cRockScript != null && target != null) {
@@ -307,7 +307,7 @@ public class IronDome : MonoBehaviour, IWeapon, ISuperWeapon, ISaveLoad {
 
         // The prefab at index 3 is the dome's container; the dome component is looked up among its
         // children.
-        GameObject SuperWeaponContainer = GameObject.Instantiate(SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[3], pos, Quaternion.identity) as GameObject;
+        GameObject SuperWeaponContainer = GameObject.Instantiate(SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[3], pos, Quaternion.identity);
         SuperWeaponContainer.transform.parent = GameObject.Find("Introrocketlauncher").transform;
 
         IronDome _newIronDome = SuperWeaponContainer.GetComponentInChildren<IronDome>();
