@@ -887,7 +887,7 @@ public class NationView : GameStatusListenerMonoBehaviour, INationView, IObserve
     {
         int framecounter = 0;
         float duration = 0;
-        float totalDuration = 45f;
+        float totalDuration = AISettings.COBALT_DURATION;
         // A cobalt hit lasts 45 seconds of scaled time. OnCobaltHitDone is also called when
         // aborted by coroutineexit, so the model always leaves the cobalt phase.
         while (duration < totalDuration)

@@ -269,7 +269,7 @@ public class PlayerView : GameStatusListenerMonoBehaviour, IPlayerView, IObserve
                                 controller.GetHumanPlayer().RequestFirstStrike(hit2.point, tappedNationFirstStrike);
                                 // Starts the first-strike button's progress display at 15 with 0
                                 // as its second argument.
-                                hudButton.ShowProgressBar(15f, 0f);
+                                hudButton.ShowProgressBar(AISettings.HUD_FIRSTSTRIKE_COOLDOWN, 0f);
                                 HostileActionAndCloseMenu();
                             }
                         }
