@@ -242,12 +242,12 @@ public class NRocket : Weapon, IWeapon, ISaveLoad
     {
         myGameModel.AddTotalDamage();
         //Explosion
-        GameObject superexplosion = (GameObject)Instantiate(explosion, position, transform.rotation);
+        GameObject superexplosion = Instantiate(explosion, position, transform.rotation);
         //parent it to the cooldown thingy so it will clean itself
         superexplosion.transform.parent = introrock;
 
         //The hole
-        GameObject groundburny = (GameObject)Instantiate(groundburn, position, transform.rotation);
+        GameObject groundburny = Instantiate(groundburn, position, transform.rotation);
         groundburny.transform.parent = introrock;
         Vector3 direction = Vector3.zero;
         groundburny.transform.LookAt(direction, Vector3.up);
@@ -327,7 +327,7 @@ public class NRocket : Weapon, IWeapon, ISaveLoad
         delayedLaunch = 0f;
         EMPable = true;
         if(DontIni == false) {
-            GameObject startpoif = ((GameObject)Instantiate(startsmoke, base.transform.position, base.transform.rotation));
+            GameObject startpoif = Instantiate(startsmoke, base.transform.position, base.transform.rotation);
             startpoif.transform.parent = introrock;
         }
         started = true;

@@ -548,7 +548,7 @@ public class NationView : GameStatusListenerMonoBehaviour, INationView, IObserve
         }
         if (model.Alliance.GetPlayer().IsWeaponDisplayUnlocked)
         {
-            currentExpander = Instantiate(expander, transform.position, transform.rotation) as GameObject;
+            currentExpander = Instantiate(expander, transform.position, transform.rotation);
             currentExpander.GetComponent<ExpandSetup>().LookToCountry(targetNation.Transform.position);
         }
         while (waiting < waitingTime)
@@ -656,7 +656,7 @@ public class NationView : GameStatusListenerMonoBehaviour, INationView, IObserve
         {
             GameObject.Destroy(this.currentBurner.gameObject);
         }
-        currentBurner = Instantiate(burner, transform.position, transform.rotation) as GameObject;
+        currentBurner = Instantiate(burner, transform.position, transform.rotation);
         currentBurner.GetComponent<BurnSetUp>().LookToCountry(targetNation.Transform.position);
         model.UpdateMaterials();
         this.UpdateMaterials();
@@ -736,7 +736,7 @@ public class NationView : GameStatusListenerMonoBehaviour, INationView, IObserve
     {
         GameObject IRBMprefab = SuperWeaponBaseBuilder._instance.superWeaponPrefabs[10].GetComponent<NRocket>().explosion;
         GameObject go;
-        go = Instantiate(IRBMprefab, this.model.GetRocketBase().transform.position, this.transform.rotation) as GameObject;
+        go = Instantiate(IRBMprefab, this.model.GetRocketBase().transform.position, this.transform.rotation);
         go.transform.parent = SuperWeaponBaseBuilder._instance.superWeaponPrefabs[10].GetComponent<NRocket>().introrock;
     }
 
@@ -909,7 +909,7 @@ public class NationView : GameStatusListenerMonoBehaviour, INationView, IObserve
     {
         // Only one ring object is tracked, and a new call replaces the reference to any ring still
         // shown.
-        currentRing = Instantiate(GraphicsManager.Instance.AttackRings, GetGameObjectTransform().position, GetGameObjectTransform().rotation) as GameObject;
+        currentRing = Instantiate(GraphicsManager.Instance.AttackRings, GetGameObjectTransform().position, GetGameObjectTransform().rotation);
         ringadjuster ringadjuster = currentRing.GetComponent<ringadjuster>();
         bool hascruise = false;
         if (model.Arsenal.HasWeaponOfType(Weapon.WeaponType.Cruise))
@@ -991,7 +991,7 @@ public class NationView : GameStatusListenerMonoBehaviour, INationView, IObserve
 
     public void DisplayTridentRings(int circleIndex)
     {
-        currentRing = Instantiate(GraphicsManager.Instance.AttackRings, GetGameObjectTransform().position, GetGameObjectTransform().rotation) as GameObject;
+        currentRing = Instantiate(GraphicsManager.Instance.AttackRings, GetGameObjectTransform().position, GetGameObjectTransform().rotation);
         ringadjuster ringadjuster = currentRing.GetComponent<ringadjuster>();
 
         ringadjuster.DrawTridentLines(circleIndex);

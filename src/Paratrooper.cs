@@ -275,7 +275,7 @@ public class Paratrooper : Aircraft, ISuperWeapon, IWeapon, ISaveLoad {
     /// path fields, and starts the coroutine for the saved stage.
     /// </summary>
     public new object Load(SerializationInfo info) {
-        GameObject SuperWeaponContainer = GameObject.Instantiate(SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[4]) as GameObject;
+        GameObject SuperWeaponContainer = GameObject.Instantiate(SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[4]);
         Paratrooper _newParatrooper = SuperWeaponContainer.GetComponent<Paratrooper>();
         ((Aircraft)_newParatrooper).Load(info);
 

@@ -206,13 +206,13 @@ public class Rocket : NRocket, IWeapon, ISaveLoad
 		GameObject rocketGO;
 		if (!isAdvanced)
 		{
-			rocketGO = (GameObject)Instantiate(GraphicsManager.Instance.BasicRocket(billedWeaponType));
+			rocketGO = Instantiate(GraphicsManager.Instance.BasicRocket(billedWeaponType));
 
 		}
 		else
 		{
             //高級火箭
-            rocketGO = (GameObject)Instantiate(GraphicsManager.Instance.AdvancedRocket(billedWeaponType));
+            rocketGO = Instantiate(GraphicsManager.Instance.AdvancedRocket(billedWeaponType));
 
 		}
 		Rocket rocket = rocketGO.GetComponent<Rocket>();

@@ -36,11 +36,11 @@ public class RocketBase : MonoBehaviour
 		GameObject go;
 		if (!upgrade) 
 		{
-			go = Instantiate(GraphicsManager.Instance.BasicRocket(type), transform.position, transform.rotation) as GameObject;
+			go = Instantiate(GraphicsManager.Instance.BasicRocket(type), transform.position, transform.rotation);
 		}
 		else
 		{
-			 go = Instantiate(GraphicsManager.Instance.AdvancedRocket(type), transform.position, transform.rotation) as GameObject;
+			 go = Instantiate(GraphicsManager.Instance.AdvancedRocket(type), transform.position, transform.rotation);
 		}
 
         go.transform.parent = g.transform;
@@ -87,11 +87,11 @@ public class RocketBase : MonoBehaviour
         GameObject go;
         if (!upgrade)
         {
-            go = Instantiate(GraphicsManager.Instance.InterceptRocket, transform.position, transform.rotation) as GameObject;
+            go = Instantiate(GraphicsManager.Instance.InterceptRocket, transform.position, transform.rotation);
         }
         else
         {
-            go = Instantiate(GraphicsManager.Instance.AdvancedInterceptRocket, transform.position, transform.rotation) as GameObject;
+            go = Instantiate(GraphicsManager.Instance.AdvancedInterceptRocket, transform.position, transform.rotation);
         }
 
         go.transform.parent = g.transform;
@@ -123,7 +123,7 @@ public class RocketBase : MonoBehaviour
         g.transform.position = this.transform.position;
         g.transform.rotation = this.transform.rotation;
 
-        GameObject go = Instantiate(GraphicsManager.Instance.DummyRocket(type), transform.position, transform.rotation) as GameObject;
+        GameObject go = Instantiate(GraphicsManager.Instance.DummyRocket(type), transform.position, transform.rotation);
 
         go.transform.parent = g.transform;
 

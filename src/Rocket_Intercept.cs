@@ -145,12 +145,12 @@ public class Rocket_Intercept : Weapon,IWeapon, ISaveLoad
 		GameObject rocketGO;
 		if (!isAdvanced)
 		{
-			rocketGO = (GameObject)Instantiate(GraphicsManager.Instance.InterceptRocket);
+			rocketGO = Instantiate(GraphicsManager.Instance.InterceptRocket);
 
 		}
 		else
 		{
-            rocketGO = (GameObject)Instantiate(GraphicsManager.Instance.AdvancedInterceptRocket);
+            rocketGO = Instantiate(GraphicsManager.Instance.AdvancedInterceptRocket);
 
 		}
 		Rocket_Intercept rocket = rocketGO.GetComponent<Rocket_Intercept>();

@@ -153,14 +153,14 @@ public class Rocket_Intercept_Crazy : Weapon, ISaveLoad {
         smoketrail.transform.parent = null;
         Destroy(smoketrail, 5);
         print("I'm destroying");
-        GameObject innerExplosion = (GameObject)Instantiate(explosion, transform.position, transform.rotation);
+        GameObject innerExplosion = Instantiate(explosion, transform.position, transform.rotation);
         rocket.enabled = false;
         destroyer = true;
     }
     private void DummyExplode() {
         smoketrail.transform.parent = null;
         Destroy(smoketrail, 5);
-        GameObject innerExplosion = (GameObject)Instantiate(explosion, transform.position, transform.rotation);
+        GameObject innerExplosion = Instantiate(explosion, transform.position, transform.rotation);
         rocket.enabled = false;
         destroyer = true;
     }
@@ -191,9 +191,9 @@ public class Rocket_Intercept_Crazy : Weapon, ISaveLoad {
     /// this instance is left unchanged.
     /// </summary>
     public object Load(SerializationInfo info) {
-        GameObject newsuperweapon = Instantiate(SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[3]) as GameObject;
+        GameObject newsuperweapon = Instantiate(SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[3]);
         IronDome iron = newsuperweapon.GetComponentInChildren<IronDome>();
-        GameObject newrocketprefab = Instantiate(iron.crazyRocket) as GameObject;
+        GameObject newrocketprefab = Instantiate(iron.crazyRocket);
         // The whole superweapon is instantiated only to reach its rocket prefab, then destroyed.
         Destroy(newsuperweapon);
         Rocket_Intercept_Crazy babane = newrocketprefab.GetComponent<Rocket_Intercept_Crazy>();
