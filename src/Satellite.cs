@@ -186,7 +186,7 @@ public class Satellite : Aircraft, ISuperWeapon
         if (!started)
         {
             InitializePosition(targetNation.Position, firingNation.Alliance.GetEmblemTransform().position);
-            GameObject launchCloud = Instantiate(abschussWolke, firingNation.Alliance.GetEmblemTransform().position, firingNation.Alliance.GetEmblemTransform().rotation) as GameObject;
+            GameObject launchCloud = Instantiate(abschussWolke, firingNation.Alliance.GetEmblemTransform().position, firingNation.Alliance.GetEmblemTransform().rotation);
             launchCloud.transform.parent = null;
         }
 
@@ -328,7 +328,7 @@ public class Satellite : Aircraft, ISuperWeapon
                 theSatelite.transform.localScale = new Vector3(1f, 1f, 1f);
                 thePod.SetActive(false);
                 trailForwardAdjust = trailDesiredForwardAdjust;
-                GameObject detach = Instantiate(theDetach, thePod.transform.position, thePod.transform.rotation) as GameObject;
+                GameObject detach = Instantiate(theDetach, thePod.transform.position, thePod.transform.rotation);
                 detach.GetComponent<Rocket_fadeintoNothingness>().StartDetach((-thePod.transform.position) * 0.01f, false);
                 SwitchAnimationState(2);
             }
@@ -522,7 +522,7 @@ public class Satellite : Aircraft, ISuperWeapon
         for (int i = 0; i < extrapolationIterations; i++)
         {
             Models.NationModel hityou = null;
-            hityou = colorcaster.MakeRocketColorCast(GetPositionInSeconds(distTravel / (float)extrapolationIterations * i));
+            hityou = colorcaster.MakeRocketColorCast(GetPositionInSeconds(distTravel / extrapolationIterations * i));
             if (hityou != null)
             {
                 if(hityou.Alliance == this.alliance)
@@ -546,7 +546,7 @@ public class Satellite : Aircraft, ISuperWeapon
         for (int i = 0; i < extrapolationIterations; i++)
         {
             Models.NationModel hityou = null;
-            hityou = colorcaster.MakeRocketColorCast(GetPositionInSeconds(distTravel / (float)extrapolationIterations * i));
+            hityou = colorcaster.MakeRocketColorCast(GetPositionInSeconds(distTravel / extrapolationIterations * i));
             if (hityou != null)
             {
                 if (hityou.Alliance != null)
@@ -564,7 +564,7 @@ public class Satellite : Aircraft, ISuperWeapon
     /// </summary>
     public new object Load(SerializationInfo info)
     {
-        GameObject satObj = Instantiate(SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[5]) as GameObject;
+        GameObject satObj = Instantiate(SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[5]);
         Satellite sat = satObj.GetComponent<Satellite>();
         ((Aircraft)sat).Load(info);
         // The parent stands in for the saved parent transform, so the hinge angles keep their

@@ -9,7 +9,7 @@ public class SaveLoadUIWrapperBoth : MonoBehaviour
 
   public void OnEnable()
   {
-    if ((UnityEngine.Object) this.loadBtn != (UnityEngine.Object) null)
+    if (this.loadBtn != null)
     {
       if (SaveLoad.HasSaveGame(2))
       {
@@ -22,7 +22,7 @@ public class SaveLoadUIWrapperBoth : MonoBehaviour
       else
         this.loadBtn.gameObject.SetActive(false);
     }
-    if (!((UnityEngine.Object) this.saveBtn != (UnityEngine.Object) null))
+    if (this.saveBtn == null)
       return;
     this.saveBtn.OnClick += new Action(this.HandleSave);
     this.saveBtn.gameObject.SetActive(true);
@@ -30,12 +30,12 @@ public class SaveLoadUIWrapperBoth : MonoBehaviour
 
   public void OnDisable()
   {
-    if ((UnityEngine.Object) this.loadBtn != (UnityEngine.Object) null && this.loadRegistered)
+    if (this.loadBtn != null && this.loadRegistered)
     {
       this.loadBtn.OnClick -= new Action(this.HandleLoad);
       this.loadRegistered = false;
     }
-    if (!((UnityEngine.Object) this.saveBtn != (UnityEngine.Object) null))
+    if (this.saveBtn == null)
       return;
     this.saveBtn.OnClick -= new Action(this.HandleSave);
   }
@@ -57,7 +57,7 @@ public class SaveLoadUIWrapperBoth : MonoBehaviour
   private void HandleSave()
   {
     SaveLoad.Save(2);
-    if (!((UnityEngine.Object) this.loadBtn != (UnityEngine.Object) null))
+    if (this.loadBtn == null)
       return;
     // Wires and shows the load button right after saving, since a save now exists.
     if (!this.loadRegistered)

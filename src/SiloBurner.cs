@@ -87,7 +87,7 @@ public class SiloBurner : NRocket, ISuperWeapon, ISaveLoad
     {
         for (int i = 0; i < BallLocators.Length; i++)
         {
-            GameObject missileObj = Instantiate(GraphicsManager.Instance.Missile(Weapon.WeaponType.SILOMISSILE), BallLocators[i].position, BallLocators[i].rotation) as GameObject;
+            GameObject missileObj = Instantiate(GraphicsManager.Instance.Missile(Weapon.WeaponType.SILOMISSILE), BallLocators[i].position, BallLocators[i].rotation);
             Missile missile = missileObj.GetComponent<Missile>();
             // A missile spawned before (by Awake) gives way to the new one.
             if (balls[i] != null) Destroy(balls[i]);
@@ -184,7 +184,7 @@ public class SiloBurner : NRocket, ISuperWeapon, ISaveLoad
             // Cast from above the surface: a scattered point may lie up to 2.1 inside the globe, where the cast finds nothing.
             NationModel nm = colorcaster.MakeColorCastFromWorld(newTarget + newTarget.normalized * 3f);
             balls[i].transform.SetParent(null);
-            ((NRocket)balls[i].GetComponent<Missile>()).LaunchTo(newTarget, firingNation, nm, 1f);
+            balls[i].GetComponent<Missile>().LaunchTo(newTarget, firingNation, nm, 1f);
             balls[i].GetComponent<Missile>().OnHitNation += OnFirstHit;
         }
     }
@@ -195,7 +195,7 @@ public class SiloBurner : NRocket, ISuperWeapon, ISaveLoad
         {
             NationModel nm = colorcaster.MakeColorCastFromWorld(newTarg);
             balls[i].transform.SetParent(null);
-            ((NRocket)balls[i].GetComponent<Missile>()).LaunchTo(newTarg, firingNation, nm, 1f);
+            balls[i].GetComponent<Missile>().LaunchTo(newTarg, firingNation, nm, 1f);
             balls[i].GetComponent<Missile>().OnHitNation += OnFirstHit;
         }
     }

@@ -467,7 +467,7 @@ public class StealthBomber : Aircraft, ISuperWeapon
     nuke.transform.parent = superWeaponBaseBuilderGO.transform;
     
 
-    GameObject ground = (GameObject)GameObject.Instantiate(groundburn, _launchtarget, targetNation.Transform.rotation);
+    GameObject ground = GameObject.Instantiate(groundburn, _launchtarget, targetNation.Transform.rotation);
     ground.transform.parent = superWeaponBaseBuilderGO.transform;
 
     Vector3 earthcenter = Vector3.zero;

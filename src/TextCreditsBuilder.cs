@@ -61,11 +61,11 @@ public class TextCreditsBuilder : MonoBehaviour
 				GameObject text;
 				if(breakstepactivated)
 				{
-					text = (GameObject) Instantiate(textMasterWhite, transform.position, transform.rotation);
+					text = Instantiate(textMasterWhite, transform.position, transform.rotation);
 				}
 				else
 				{
-					text = (GameObject) Instantiate(textMaster, transform.position, transform.rotation);
+					text = Instantiate(textMaster, transform.position, transform.rotation);
 				}
 				text.transform.localEulerAngles = new Vector3(0, 0, text.transform.localEulerAngles.z+currentrotation);
 				text.transform.parent = transform;

@@ -81,7 +81,7 @@ public class SuperWeaponBaseBuilder : MonoBehaviour
 
                 // The bomber spawns at the builder's position. It is only put under the base after
                 // LaunchTo has run.
-                GameObject bomberGo = Instantiate(superWeaponPrefabs[1], transform.position, transform.rotation) as GameObject;
+                GameObject bomberGo = Instantiate(superWeaponPrefabs[1], transform.position, transform.rotation);
                 StealthBomber bomber = bomberGo.GetComponent<StealthBomber>();
 
                 bomber.LaunchTo(hitpoint, alliance.Nations[0], epicenter);
@@ -89,7 +89,7 @@ public class SuperWeaponBaseBuilder : MonoBehaviour
                 break;
             case SuperWeaponTypes.INFILTRATORS:
 
-                GameObject paraGo = Instantiate(superWeaponPrefabs[4], transform.position, transform.rotation) as GameObject;
+                GameObject paraGo = Instantiate(superWeaponPrefabs[4], transform.position, transform.rotation);
                 Paratrooper para = paraGo.GetComponent<Paratrooper>();
 
                 para.LaunchTo(hitpoint, alliance.Nations[0], epicenter);
@@ -108,7 +108,7 @@ public class SuperWeaponBaseBuilder : MonoBehaviour
             case SuperWeaponTypes.IRONDOME:
                 // The dome is placed at the hitpoint under "Introrocketlauncher", so the base made
                 // above stays empty.
-                GameObject ironDomeGo = Instantiate(superWeaponPrefabs[3], hitpoint, Quaternion.identity) as GameObject;
+                GameObject ironDomeGo = Instantiate(superWeaponPrefabs[3], hitpoint, Quaternion.identity);
                 ironDomeGo.transform.parent = GameObject.Find("Introrocketlauncher").transform;
                 IronDome ironDome = ironDomeGo.GetComponentInChildren<IronDome>();
                 ironDome.SetUpBases(alliance);
@@ -121,7 +121,7 @@ public class SuperWeaponBaseBuilder : MonoBehaviour
                 {
                     // SatelliteList is keyed by alliance name, so an alliance gets at most one
                     // satellite from this path.
-                    GameObject satGo = Instantiate(superWeaponPrefabs[5], transform.position, transform.rotation) as GameObject;
+                    GameObject satGo = Instantiate(superWeaponPrefabs[5], transform.position, transform.rotation);
                     Satellite sat = satGo.GetComponent<Satellite>();
                     sat.transform.parent = go.transform;
                     sat.LaunchTo(hitpoint, alliance.Nations[0], epicenter);
@@ -190,7 +190,7 @@ public class SuperWeaponBaseBuilder : MonoBehaviour
                 // The player's median position is only used to pick a direction from the globe
                 // centre.
                 Vector3 spawnPos = alliance.GetPlayer().DME.NaiveMedianPos;
-                GameObject ironDomeGo = Instantiate(superWeaponPrefabs[3], spawnPos, Quaternion.identity) as GameObject;
+                GameObject ironDomeGo = Instantiate(superWeaponPrefabs[3], spawnPos, Quaternion.identity);
                 ironDomeGo.transform.LookAt(Vector3.zero);
                 // After LookAt(zero), forward points at the origin. This moves the dome to radius
                 // 100 on that same ray.
@@ -224,7 +224,7 @@ public class SuperWeaponBaseBuilder : MonoBehaviour
         rocketInstance.transform.rotation = myRocketBase.transform.rotation;
 
         GameObject rocketGo = Instantiate(superWeaponPrefabs[(int)swType], myRocketBase.transform.position,
-            myRocketBase.transform.rotation) as GameObject;
+            myRocketBase.transform.rotation);
         rocketGo.transform.SetParent(rocketInstance.transform);
 
         NRocket newRocket = rocketGo.GetComponent<NRocket>();
@@ -250,7 +250,7 @@ public class SuperWeaponBaseBuilder : MonoBehaviour
         rocketInstance.transform.rotation = myRocketBase.transform.rotation;
 
         GameObject rocketGo = Instantiate(superWeaponPrefabs[8], myRocketBase.transform.position,
-            myRocketBase.transform.rotation) as GameObject;
+            myRocketBase.transform.rotation);
         rocketGo.transform.SetParent(rocketInstance.transform);
 
         TridentRocket newRocket = rocketGo.GetComponent<TridentRocket>();
@@ -270,7 +270,7 @@ public class SuperWeaponBaseBuilder : MonoBehaviour
         rocketInstance.transform.rotation = myRocketBase.transform.rotation;
 
         GameObject rocketGo = Instantiate(superWeaponPrefabs[11], rocketInstance.transform.position,
-            rocketBaseRotation) as GameObject;
+            rocketBaseRotation);
         rocketGo.transform.SetParent(rocketInstance.transform);
 
         ArsenalThrower arrow = rocketGo.GetComponentInChildren<ArsenalThrower>();
