@@ -146,7 +146,7 @@ namespace AI
         /// Starts at 0, so the disarm weight gets no share until DisarmNeed or DisarmCurrent is
         /// raised.
         /// </summary>
-        public float _disarmNeed = (float)0;
+        public float _disarmNeed = 0;
 
 
         // Settings for tit for tat strategy

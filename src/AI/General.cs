@@ -397,7 +397,7 @@ namespace AI
 				try
 				{
 					// if few nations: give fairness, as long as the attacking alliance is attacked..
-					if ((float)attackingAlliance.Nations.Count / (float)DME.Alliance.Nations.Count < 0.2f)
+					if (attackingAlliance.Nations.Count / (float)DME.Alliance.Nations.Count < 0.2f)
 					{
 						currentOrder = new Order(Order.OrderType.Attack, Order.OrderPrio.High);
 						currentOrder.FocusOn = attackingAlliance;

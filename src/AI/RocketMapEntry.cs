@@ -83,7 +83,7 @@ namespace AI {
 
                     // The prefab is indexed by the enum value, so the order of superWeaponPrefabs
                     // must match SuperWeaponTypes.
-                    GameObject go = (GameObject)MonoBehaviour.Instantiate( SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[ (int)weaponSubType ], position, rotation );
+                    GameObject go = MonoBehaviour.Instantiate( SuperWeaponBaseBuilder.Instance.superWeaponPrefabs[ (int)weaponSubType ], position, rotation );
                     r = go.GetComponent< NRocket >();
 
                     r.weaponType = weaponType;

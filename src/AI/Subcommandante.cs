@@ -285,8 +285,8 @@ public class Subcommandante : Agent, Models.IMenuSwitcherRelaySender, ISaveLoad
 			doDisarm = true;
 		}else{
 			// player alliance have got rockets
-			float dmeRatio = (float)this.DME.NumRocketsTotal / (float)this.DME.NumNations;
-			float playerRatio = (float)playerAllianceDME.NumRocketsTotal / (float)playerAllianceDME.NumNations;
+			float dmeRatio = this.DME.NumRocketsTotal / (float)this.DME.NumNations;
+			float playerRatio = playerAllianceDME.NumRocketsTotal / (float)playerAllianceDME.NumNations;
 			
 			Debug.Log(dmeRatio + " > " + playerRatio);
 			// am i greater than the PA
@@ -467,7 +467,7 @@ public class Subcommandante : Agent, Models.IMenuSwitcherRelaySender, ISaveLoad
 				this.isWorldLeader=true;
 			}
 		}else{
-			if((float)this.DME.Alliance.Nations.Count / nationsInfluenceFactor < AISettings.CRAZY_LOWER_TRIGGER){
+			if(this.DME.Alliance.Nations.Count / nationsInfluenceFactor < AISettings.CRAZY_LOWER_TRIGGER){
 				this._commandMode = CommandMode.Crazy;
 						return true;
 				}
@@ -777,9 +777,9 @@ public class Subcommandante : Agent, Models.IMenuSwitcherRelaySender, ISaveLoad
 	/// </summary>
 	public Agent getMinister(Ministers minister){
 		switch(minister){
-			case Ministers.DEFENSE: return (Agent)this.defenseMinister;
-			case Ministers.INTERIOR: return (Agent)this.interiorMinister;
-			case Ministers.RESEARCH: return (Agent)this.researchMinister;
+			case Ministers.DEFENSE: return this.defenseMinister;
+			case Ministers.INTERIOR: return this.interiorMinister;
+			case Ministers.RESEARCH: return this.researchMinister;
 			default: return null;
 		}
 	}

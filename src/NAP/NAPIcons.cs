@@ -72,7 +72,7 @@ namespace NAP {
             int enemyCount = PlayerSelection.Instance.NumCPUEnemies + 1;
             dots = new List<NAPDot>();
             for(int i=0; i<enemyCount; i++) {
-                NAPDot npDot = ((GameObject)Instantiate(dotPrefab, Vector3.zero, Quaternion.identity)).GetComponent<NAPDot>();
+                NAPDot npDot = Instantiate(dotPrefab, Vector3.zero, Quaternion.identity).GetComponent<NAPDot>();
                 npDot.transform.SetParent(transform);
                 // Centres the row on the parent's origin. For example, 3 dots at 0.05 spacing sit
                 // at -0.075, -0.025 and 0.025.

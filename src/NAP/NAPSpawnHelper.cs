@@ -21,7 +21,7 @@ namespace NAP {
         }
 
         public GameObject Spawn () {
-            var spawnee = Instantiate ( progressView,Vector3.zero,Quaternion.identity) as GameObject;
+            var spawnee = Instantiate ( progressView,Vector3.zero,Quaternion.identity);
             return spawnee;
         }
     }

@@ -130,7 +130,7 @@ namespace NAP {
 			int i = 0;
 			float calculatedRotation = 0f;
 			foreach (AllianceModel alliance in alliances) {
-				listNode = (Instantiate(napListEntryPrefab) as GameObject).GetComponent<NAPListEntry>();
+				listNode = Instantiate(napListEntryPrefab).GetComponent<NAPListEntry>();
 				listNode.SetAllianceModel(alliance);
 
 				listNode.transform.SetParent(transform);
@@ -263,7 +263,7 @@ namespace NAP {
 				goPactLine = GameObject.Instantiate(
 					pactLineOnGlobePrefab, 
 					Vector3.zero, 
-					Quaternion.identity) as GameObject;
+					Quaternion.identity);
 				goPactLine.name = string.Format("Pact-Line-{0}-{1}",
 				                                pair[0].Name.ToString().ToLower(),
 				                                pair[1].Name.ToString().ToLower());
@@ -290,7 +290,7 @@ namespace NAP {
 					for (int posIndex = 0; posIndex < numPositions; posIndex++) {
 						// Divides by numPositions - 1 so the first point is exactly posFrom and
 						// the last exactly posTo.
-						fractionOfPath = Mathf.Clamp((float)posIndex / ((float)numPositions - 1f), 0f, 1f);
+						fractionOfPath = Mathf.Clamp(posIndex / (numPositions - 1f), 0f, 1f);
 						// Slerp bends the line around the globe centre instead of cutting straight
 						// through it.
 						currentPos = Vector3.Slerp(posFrom, posTo, fractionOfPath);
