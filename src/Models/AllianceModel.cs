@@ -512,11 +512,11 @@ namespace Models {
             AllianceModel got = SaveLoadUtil.GetAllianceByName(info, "name");
             got.conquerDelay = (float)info.GetDouble("conquerDelay");
             got.conquertargetNation = SaveLoadUtil.GetNationByName(info, "conquertargetNation");
-            got._running = (bool)info.GetBoolean("_running");
+            got._running = info.GetBoolean("_running");
 
             got.techTree = (TechTree)info.GetValue("techTree", typeof(TechTree));
 
-            got._blockedByNAP = (bool)info.GetBoolean("_blockedByNAP");
+            got._blockedByNAP = info.GetBoolean("_blockedByNAP");
 
             IPlayer player = (IPlayer)info.GetValue("player", typeof(IPlayer));
             // The player the match started with is torn down, so only the loaded AI keeps handlers.

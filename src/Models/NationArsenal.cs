@@ -206,7 +206,7 @@ namespace Models
                         // Capacity shrinks with health and rounds up by one. For example max
                         // capacity 4 and max health 12 at health 6 gives floor(2.0) + 1 = 3; at
                         // health 1 it gives floor(0.33) + 1 = 1.
-                        this.MaxRocketCapacity = Mathf.Min(techTree.MaxRocketCapacity, Mathf.FloorToInt((float)techTree.MaxRocketCapacity / (float)techTree.MaxHealth * this.nationModel.Health) + 1);
+                        this.MaxRocketCapacity = Mathf.Min(techTree.MaxRocketCapacity, Mathf.FloorToInt(techTree.MaxRocketCapacity / (float)techTree.MaxHealth * this.nationModel.Health) + 1);
                     }
                     else
                     {

@@ -42,7 +42,7 @@ namespace Models
             // rounding.
             if (_health <= 0)
             {
-                Health = Mathf.RoundToInt((float)techTree.MaxHealth / 2.0f);
+                Health = Mathf.RoundToInt(techTree.MaxHealth / 2.0f);
             }
             else
             {

@@ -1381,7 +1381,7 @@ namespace Models
 
                         if (Alliance != null && Alliance.IsHuman)
                         {
-                            SuperWeaponController[] swC = Component.FindObjectsOfType<SuperWeaponController>() as SuperWeaponController[];
+                            SuperWeaponController[] swC = Component.FindObjectsOfType<SuperWeaponController>();
                             foreach (SuperWeaponController sw in swC)
                             {
                                 sw.DisableButtonCapitalDown();
@@ -1399,7 +1399,7 @@ namespace Models
                 {
                     if (Alliance != null && Alliance.IsHuman)
                     {
-                        SuperWeaponController[] swC = Component.FindObjectsOfType<SuperWeaponController>() as SuperWeaponController[];
+                        SuperWeaponController[] swC = Component.FindObjectsOfType<SuperWeaponController>();
                         // The buttons show their weapons' states again instead of the capital down;
                         // one with a running research or build is refreshed when it ends.
                         foreach (SuperWeaponController sw in swC)
