@@ -267,8 +267,7 @@ public class PlayerView : GameStatusListenerMonoBehaviour, IPlayerView, IObserve
                                 CleanupFirstStrikeAnimation();
                                 firstStrikeGlobe.DestroyTheLines();
                                 controller.GetHumanPlayer().RequestFirstStrike(hit2.point, tappedNationFirstStrike);
-                                // Starts the first-strike button's progress display at 15 with 0
-                                // as its second argument.
+                                // Starts the first-strike button's cooldown display from zero.
                                 hudButton.ShowProgressBar(AISettings.HUD_FIRSTSTRIKE_COOLDOWN, 0f);
                                 HostileActionAndCloseMenu();
                             }
