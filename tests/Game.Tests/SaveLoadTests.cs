@@ -31,7 +31,7 @@ namespace Game.Tests
             using (var world = new World(folder))
             {
                 world.Run(MatchTests.NewMatch);
-                world.Run("wait 40", "tap USA_California", "click SelectAttack_", "tap MX_Mexico", "wait 2", Pause, "wait 0.1");
+                world.Run("wait 40", "tap USA_California", "click SelectAttack_", "tap MX_Mexico", "wait 2", Pause);
                 saved = world.Eval(() => Facts());
             }
             Assert.Contains(saved, f => f.StartsWith("rocket at "));
@@ -75,7 +75,7 @@ namespace Game.Tests
                 world.Run(MatchTests.NewMatch);
                 // A city renamed before saving stands for a city the save has and this world lacks.
                 world.Eval(() => UnityEngine.Object.FindObjectOfType<city>().name = "Atlantis");
-                world.Run(Pause, "wait 0.1");
+                world.Run(Pause);
                 saved = world.Eval(() => Facts());
             }
             using (var world = new World(folder))
@@ -128,7 +128,7 @@ namespace Game.Tests
                 world.Run(MatchTests.NewMatch);
                 world.Run("wait 40", "tap USA_California", "click SelectAttack_", "tap MX_Mexico", "wait 2", Pause);
                 Assert.Equal("no button Load on screen", world.Run("click Load"));
-                world.Run("click Save", "wait 0.1");
+                world.Run("click Save");
                 string[] saved = world.Eval(() => Facts());
                 Assert.Contains(saved, f => f.StartsWith("rocket at "));
                 // A match with one enemy more, whose builds and researches run when Load is pressed.
