@@ -53,15 +53,15 @@ namespace Game.Tests
             using (var world = new World(folder))
             {
                 world.Run(MatchTests.NewMatch);
-                // MISSILE level 2 upgrades the cruise missiles.
+                // MISSILE level 2 upgrades the player's cruise missiles; an AI that fires meanwhile has its own tech.
                 world.Eval(() => { TechTree tree = Shell.Instance.Game.GetPlayerAlliance().GetTechTree(); tree.UpdateResearch(TechTree.Branches.MISSILE); tree.UpdateResearch(TechTree.Branches.MISSILE); return true; });
                 world.Run("wait 40", "tap USA_California", "click SelectAttack_", "tap MX_Mexico", "wait 2", Pause, "wait 0.1");
-                Assert.Equal(new[] { true }, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Rocket>().Select(r => r.isAdvanced).Distinct().ToArray()));
+                Assert.Equal(new[] { true }, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Rocket>().Where(r => r.firingNation.Alliance.IsHuman).Select(r => r.isAdvanced).Distinct().ToArray()));
             }
             using (var world = new World(folder))
             {
                 world.Run("click Do_Start_", "click Do_Continue_");
-                Assert.Equal(new[] { true }, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Rocket>().Select(r => r.isAdvanced).Distinct().ToArray()));
+                Assert.Equal(new[] { true }, world.Eval(() => UnityEngine.Object.FindObjectsOfType<Rocket>().Where(r => r.firingNation.Alliance.IsHuman).Select(r => r.isAdvanced).Distinct().ToArray()));
             }
         }
 
