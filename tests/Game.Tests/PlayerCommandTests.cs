@@ -120,6 +120,8 @@ namespace Game.Tests
         {
             using (World world = Match())
             {
+                // Recounted with no rockets, the computer alliances stop, so none destroys Texas during the long expansion.
+                world.Eval(() => { foreach (AllianceModel a in Shell.Instance.Game.GetAlliancesList().Where(a => a.IsAI)) { a.DME.Recalculate(); foreach (NationModel n in a.Nations) n.Arsenal.Clear(); a.DME.SetDirtyFlag(); a.DME.Recalculate(); } return 0; });
                 world.Run("tap USA_California", "click SelectAttack_", "tap MX_Mexico", "wait 15");
                 Assert.True(world.Eval(() => Nation("MX_Mexico").WasDestroyed));
                 world.Run("tap USA_Texas", "click SelectExpand_", "tap MX_Mexico", "wait 70");
