@@ -74,9 +74,9 @@ public class SuperWeaponManagerModel : ISubject, ISaveLoad
            Debug.Log("Closing RadialMenu");
         }
 
-		// During load the button may still be disabled, so the check is skipped to let the saved
-		// timer resume.
-		if (!view.IsHudButtonEnabledForSlot(slotInt) && !duringLoad)
+		// The player's HUD button gates only the player's clicks. During load the button may still
+		// be disabled, so the check is skipped to let the saved timer resume.
+		if (techTree.GetAlliance().IsHuman && !view.IsHudButtonEnabledForSlot(slotInt) && !duringLoad)
 		{
 			return false;
 		}

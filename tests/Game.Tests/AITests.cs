@@ -64,5 +64,31 @@ namespace Game.Tests
                     return Enumerable.Range(0, 40).Select(i => tft.GetRandomAlliance()).Distinct().Count(); }));
             }
         }
+
+        // The first computer alliance's super weapon in slot 1, which MISSILE and NATION at 5 open.
+        static TechTreeSuperWeapon SlotOneWeapon()
+        {
+            return Shell.Instance.Game.GetAlliancesList().First(a => a.IsAI).GetTechTree().SuperWeapons.Values.First(w => w.WeaponSlot == 1);
+        }
+
+        [Fact]
+        public void AComputerAllianceBuildsItsSuperWeaponWhileThePlayersButtonsAreDisabled()
+        {
+            using (var world = new World())
+            {
+                world.Eval(() => SuperWeaponTests.Seed());
+                world.Run(MatchTests.NewMatch);
+                world.Eval(() => { TechTree tree = SlotOneWeapon().TechTree;
+                    for (int i = 0; i < 5; i++) { tree.UpdateResearch(TechTree.Branches.MISSILE); tree.UpdateResearch(TechTree.Branches.NATION); } return true; });
+                // Its research minister researches the weapon.
+                for (int i = 0; i < 60 && world.Eval(() => SlotOneWeapon().WeaponState) != TechTreeSuperWeapon.WeaponStates.CanBuild; i++) world.Run("wait 10");
+                Assert.False(world.Eval(() => Shell.Instance.Game.GetPlayerAlliance().SuperWeaponManager.View.IsHudButtonEnabledForSlot(1)));
+                // The defence minister's call.
+                float buildTime = world.Eval(() => { Shell.Instance.Game.GetAlliancesList().First(a => a.IsAI).SuperWeaponManager.BuildSuperWeaponForSlot(1);
+                    return AISettings.TIME_TO_BUILD_SUPERWEAPON[SlotOneWeapon().WeaponType]; });
+                world.Run("wait " + (buildTime + 1));
+                Assert.Equal(TechTreeSuperWeapon.WeaponStates.CanUse, world.Eval(() => SlotOneWeapon().WeaponState));
+            }
+        }
     }
 }
