@@ -109,8 +109,9 @@ public class Aircraft : Weapon, ISuperWeapon, IWeapon, ISaveLoad
 	}
 	protected override void Destroy()
 	{
-		// Only a bomber with no lives left and an alliance reports its reusable slot as destroyed.
-		if(this._lives <=0 && this.alliance != null){
+		// Only a bomber with no lives left and an alliance not yet torn down (which has a super
+		// weapon manager) reports its reusable slot as destroyed.
+		if(this._lives <=0 && this.alliance != null && this.alliance.SuperWeaponManager != null){
 			this.alliance.SuperWeaponManager.ConfirmReuseableDestroyed(this.superWeaponType);
 		}
 		base.Destroy();

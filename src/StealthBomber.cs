@@ -422,8 +422,8 @@ public class StealthBomber : Aircraft, ISuperWeapon
 
   void DestroyMe()
   {
-    // Only a bomber with no lives left reports its loss.
-    if (_lives <= 0 && alliance != null)
+    // Only a bomber with no lives left reports its loss, to an alliance not yet torn down.
+    if (_lives <= 0 && alliance != null && alliance.SuperWeaponManager != null)
     {
       alliance.SuperWeaponManager.ConfirmReuseableDestroyed(superWeaponType);
     }

@@ -155,6 +155,21 @@ namespace Game.Tests
             }
         }
 
+        // A satellite shot down (two hits, as interceptors make) stays among the rocket map's aircraft, which the
+        // stop of the game resets after the lost alliance is gone.
+        [Fact]
+        public void AMatchIsLostAfterThePlayersSatelliteWasUsedAndShotDown()
+        {
+            using (var world = new World())
+            {
+                BuildAndUse(world, SuperWeaponTypes.SATELLITE);
+                world.Run("wait 3", "click Do_NewSuperWeapon1_", "wait 12");
+                world.Eval(() => { Satellite.SatelliteList.Values.First().GotHit(); Satellite.SatelliteList.Values.First().GotHit();
+                    foreach (var n in Shell.Instance.Game.GetPlayerAlliance().Nations.ToArray()) n.ReceiveDamage(100); return 0; });
+                Assert.Contains("ResultText: you lost", world.Run("wait 3", "screen"));
+            }
+        }
+
         [Fact]
         public void AResearchStartedAsTheMatchStartsFinishesAndClosesItsProgressBar()
         {
